@@ -1,0 +1,331 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Shows one haven's members, page by page, and its equipment upgrades. The leave button also
+/// serves as the join button.
+/// </summary>
+public class DDHavenViewPanel : MonoBehaviour
+{
+	private HavenModel mHaven;
+	public UIPanel havenSearchPanel;
+	public UIPanel sanctumUpgradePanel;
+	public UIPanel havenPopup;
+	public UIPanel upgradePopup;
+	public GameObject leaveButton;
+	public UIPanel membersPanel;
+	public GameObject memberCellPrefab;
+	public UIGrid membersGrid;
+	private bool mIsPlayerHaven;
+	public UIPanel upgradesPanel;
+	public GameObject upgradeCellPrefab;
+	public UIGrid upgradesGrid;
+	public GameObject _backgroundRef;
+	public UILabel havenName;
+	public GameObject _tabObject;
+	public UILabel _membersLabel;
+	public UILabel _upgradesLabel;
+	public UILabel _membersCount;
+	public UILabel _upgradesCount;
+	private BetterList<DDHavenMemberCell> mMemberCells = new BetterList<DDHavenMemberCell>();
+	private Dictionary<EquipmentModel, DDHavenUpgradeCell> mUpgradeCells = new Dictionary<EquipmentModel, DDHavenUpgradeCell>();
+	/// <summary>
+	/// The page size sets the page count and offset, but requests always ask for 10 members.
+	/// </summary>
+	public int numPlayersPerPage = 10;
+	private int mMaxPages = 1;
+	private int mCurrentPage;
+	public UILabel pageCounter;
+	public GameObject pageFirstBtn;
+	public GameObject pagePrevBtn;
+	public GameObject pageNextBtn;
+	public GameObject pageLastBtn;
+	
+	private void Start()
+	{
+		UIEventListener.Get(this.pageFirstBtn).onClick += this.Page;
+		UIEventListener.Get(this.pagePrevBtn).onClick += this.Page;
+		UIEventListener.Get(this.pageNextBtn).onClick += this.Page;
+		UIEventListener.Get(this.pageLastBtn).onClick += this.Page;
+	}
+	
+	private void PreNavigate()
+	{
+		SingletonMonoBehaviour<LocationManager>.Instance.OnHavenLeft += this.LeftHaven;
+		SingletonMonoBehaviour<LocationManager>.Instance.OnHavenListMembers += this.ListMembers;
+		SingletonMonoBehaviour<LocationManager>.Instance.OnHavenUpgrade += this.UpgradeHaven;
+		SingletonMonoBehaviour<LocationManager>.Instance.OnHavenJoined += this.OnJoinResponse;
+	}
+	
+	private void OnNavigate()
+	{
+		base.StartCoroutine(this.UpdateUI());
+		// Set after the coroutine starts; the coroutine waits a frame before it runs.
+		this.mCurrentPage = 0;
+	}
+	
+	private void OnDismiss()
+	{
+		SingletonMonoBehaviour<LocationManager>.Instance.OnHavenLeft -= this.LeftHaven;
+		SingletonMonoBehaviour<LocationManager>.Instance.OnHavenListMembers -= this.ListMembers;
+		SingletonMonoBehaviour<LocationManager>.Instance.OnHavenUpgrade -= this.UpgradeHaven;
+		SingletonMonoBehaviour<LocationManager>.Instance.OnHavenJoined -= this.OnJoinResponse;
+		// Releases each upgrade icon texture by name when the panel closes.
+		foreach (DDHavenUpgradeCell ddhavenUpgradeCell in this.upgradesGrid.GetComponentsInChildren<DDHavenUpgradeCell>())
+		{
+			SingletonMonoBehaviour<ResourceManager>.Instance.UnloadFile(ddhavenUpgradeCell.icon.mainTexture.name, false, null);
+		}
+	}
+	
+	private void OnJoinResponse()
+	{
+		this.leaveButton.GetComponentInChildren<UILabel>().text = "Leave\nHaven";
+	}
+	
+	private IEnumerator UpdateUI()
+	{
+		yield return new WaitForEndOfFrame();
+		this.mIsPlayerHaven = (this.mHaven == SingletonMonoBehaviour<PlayerManager>.Instance.CurrentPlayer.Haven);
+		// Own haven: the button reads Leave. In another haven while in a haven: the button is
+		// hidden. In no haven: the button reads Join.
+		if (this.mIsPlayerHaven)
+		{
+			NGUITools.SetActive(this.leaveButton, this.mIsPlayerHaven);
+			this.leaveButton.GetComponentInChildren<UILabel>().text = "Leave\nHaven";
+		}
+		else if (SingletonMonoBehaviour<PlayerManager>.Instance.CurrentPlayer.Haven != null)
+		{
+			NGUITools.SetActive(this.leaveButton, false);
+		}
+		else
+		{
+			this.leaveButton.GetComponentInChildren<UILabel>().text = "Join\nHaven";
+		}
+		float width = 0f;
+		this.membersPanel.clipRange = new Vector4(this.membersPanel.clipRange.x, this.membersPanel.clipRange.y, width, this.membersPanel.clipRange.w);
+		this.upgradesPanel.clipRange = new Vector4(this.upgradesPanel.clipRange.x, this.upgradesPanel.clipRange.y, width, this.upgradesPanel.clipRange.w);
+		this.OnMembersTabClick(null);
+		yield break;
+	}
+	
+	public void UpdateHavenInfo(HavenModel haven)
+	{
+		this.mHaven = haven;
+		this.havenName.text = haven.Location.Name;
+		for (int i = 0; i < this.mMemberCells.size; i++)
+		{
+			GameObject gameObject = this.mMemberCells[i].gameObject;
+			UnityEngine.Object.DestroyImmediate(gameObject);
+		}
+		this.mMemberCells.Clear();
+		// Asks for the first page of members; ListMembers fills in the rows when the reply
+		// arrives.
+		SingletonMonoBehaviour<LocationManager>.Instance.HavenListMembers(haven, 0, 10);
+		foreach (DDHavenUpgradeCell ddhavenUpgradeCell in this.mUpgradeCells.Values)
+		{
+			GameObject gameObject2 = ddhavenUpgradeCell.gameObject;
+			UnityEngine.Object.DestroyImmediate(gameObject2);
+		}
+		this.mUpgradeCells.Clear();
+		int num = 0;
+		// One row for every equipment type, set to level 0 with the threshold for level 1. The
+		// loop below then overwrites the rows that have upgrades.
+		foreach (EquipmentModel equipmentModel in SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentDict.Values)
+		{
+			string attributeId = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[equipmentModel.Id][1].AttributeId;
+			GameObject gameObject3 = NGUITools.AddChild(this.upgradesGrid.gameObject, this.upgradeCellPrefab);
+			DDHavenUpgradeCell component = gameObject3.GetComponent<DDHavenUpgradeCell>();
+			component.background.color = ((num % 2 != 0) ? Color.white : Color.grey);
+			component.nameLabel.text = SingletonMonoBehaviour<GameDataManager>.Instance.LocalizationDict["equipment_name_" + equipmentModel.Id].ToString();
+			component.levelLabel.text = "Level 0";
+			component.bonusLabel.text = SingletonMonoBehaviour<GameDataManager>.Instance.LocalizationDict["equipment_attribute_" + attributeId];
+			component.progressBar.sliderValue = 0f;
+			component.equipment = equipmentModel;
+			component.upgrade = null;
+			SingletonMonoBehaviour<ResourceManager>.Instance.LoadFile(component.equipment.Image, string.Empty, string.Empty, new ResourceDownloadModel.ResourceDownloadCallbackDelegate(this.OnLoadIconTexture), component.icon, false);
+			int num2 = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[equipmentModel.Id][1].ProgressRequired;
+			component.progressLabel.text = "0/" + UnityHelper.Truncate(num2);
+			this.mUpgradeCells.Add(equipmentModel, component);
+			num++;
+			// Clicks on a row background are sent to this panel.
+			component.background.GetComponent<UIButtonMessage>().target = base.gameObject;
+		}
+		int num3 = 0;
+		int num4 = 0;
+		for (int j = 0; j < haven.Upgrades.size; j++)
+		{
+			HavenUpgradeModel havenUpgradeModel = haven.Upgrades[j];
+			// Each upgrade's equipment must be a key from EquipmentDict, or the lookup throws.
+			DDHavenUpgradeCell ddhavenUpgradeCell2 = this.mUpgradeCells[havenUpgradeModel.Equipment];
+			ddhavenUpgradeCell2.upgrade = havenUpgradeModel;
+			ddhavenUpgradeCell2.levelLabel.text = "Level " + havenUpgradeModel.Level;
+			num3 += havenUpgradeModel.Level;
+			// The total counts every levelling entry of each upgraded equipment. Equipment without
+			// an upgrade adds nothing.
+			num4 += SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id].Count;
+			// Level 0 has no entry, so the default attribute text stays.
+			if (SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id].ContainsKey(havenUpgradeModel.Level))
+			{
+				string attributeId2 = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level].AttributeId;
+				float value = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level].Value;
+				if (SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level].Unit == "percent")
+				{
+					ddhavenUpgradeCell2.bonusLabel.text = string.Concat(new object[]
+					{
+						"+",
+						value,
+						"% ",
+						SingletonMonoBehaviour<GameDataManager>.Instance.LocalizationDict["equipment_attribute_" + attributeId2]
+					});
+				}
+				else
+				{
+					ddhavenUpgradeCell2.bonusLabel.text = string.Concat(new object[]
+					{
+						"+",
+						value,
+						" ",
+						SingletonMonoBehaviour<GameDataManager>.Instance.LocalizationDict["equipment_attribute_" + attributeId2]
+					});
+				}
+			}
+			// Reads the same relative progress as the upgrade popup. The next level's entry has to
+			// be present, so a fully levelled item would throw here.
+			int num5 = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level + 1].ProgressRequired;
+			int num6 = (havenUpgradeModel != null) ? havenUpgradeModel.Progress : 0;
+			int num7 = (havenUpgradeModel.Level != 0) ? SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level].ProgressRequired : 0;
+			num6 -= num7;
+			num5 -= num7;
+			ddhavenUpgradeCell2.progressBar.sliderValue = (float)num6 / (float)num5;
+			ddhavenUpgradeCell2.progressLabel.text = UnityHelper.Truncate(num6) + "/" + UnityHelper.Truncate(num5);
+		}
+		this._upgradesCount.text = num3 + " / " + num4;
+		this.upgradesGrid.repositionNow = true;
+	}
+	
+	private void ListMembers(BetterList<HavenMemberModel> members)
+	{
+		for (int i = 0; i < this.mMemberCells.size; i++)
+		{
+			GameObject gameObject = this.mMemberCells[i].gameObject;
+			UnityEngine.Object.DestroyImmediate(gameObject);
+		}
+		this.mMemberCells.Clear();
+		this._membersCount.text = this.mHaven.MemberCount.ToString();
+		// At least one page. Example: 23 members with 10 per page gives 3 pages.
+		this.mMaxPages = Mathf.Max(Mathf.CeilToInt((float)this.mHaven.MemberCount / (float)this.numPlayersPerPage), 1);
+		this.pageCounter.text = "Page " + (this.mCurrentPage + 1) + " / " + this.mMaxPages;
+		for (int j = 0; j < members.size; j++)
+		{
+			HavenMemberModel havenMemberModel = members[j];
+			GameObject gameObject2 = NGUITools.AddChild(this.membersGrid.gameObject, this.memberCellPrefab);
+			DDHavenMemberCell component = gameObject2.GetComponent<DDHavenMemberCell>();
+			component.SetData(havenMemberModel, j);
+			this.mMemberCells.Add(component);
+		}
+		this.membersGrid.Reposition();
+	}
+	
+	private void OnMembersTabClick(GameObject sender)
+	{
+		this._tabObject.GetComponent<UIAnchor>().side = UIAnchor.Side.Left;
+		NGUITools.SetActive(this.upgradesPanel.gameObject, false);
+		NGUITools.SetActive(this.membersPanel.gameObject, true);
+	}
+	
+	private void OnUpgradesTabClick(GameObject sender)
+	{
+		this._tabObject.GetComponent<UIAnchor>().side = UIAnchor.Side.Center;
+		NGUITools.SetActive(this.upgradesPanel.gameObject, true);
+		NGUITools.SetActive(this.membersPanel.gameObject, false);
+		foreach (DDHavenUpgradeCell ddhavenUpgradeCell in this.mUpgradeCells.Values)
+		{
+			// Upgrade buttons are shown only for the player's own haven.
+			NGUITools.SetActive(ddhavenUpgradeCell.upgradeButton, this.mIsPlayerHaven);
+		}
+	}
+	
+	private void OnLeaveClick(GameObject sender)
+	{
+		// The popup resigns from the player's own haven; otherwise it joins this haven.
+		if (this.mIsPlayerHaven)
+		{
+			DDHavenActionPopup component = this.havenPopup.GetComponent<DDHavenActionPopup>();
+			component.Type = DDHavenActionPopup.HavenType.Resign;
+			component._havenModel = this.mHaven;
+			NavigationPanel.Navigate(this.havenPopup, NavigationButton.NavigationType.ShowPanelOnTop, true);
+		}
+		else
+		{
+			DDHavenActionPopup component2 = this.havenPopup.GetComponent<DDHavenActionPopup>();
+			component2.Type = DDHavenActionPopup.HavenType.Join;
+			component2._havenModel = this.mHaven;
+			NavigationPanel.Navigate(this.havenPopup, NavigationButton.NavigationType.ShowPanelOnTop, true);
+		}
+	}
+	
+	private void OnUpgradeCellClick(DDHavenUpgradeCell upgradeCell)
+	{
+		DDHavenUpgradePopup component = this.upgradePopup.GetComponent<DDHavenUpgradePopup>();
+		component.mEquipmentModel = upgradeCell.equipment;
+		component.mUpgradeModel = upgradeCell.upgrade;
+		NavigationPanel.Navigate(this.upgradePopup, NavigationButton.NavigationType.ShowPanelOnTop, true);
+	}
+	
+	/// <summary>
+	/// The page is chosen from the button's name, so the buttons must have First, Prev, Next or
+	/// Last in their names.
+	/// </summary>
+	private void Page(GameObject go)
+	{
+		int num = this.mCurrentPage;
+		if (go.name.Contains("First"))
+		{
+			this.mCurrentPage = 0;
+		}
+		else if (go.name.Contains("Prev"))
+		{
+			// The compound assignment changes mCurrentPage before the clamp; the result is then
+			// stored over it.
+			this.mCurrentPage = Mathf.Max(this.mCurrentPage -= 1, 0);
+		}
+		else if (go.name.Contains("Next"))
+		{
+			this.mCurrentPage = Mathf.Min(this.mCurrentPage += 1, this.mMaxPages - 1);
+		}
+		else if (go.name.Contains("Last"))
+		{
+			this.mCurrentPage = this.mMaxPages - 1;
+		}
+		// Members are fetched only when the page actually changes.
+		if (num != this.mCurrentPage)
+		{
+			SingletonMonoBehaviour<LocationManager>.Instance.HavenListMembers(this.mHaven, this.mCurrentPage * this.numPlayersPerPage, 10);
+		}
+	}
+	
+	private void LeftHaven()
+	{
+		NavigationPanel.Navigate(base.GetComponent<UIPanel>(), NavigationButton.NavigationType.DismissPanel, true);
+	}
+	
+	private void UpgradeHaven(HavenModel haven)
+	{
+		this.UpdateHavenInfo(haven);
+	}
+	
+	private void OnLoadIconTexture(Texture2D response, object storedData, bool final)
+	{
+		if (response == null)
+		{
+			return;
+		}
+		// storedData is the UITexture that was passed to LoadFile. The material is cleared before
+		// the texture is assigned.
+		UITexture uitexture = storedData as UITexture;
+		uitexture.material = null;
+		uitexture.mainTexture = response;
+	}
+}
