@@ -30,12 +30,12 @@ public class AttributeModel : BaseResponse
 	{
 		base.SerializeFrom(response, timestamp);
 		
-		SerializeFrom(response, "value", out mValue);
+		SerializeFrom(response, "value", ref mValue);
 		
 		string unitStr = string.Empty;
 		// The unit only changes when the key is present; any string other than "percent" counts as
 		// a point value.
-		if(SerializeFrom(response, "unit", out unitStr))
+		if(SerializeFrom(response, "unit", ref unitStr))
 		{
 			if(unitStr == "percent")
 			{
@@ -47,10 +47,10 @@ public class AttributeModel : BaseResponse
 			}
 		}
 		
-		SerializeFrom(response, "attribute_id", out mAttributeId);
-		SerializeFrom(response, "class_id", out mClassId);
-		SerializeFrom(response, "activity_id", out mActivityId);
-		SerializeFrom(response, "purpose", out mPurpose);
+		SerializeFrom(response, "attribute_id", ref mAttributeId);
+		SerializeFrom(response, "class_id", ref mClassId);
+		SerializeFrom(response, "activity_id", ref mActivityId);
+		SerializeFrom(response, "purpose", ref mPurpose);
 	}
 	
 	

@@ -1,4 +1,3 @@
-using SDK;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -41,7 +40,7 @@ public class AvatarImageModel : BaseResponse
 					WebServiceResponseModel clothing = clothings[ i ];
 					// The dictionary lookup runs for every entry, worn or not, before is_worn is
 					// checked.
-					AvatarClothingModel model		 = SDK.GameDataManager.Instance.AvatarClothingDict[ clothing.GetString( "clothing_id" ) ];
+					AvatarClothingModel model		 = GameDataManager.Instance.AvatarClothingDict[ clothing.GetString( "clothing_id" ) ];
 
 					if ( clothing.GetBool( "is_worn"	) )
 					{
@@ -60,7 +59,7 @@ public class AvatarImageModel : BaseResponse
 			string[] clothingArr = clothingWorn.Split( ',' );
 			for ( int i = 0; i < clothingArr.Length; i++ )
 			{
-				AvatarClothingModel model = SDK.GameDataManager.Instance.AvatarClothingDict[ clothingArr[ i ] ];
+				AvatarClothingModel model = GameDataManager.Instance.AvatarClothingDict[ clothingArr[ i ] ];
 				// Ids that map to no model are skipped here, unlike the array path.
 				if ( model != null )
 				{
@@ -70,7 +69,7 @@ public class AvatarImageModel : BaseResponse
 		}
 	}
 	
-	public override SDK.WebServiceResponseModel SerializeTo()
+	public override WebServiceResponseModel SerializeTo()
 	{
 		return null;
 	}

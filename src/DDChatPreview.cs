@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 /// <summary>
 /// Shows the newest global chat message with sender and avatar, refreshing every 120s once started.

@@ -156,7 +156,7 @@ public class DDDialogRoot : MonoBehaviour {
 						SingletonMonoBehaviour<PlayerManager>.Instance.CurrentPlayer.GetAvatarFull();
 					}
 					
-					if(mDialogue[index].Position == DialogueModel.DialoguePosition.Left) {
+					if(mDialogue[index].Position == DialogueLineModel.DialoguePosition.Left) {
 						mPlayerDialogueTexture = leftCharTexture;
 						AnimLeft.AdjustSize(true);
 					}
@@ -173,7 +173,7 @@ public class DDDialogRoot : MonoBehaviour {
 				else {
 					NameLabel.text = mDialogue[index].HasDisplayName ? mDialogue[index].DisplayName : mDialogue[index].Character;
 					
-					if(mDialogue[index].Position == DialogueModel.DialoguePosition.Left) {
+					if(mDialogue[index].Position == DialogueLineModel.DialoguePosition.Left) {
 						// The target UITexture is passed as stored data so the callback knows
 						// which side to fill.
 						SingletonMonoBehaviour<ResourceManager>.Instance.LoadFile(mDialogue[index].Image, string.Empty, "Textures/Dialogue", OnLoadCharacterTexture, leftCharTexture, false);
@@ -189,7 +189,7 @@ public class DDDialogRoot : MonoBehaviour {
 				}
 				
 				// Character positioning
-				if(mDialogue[index].Position == DialogueModel.DialoguePosition.Left) {
+				if(mDialogue[index].Position == DialogueLineModel.DialoguePosition.Left) {
 					// Running animations
 					if(mCharChanged) {
 						AnimLeft.OnHide();

@@ -1,6 +1,4 @@
 using System;
-using DralaVia.Networking;
-using DralaVia.Web.Request;
 using UnityEngine;
 
 /// <summary>

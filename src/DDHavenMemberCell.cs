@@ -39,7 +39,7 @@ public class DDHavenMemberCell : MonoBehaviour
             // icon hidden afterward.
             if (mTitle.RankImage != string.Empty)
             {
-                SingletonMonoBehaviour<ResourceManager>.Instance.LoadFile<Texture2D>(mTitle.RankImage, string.Empty, string.Empty, OnLoadIconTexture, titleIcon, false);
+                SingletonMonoBehaviour<ResourceManager>.Instance.LoadFile(mTitle.RankImage, string.Empty, string.Empty, OnLoadIconTexture, titleIcon, false);
             }
             else
             {

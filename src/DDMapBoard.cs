@@ -111,7 +111,7 @@ public class DDMapBoard : MonoBehaviour
 		LocationManager.Instance.OnGetGameboardFail += OnGetGameboardFail;
 		LocationManager.Instance.OnCurrentMapUpdate += PopulateMap;
 		blurAnimation.board	= this;
-		blurAnimation.OnBlur += FinishPopulatingMap;
+		blurAnimation.OnBlur += () => FinishPopulatingMap();
 		blurAnimation.OnRezoom += FinishedPopulatingMap;
 		if(LocationManager.Instance.CurrentMap != null)
 			PopulateMap( LocationManager.Instance.CurrentMap, false);

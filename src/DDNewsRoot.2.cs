@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 
-public class DDNewsRoot : MonoBehaviour
+public partial class DDNewsRoot : MonoBehaviour
 {
 	
 	public GameObject _cellChatPrefab;

@@ -1,11 +1,10 @@
 using UnityEngine;
-using AssemblyCSharp;
 
 /// <summary>
 /// Holds the cell prefabs and the market, bank and haven panels that cells navigate to through
 /// newsRoot.
 /// </summary>
-public class DDNewsRoot : MonoBehaviour {
+public partial class DDNewsRoot : MonoBehaviour {
 
 	public GameObject _viewPrefab;
 	public GameObject _duelPrefab;
@@ -17,8 +16,5 @@ public class DDNewsRoot : MonoBehaviour {
 	public GameObject _privatePrefab;
 	public GameObject _dividerPrefab;
 	public GameObject _cellBgRef;
-	public UIPanel marketPanel;
-	public UIPanel bankPanel;
-	public UIPanel havenPanel;
 	
 }

@@ -20,9 +20,9 @@ public class EquipmentModel : BaseModelResponse<EquipmentModel>
 	{
 		base.SerializeFrom(response, timestamp);
 		
-		SerializeFrom(response, "equipment_id", out mId);
-		SerializeFrom(response, "name", out mName);
-		SerializeFrom(response, "image", out mImage);
+		SerializeFrom(response, "equipment_id", ref mId);
+		SerializeFrom(response, "name", ref mName);
+		SerializeFrom(response, "image", ref mImage);
 		
 		if(response.HasKey("attribute"))
 		{

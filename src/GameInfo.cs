@@ -17,7 +17,7 @@ public class GameInfo
 	/// <summary>
 	/// Selects which Mobage server environment the SDK connects to.
 	/// </summary>
-	public const ServerEnvironment MobageEnvironment = ServerEnvironment.Production;
+	public const ServerEnvironment MobageEnvironment = ServerEnvironment.SERVER_ENVIRONMENT_PRODUCTION;
 
     // OAuth keys for Mobage app validation
 	public const string AppKey = "YOUR_APP_KEY";

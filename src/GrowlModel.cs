@@ -7,7 +7,8 @@ public class GrowlModel
     {
         Chat,
         Skill,
-        Mission
+        Mission,
+        Hunt
     }
 
     #region fields

@@ -24,16 +24,16 @@ public class HavenRoleModel : BaseModelResponse<HavenRoleModel>
 	{
 		base.SerializeFrom(response, timestamp);
 		
-		SerializeFrom(response, "role_id", out mId);
-		SerializeFrom(response, "rank", out mRank);
-		SerializeFrom(response, "description", out mDescription);
+		SerializeFrom(response, "role_id", ref mId);
+		SerializeFrom(response, "rank", ref mRank);
+		SerializeFrom(response, "description", ref mDescription);
 		
 		// Each flag is read independently; an absent key leaves whatever value the field held
 		// before, so reusing an instance can carry stale permissions.
-		SerializeFrom(response, "can_open_membership", out mCanOpenMembership);
-		SerializeFrom(response, "can_manage_lower_ranks", out mCanManageLowerRanks);
-		SerializeFrom(response, "can_manage_same_rank", out mCanManageSameRank);
-		SerializeFrom(response, "can_broadcast", out mCanBroadcast);
+		SerializeFrom(response, "can_open_membership", ref mCanOpenMembership);
+		SerializeFrom(response, "can_manage_lower_ranks", ref mCanManageLowerRanks);
+		SerializeFrom(response, "can_manage_same_rank", ref mCanManageSameRank);
+		SerializeFrom(response, "can_broadcast", ref mCanBroadcast);
 	}
 	
 	

@@ -41,8 +41,8 @@ public class HuntModel : BaseModelResponse<HuntModel> {
     {
 		base.SerializeFrom(response, timestamp);
 		
-		SerializeFrom(response, "hunt_id", out mHuntId);
-		SerializeFrom(response, "hunt_type", out mHuntType);
+		SerializeFrom(response, "hunt_id", ref mHuntId);
+		SerializeFrom(response, "hunt_type", ref mHuntType);
 
 		BetterList<string> monsterArray = response.GetArray<string>("monsters");
 		for (int i = 0; i < monsterArray.size; i++) {

@@ -38,23 +38,23 @@ public class ItemModel : BaseModelResponse<ItemModel>
 
 		// Name and description hold localization keys, not text; item_id "sword" gives
 		// "item_name_sword" and "item_description_sword".
-		if(SerializeFrom (response, "item_id", out mId))
+		if(SerializeFrom (response, "item_id", ref mId))
 		{
 			mName = "item_name_"+mId;
 			mDescription = "item_description_"+mId;
 		}
 		
-		SerializeFrom (response, "category_id", out mCategory);
-		SerializeFrom (response, "image", out mImage);
+		SerializeFrom (response, "category_id", ref mCategory);
+		SerializeFrom (response, "image", ref mImage);
 		
-		SerializeFrom (response, "level_required", out mLevel);
-		SerializeFrom (response, "hidden", out mHidden);
-		SerializeFrom (response, "can_be_activated", out mCanBeActivated);
+		SerializeFrom (response, "level_required", ref mLevel);
+		SerializeFrom (response, "hidden", ref mHidden);
+		SerializeFrom (response, "can_be_activated", ref mCanBeActivated);
 		
-		SerializeFrom (response, "priority", out mPriority);
-		SerializeFrom (response, "price_multiplier", out mPriceMultiplier);
+		SerializeFrom (response, "priority", ref mPriority);
+		SerializeFrom (response, "price_multiplier", ref mPriceMultiplier);
 		
-		SerializeFrom (response, "hard_limit", out mHardLimit);
+		SerializeFrom (response, "hard_limit", ref mHardLimit);
 		
 		// Both prices come from the same "prices" block; either one can be missing and leaves its
 		// field as set by SerializePriceFrom.
@@ -62,8 +62,8 @@ public class ItemModel : BaseModelResponse<ItemModel>
 		{
 			WebServiceResponseModel prices = response.GetSubResponse ("prices");
 
-			PriceModel.SerializePriceFrom (prices, timestamp, "market_price", out mPurchasePrice);
-			PriceModel.SerializePriceFrom (prices, timestamp, "buy_back", out mSellPrice);
+			PriceModel.SerializePriceFrom (prices, timestamp, "market_price", ref mPurchasePrice);
+			PriceModel.SerializePriceFrom (prices, timestamp, "buy_back", ref mSellPrice);
 		}
 
 		if (response.HasKey ("attributes")) {
@@ -147,8 +147,8 @@ public class ItemModel : BaseModelResponse<ItemModel>
 		string id = string.Empty;
 		string category = string.Empty;
 
-		if (SerializeFrom (response, "item_id", out id) 
-			&& SerializeFrom (response, "category_id", out category)) {
+		if (SerializeFrom (response, "item_id", ref id) 
+			&& SerializeFrom (response, "category_id", ref category)) {
 			// A new id gets a subclass chosen from category_id and is added to the cache before it
 			// is returned.
 			if (!mObjects.ContainsKey (id)) {

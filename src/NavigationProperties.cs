@@ -25,7 +25,7 @@ public class NavigationProperties : MonoBehaviour {
 	public WidgetDisplay chatPanel;
 	public WidgetDisplay navigationBar;
 
-	public DDWidgetController.NavbarState newNavbarState = DDWidgetController.NavbarState.NONE;
+	public DDWidgetController.NavbarState newNavbarState = DDWidgetController.NavbarState.None;
 	
 	public bool overlay = true;
 
@@ -225,7 +225,7 @@ public class NavigationProperties : MonoBehaviour {
 			DDWidgetController.HideNavigationBar();
 		}
 
-		if(newNavbarState != DDWidgetController.NavbarState.NONE) {
+		if(newNavbarState != DDWidgetController.NavbarState.None) {
 			DDWidgetController.SetNavigationTab(newNavbarState);
 		}
 	}

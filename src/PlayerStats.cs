@@ -161,7 +161,7 @@ public class PlayerStats : MonoBehaviour {
 				BarAnimationModel barAnimationModel = barAnimationQueue[0];
 				StartCoroutine(MoveExpBar(barAnimationModel, 2.0f));
 				barAnimationQueue.Remove(barAnimationModel);
-				PlayerManager.Instance.GrowlReady("BarAnimation");
+				PlayerManager.Instance.GrowlReady("BarAnimation", false);
 			}
 			if (PlayerManager.Instance.GrowlQueue.size > 0 && PlayerManager.Instance.AllowGrowl()) {
 				BetterList<GrowlModel> growlQueue = PlayerManager.Instance.GrowlQueue;

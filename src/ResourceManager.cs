@@ -184,7 +184,7 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
 		mUnloadingResources = false;
 	}
 	
-	public void LoadFile(string fileName, string placeHolderName, string localPath, ResourceDownloadModel.ResourceDownloadCallbackDelegate onComplete, System.Object storedData, bool preloading = false)
+	public void LoadFile(string fileName, string placeHolderName, string localPath, ResourceDownloadModel.ResourceDownloadCallbackDelegate onComplete, System.Object storedData = null, bool preloading = false)
 	{
 		if(onComplete != null)
 		{

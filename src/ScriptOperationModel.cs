@@ -14,7 +14,9 @@ public class ScriptOperationModel : BaseResponse
 		Dialogue,
 		MissionUpdate,
 		GameboardZoom,
-		Advise
+		Advise,
+		// The same value as Unsupported: a step with no operation this client plays.
+		None = Unsupported
 	}
 	
 	/*

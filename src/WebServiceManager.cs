@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Ionic.Zlib;
 using UnityEngine;
+using DralaVia.Web;
 
 public class WebServiceManager : SingletonMonoBehaviour<WebServiceManager> {
 	public delegate void ResponseHandlerDelegate(bool success, WebServiceResponseModel response, System.DateTime timestamp);

@@ -1,0 +1,46 @@
+// Stand-in for the NGUI UI library (UICheckbox): a small working replacement of the members the game calls.
+using UnityEngine;
+
+/// <summary>
+/// A checkbox. A tap (OnClick) toggles it. A change sends OnActivate(state) to its own object,
+/// and functionName(state) to eventReceiver when one is set. current is the checkbox that
+/// changed last. The host reads isChecked to show it.
+/// Radio groups are not modelled: no caller sets one up, each box toggles on its own.
+/// </summary>
+public class UICheckbox : MonoBehaviour
+{
+	public static UICheckbox current;
+
+	public GameObject eventReceiver;
+	public string functionName = "OnActivate";
+
+	[SerializeField] bool mChecked = false;
+
+	public bool isChecked
+	{
+		get { return mChecked; }
+		set
+		{
+			if (mChecked == value)
+			{
+				return;
+			}
+			mChecked = value;
+			current = this;
+			gameObject.SendMessage("OnActivate", mChecked, SendMessageOptions.DontRequireReceiver);
+			if (eventReceiver != null && !string.IsNullOrEmpty(functionName) &&
+				!(eventReceiver == gameObject && functionName == "OnActivate"))
+			{
+				eventReceiver.SendMessage(functionName, mChecked, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+	}
+
+	void OnClick()
+	{
+		if (enabled)
+		{
+			isChecked = !isChecked;
+		}
+	}
+}

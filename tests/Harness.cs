@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+/// <summary>
+/// Runs the game's scripts on the engine stand-in as the host does: a fresh run in its own folder, frames of game
+/// time, with a pause each frame so that replies from the servers' stand-ins can arrive.
+/// </summary>
+public static class Harness
+{
+	public const float FRAME = 0.05f;
+
+	/// <summary>A new start of the app, with no saved settings unless keepPrefs.</summary>
+	public static void Start(bool keepPrefs = false)
+	{
+		Engine.Reset();
+		if (!keepPrefs)
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
+			PlayerPrefs.Reload();
+		}
+	}
+
+	public static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			Engine.Frame(FRAME);
+		}
+	}
+
+	/// <summary>Runs frames until the condition holds; fails after the given game seconds.</summary>
+	public static void RunUntil(Func<bool> condition, float seconds = 30f)
+	{
+		for (float t = 0f; t < seconds; t += FRAME)
+		{
+			if (condition())
+			{
+				return;
+			}
+			Engine.Frame(FRAME);
+			Thread.Sleep(1);
+		}
+		if (!condition())
+		{
+			throw new TimeoutException("The condition did not hold within " + seconds + " s of game time.");
+		}
+	}
+
+	public static void RunFor(float seconds)
+	{
+		for (float t = 0f; t < seconds; t += FRAME)
+		{
+			Engine.Frame(FRAME);
+			Thread.Sleep(1);
+		}
+	}
+}
