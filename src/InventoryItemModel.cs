@@ -122,5 +122,28 @@ public class InventoryItemModel : BaseResponse
 	/// </summary>
 	public string Id { get { return mId; } }
 
+	public int Qty
+	{
+		get { return mQty; }
+		set { mQty = value; }
+	}
+
+	/// <summary>
+	/// Wear of a weapon or a piece of armour, in percent; a hunt lowers it as the item is used.
+	/// </summary>
+	public int Condition
+	{
+		get { return mCondition; }
+		set { mCondition = value; }
+	}
+
+	public int UpgradeLevel { get { return mUpgradeLevel; } }
+
+	public PriceModel RepairPrice { get { return mRepairPrice; } }
+	public bool HasRepairPrice { get { return mRepairPrice != null; } }
+
+	public PriceModel UpgradePrice { get { return mUpgradePrice; } }
+	public bool HasUpgradePrice { get { return mUpgradePrice != null; } }
+
 	#endregion
 }

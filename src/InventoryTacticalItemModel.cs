@@ -3,19 +3,5 @@
 /// </summary>
 public class InventoryTacticalItemModel : InventoryItemModel
 {
-	#region constructors
-
-	public InventoryTacticalItemModel()
-	{
-	}
-
-	#endregion
-
-	#region properties
-
 	public TacticalItemModel Item { get { return mItem as TacticalItemModel; } }
-
-	public int Qty { get { return mQty; } }
-
-	#endregion
 }

@@ -1,38 +1,6 @@
-using System;
-
 /// <summary>
-/// One row of the skills table. The client reads none of its fields, so the row is kept as it came
-/// and written back unchanged, which lets the table round-trip through the prefs cache.
+/// One row of the skills table. The client reads none of its fields; the type lets SkillsDict hold the rows.
 /// </summary>
 public class SkillModel : BaseResponse
 {
-	#region fields
-
-	private WebServiceResponseModel mRow;
-
-	#endregion
-
-	#region constructors
-
-	public SkillModel()
-	{
-	}
-
-	#endregion
-
-	#region methods
-
-	public override void SerializeFrom(WebServiceResponseModel response, DateTime timestamp)
-	{
-		base.SerializeFrom(response, timestamp);
-
-		mRow = response;
-	}
-
-	public override WebServiceResponseModel SerializeTo()
-	{
-		return mRow;
-	}
-
-	#endregion
 }
