@@ -11,6 +11,11 @@ public static class Harness
 {
 	public const float FRAME = 0.05f;
 
+	static Harness()
+	{
+		Scenes.Register();
+	}
+
 	/// <summary>A new start of the app, with no saved settings unless keepPrefs.</summary>
 	public static void Start(bool keepPrefs = false)
 	{
@@ -21,6 +26,29 @@ public static class Harness
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
 			PlayerPrefs.Reload();
 		}
+	}
+
+	/// <summary>A new start of the app at its first scene, as the host starts it.</summary>
+	public static void Launch(bool keepPrefs = false)
+	{
+		Start(keepPrefs);
+		Engine.LoadSceneNow("LoadingScene", false);
+	}
+
+	/// <summary>The live objects that carry a script of the type.</summary>
+	public static int Count<T>() where T : Component
+	{
+		int count = 0;
+		foreach (GameObject root in Engine.Roots())
+		{
+			count += root.GetComponentsInChildren<T>(true).Length;
+		}
+		return count;
+	}
+
+	public static T Find<T>(string name) where T : Component
+	{
+		return Commands.Find(name).GetComponent<T>();
 	}
 
 	public static void Frames(int count)

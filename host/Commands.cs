@@ -1,0 +1,199 @@
+// The host's stand-in for the player's finger: typed commands that show the screen and tap on it.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// show | send OBJECT MESSAGE [ARG] | tap OBJECT | type OBJECT TEXT | key escape | wait SECONDS | quit.
+/// A name with spaces is written in double quotes; a name may be a path of names joined by '/'.
+/// </summary>
+public static class Commands
+{
+	/// <summary>Runs one command line; answers false for quit. wait hands its seconds to runFor.</summary>
+	public static bool Execute(string line, Action<float> runFor)
+	{
+		List<string> words = Split(line);
+		if (words.Count == 0)
+		{
+			return true;
+		}
+		GameObject target = null;
+		if (words.Count > 1 && words[0] != "wait" && words[0] != "key")
+		{
+			target = Find(words[1]);
+			if (target == null)
+			{
+				Console.WriteLine("No active object named " + words[1]);
+				return true;
+			}
+		}
+		switch (words[0])
+		{
+		case "quit":
+			return false;
+		case "show":
+			Console.Write(Show());
+			break;
+		case "wait":
+			runFor(float.Parse(words[1], CultureInfo.InvariantCulture));
+			break;
+		case "send":
+			Send(target, words[2], words.Count > 3 ? words[3] : null);
+			break;
+		case "tap":
+			Vector3 point = Camera.main.WorldToScreenPoint(target.transform.position);
+			FingerGestures.Tap(new Vector2(point.x, point.y));
+			break;
+		case "type":
+			target.GetComponent<UIInput>().Submit(words.Count > 2 ? words[2] : string.Empty);
+			break;
+		case "key":
+			Input.PressKey(KeyCode.Escape);
+			break;
+		default:
+			Console.WriteLine("Commands: show, send OBJECT MESSAGE [ARG], tap OBJECT, type OBJECT TEXT, key escape, wait SECONDS, quit");
+			break;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// An NGUI event (OnClick, OnPress...) reaches the object as a tap does; any other message is a button's
+	/// function, sent with the tapped object as its argument, or with ARG.
+	/// </summary>
+	static void Send(GameObject target, string message, string argument)
+	{
+		object value = argument;
+		if (argument == null)
+		{
+			value = message == "OnPress" ? (object)true : (message == "OnClick" || message == "OnDoubleClick" ? null : target);
+		}
+		UICamera.Notify(target, message, value);
+		if (message == "OnPress" && argument == null)
+		{
+			UICamera.Notify(target, message, false);
+		}
+	}
+
+	static List<string> Split(string line)
+	{
+		// The last word of type (TEXT) and of send (ARG) runs to the end of the line.
+		int lastWord = line.TrimStart().StartsWith("type") ? 2 : 3;
+		List<string> words = new List<string>();
+		StringBuilder word = null;
+		bool quoted = false;
+		foreach (char c in line.Trim())
+		{
+			if (c == '"')
+			{
+				quoted = !quoted;
+				word = word ?? new StringBuilder();
+			}
+			else if (char.IsWhiteSpace(c) && !quoted && words.Count < lastWord)
+			{
+				if (word != null)
+				{
+					words.Add(word.ToString());
+					word = null;
+				}
+			}
+			else
+			{
+				word = (word ?? new StringBuilder()).Append(c);
+			}
+		}
+		if (word != null)
+		{
+			words.Add(word.ToString());
+		}
+		return words;
+	}
+
+	/// <summary>The first active object, parents before children, whose name (or copy's name) ends the path.</summary>
+	public static GameObject Find(string path)
+	{
+		string[] parts = path.Split('/');
+		foreach (GameObject root in Engine.Roots())
+		{
+			foreach (Transform t in root.GetComponentsInChildren<Transform>())
+			{
+				if (Matches(t, parts))
+				{
+					return t.gameObject;
+				}
+			}
+		}
+		return null;
+	}
+
+	static bool Matches(Transform t, string[] parts)
+	{
+		for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+		{
+			if (t == null || (t.name != parts[i] && t.name != parts[i] + "(Clone)"))
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	/// <summary>The active objects that hold widgets, indented by depth, with what each widget shows.</summary>
+	public static string Show()
+	{
+		StringBuilder text = new StringBuilder();
+		text.AppendLine("[" + Application.loadedLevelName + "]");
+		foreach (GameObject root in Engine.Roots())
+		{
+			if (root.activeInHierarchy)
+			{
+				Show(root.transform, 0, text);
+			}
+		}
+		return text.ToString();
+	}
+
+	static void Show(Transform t, int depth, StringBuilder text)
+	{
+		if (t.GetComponentsInChildren<UIWidget>().Length == 0 && t.GetComponentsInChildren<UIInput>().Length == 0 && t.GetComponentsInChildren<UICheckbox>().Length == 0)
+		{
+			return;
+		}
+		text.Append(new string(' ', depth * 2)).Append(t.name);
+		UILabel label = t.GetComponent<UILabel>();
+		if (label != null)
+		{
+			text.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+		}
+		UISprite sprite = t.GetComponent<UISprite>();
+		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
+		{
+			text.Append(" sprite=").Append(sprite.spriteName);
+		}
+		UITexture texture = t.GetComponent<UITexture>();
+		if (texture != null && texture.mainTexture != null)
+		{
+			text.Append(" texture=").Append(texture.mainTexture.name);
+		}
+		UICheckbox checkbox = t.GetComponent<UICheckbox>();
+		if (checkbox != null)
+		{
+			text.Append(checkbox.isChecked ? " [x]" : " [ ]");
+		}
+		UIInput input = t.GetComponent<UIInput>();
+		if (input != null)
+		{
+			text.Append(" input=\"").Append(input.text).Append('"');
+		}
+		text.AppendLine();
+		foreach (Transform child in t)
+		{
+			if (child.gameObject.activeInHierarchy)
+			{
+				Show(child, depth + 1, text);
+			}
+		}
+	}
+}
