@@ -59,13 +59,13 @@ public static class Program
 	}
 }
 
-/// <summary>The build's scene list: the scenes the game loads by name, described in Scenes.json.</summary>
+/// <summary>The build's scene list: the scenes the game loads by name, described in the files of Scenes/.</summary>
 public static class Scenes
 {
 	public static void Register()
 	{
 		// The game's assembly holds the scripts that the scenes name.
 		typeof(DDLoadingScript).Assembly.GetTypes();
-		Views.RegisterScenes(Path.Combine(AppContext.BaseDirectory, "Scenes.json"));
+		Views.RegisterScenes(Path.Combine(AppContext.BaseDirectory, "Scenes"));
 	}
 }
