@@ -163,7 +163,7 @@ public static class Commands
 		}
 		text.Append(new string(' ', depth * 2)).Append(t.name);
 		UILabel label = t.GetComponent<UILabel>();
-		if (label != null)
+		if (label != null && label.enabled)
 		{
 			text.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
 		}
@@ -190,10 +190,26 @@ public static class Commands
 		text.AppendLine();
 		foreach (Transform child in t)
 		{
-			if (child.gameObject.activeInHierarchy)
+			if (child.gameObject.activeInHierarchy && OnScreen(child))
 			{
 				Show(child, depth + 1, text);
 			}
 		}
+	}
+
+	/// <summary>A panel moved beyond the edge of its UI camera's screen (where hidden panels wait) is not seen.</summary>
+	static bool OnScreen(Transform t)
+	{
+		Transform camera = t;
+		while (camera != null && camera.GetComponent<UICamera>() == null)
+		{
+			camera = camera.parent;
+		}
+		if (camera == null)
+		{
+			return true;
+		}
+		Vector3 p = camera.InverseTransformPoint(t.position);
+		return Mathf.Abs(p.x) <= Screen.width && Mathf.Abs(p.y) <= Screen.height;
 	}
 }

@@ -5,13 +5,15 @@ using UnityEngine;
 /// A checkbox. A tap (OnClick) toggles it. A change sends OnActivate(state) to its own object,
 /// and functionName(state) to eventReceiver when one is set. current is the checkbox that
 /// changed last. The host reads isChecked to show it.
-/// Radio groups are not modelled: no caller sets one up, each box toggles on its own.
+/// With a radioButtonRoot (set by the view), the boxes below that root form a group: checking one unchecks the
+/// others, and a tap on the checked one leaves it checked.
 /// </summary>
 public class UICheckbox : MonoBehaviour
 {
 	public static UICheckbox current;
 
 	public GameObject eventReceiver;
+	public Transform radioButtonRoot;
 	public string functionName = "OnActivate";
 
 	[SerializeField] bool mChecked = false;
@@ -27,6 +29,16 @@ public class UICheckbox : MonoBehaviour
 			}
 			mChecked = value;
 			current = this;
+			if (value && radioButtonRoot != null)
+			{
+				foreach (UICheckbox other in radioButtonRoot.GetComponentsInChildren<UICheckbox>(true))
+				{
+					if (other != this && other.radioButtonRoot == radioButtonRoot)
+					{
+						other.isChecked = false;
+					}
+				}
+			}
 			gameObject.SendMessage("OnActivate", mChecked, SendMessageOptions.DontRequireReceiver);
 			if (eventReceiver != null && !string.IsNullOrEmpty(functionName) &&
 				!(eventReceiver == gameObject && functionName == "OnActivate"))
@@ -38,7 +50,7 @@ public class UICheckbox : MonoBehaviour
 
 	void OnClick()
 	{
-		if (enabled)
+		if (enabled && (radioButtonRoot == null || !isChecked))
 		{
 			isChecked = !isChecked;
 		}
