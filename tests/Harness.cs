@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -16,10 +17,26 @@ public static class Harness
 		Scenes.Register();
 	}
 
-	/// <summary>A new start of the app, with no saved settings unless keepPrefs.</summary>
-	public static void Start(bool keepPrefs = false)
+	/// <summary>The servers' stand-in of this run, or null when the game's hosts can't be reached.</summary>
+	public static GameServer Server { get; private set; }
+
+	/// <summary>
+	/// A new start of the app, with no saved settings unless keepPrefs; with server, the game's hosts reach a
+	/// fresh stand-in of the servers.
+	/// </summary>
+	public static void Start(bool keepPrefs = false, bool server = false)
 	{
 		Engine.Reset();
+		if (Server != null)
+		{
+			Server.Stop();
+			Server = null;
+		}
+		if (server)
+		{
+			Server = GameServer.Start(0);
+		}
+		Environment.SetEnvironmentVariable("GAME_STANDIN_URL", server ? Server.BaseUrl : null);
 		if (!keepPrefs)
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
@@ -29,9 +46,9 @@ public static class Harness
 	}
 
 	/// <summary>A new start of the app at its first scene, as the host starts it.</summary>
-	public static void Launch(bool keepPrefs = false)
+	public static void Launch(bool keepPrefs = false, bool server = false)
 	{
-		Start(keepPrefs);
+		Start(keepPrefs, server);
 		Engine.LoadSceneNow("LoadingScene", false);
 	}
 
@@ -44,6 +61,17 @@ public static class Harness
 			count += root.GetComponentsInChildren<T>(true).Length;
 		}
 		return count;
+	}
+
+	/// <summary>The calls that reached the stand-in of the game service, as "Service/Method".</summary>
+	public static List<string> Calls()
+	{
+		List<string> calls = new List<string>();
+		foreach (GameServerRequest request in Server.Requests)
+		{
+			calls.Add(request.Service + "/" + request.Method);
+		}
+		return calls;
 	}
 
 	public static T Find<T>(string name) where T : Component
