@@ -37,6 +37,8 @@ public static class Harness
 			Server = GameServer.Start(0);
 		}
 		Environment.SetEnvironmentVariable("GAME_STANDIN_URL", server ? Server.BaseUrl : null);
+		Environment.SetEnvironmentVariable("GAME_LOCATION", null);
+		Environment.SetEnvironmentVariable("GAME_NETWORK", null);
 		if (!keepPrefs)
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
@@ -50,6 +52,19 @@ public static class Harness
 	{
 		Start(keepPrefs, server);
 		Engine.LoadSceneNow("LoadingScene", false);
+	}
+
+	/// <summary>
+	/// A returning player's start (user_id 10001 saved) with the servers' stand-in, through the sign-in, up to
+	/// MainScene with the transition gone.
+	/// </summary>
+	public static void SignIn()
+	{
+		Start(server: true);
+		PlayerPrefs.SetInt("user_id", 10001);
+		Environment.SetEnvironmentVariable("GAME_LOCATION", "45.52,-122.68");
+		Engine.LoadSceneNow("LoadingScene", false);
+		RunUntil(() => Application.loadedLevelName == "MainScene" && !SingletonMonoBehaviour<SceneManager>.Instance.IsLoadingLevel && Count<TransitionLoader>() == 0, 60f);
 	}
 
 	/// <summary>The live objects that carry a script of the type.</summary>
