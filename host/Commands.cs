@@ -60,8 +60,9 @@ public static class Commands
 	}
 
 	/// <summary>
-	/// An NGUI event (OnClick, OnPress...) reaches the object as a tap does; any other message is a button's
-	/// function, sent with the tapped object as its argument, or with ARG.
+	/// An NGUI event (OnClick, OnPress...) reaches the object as a tap does (OnPress true or false: only the press
+	/// or only the release); any other message is a button's function, sent with the tapped object as its argument,
+	/// or with ARG.
 	/// </summary>
 	static void Send(GameObject target, string message, string argument)
 	{
@@ -69,6 +70,10 @@ public static class Commands
 		if (argument == null)
 		{
 			value = message == "OnPress" ? (object)true : (message == "OnClick" || message == "OnDoubleClick" ? null : target);
+		}
+		else if (message == "OnPress")
+		{
+			value = bool.Parse(argument);
 		}
 		UICamera.Notify(target, message, value);
 		if (message == "OnPress" && argument == null)

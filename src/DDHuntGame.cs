@@ -449,10 +449,10 @@ public class DDHuntGame : MonoBehaviour
         for (int i = 0; i < mDeadMonsters.size; ++i)
         {
             monsterKills.Add(mDeadMonsters[i].monsterModel);
+            // A helper's kill adds a null weapon too, so weaponKills[i] stays paired with monsterKills[i].
+            weaponKills.Add(mDeadMonsters[i].killWeapon);
             if (mDeadMonsters[i].killWeapon != null)
             {
-                weaponKills.Add(mDeadMonsters[i].killWeapon);
-
                 if (!usedWeapons.Contains(mDeadMonsters[i].killWeapon))
                 {
                     usedWeapons.Add(mDeadMonsters[i].killWeapon);
@@ -580,12 +580,12 @@ public class DDHuntGame : MonoBehaviour
             int weaponNumber = weaponNumbers[numberIndex];
             weaponNumbers.RemoveAt(numberIndex);
 
-            UpdateWeaponChance();
-            int weaponIndex = SelectWeapon();
             // With no weapons the button stays hidden; SelectWeapon's result would not be a valid
             // index then.
             if (mWeapons.size > 0)
             {
+                UpdateWeaponChance();
+                int weaponIndex = SelectWeapon();
                 weaponButtons[weaponNumber].UpdateStats(mWeapons[weaponIndex]);
                 weaponButtons[weaponNumber].Visible(true);
 
@@ -793,11 +793,11 @@ public class DDHuntGame : MonoBehaviour
             {
                 // Only the first monster's damage after defense is shown, even when the hit
                 // carries on to others.
-                fullDamage = damage - defense;
+                fullDamage = Mathf.Max(damage - defense, 0.0f);
             }
 
-            // If damage is below defense this subtracts a negative amount and heals the monster.
-            monster.currentHealth -= damageDealt - defense;
+            // A hit below defense does no damage rather than healing the monster.
+            monster.currentHealth -= Mathf.Max(damageDealt - defense, 0.0f);
             damage -= damageDealt;
 
             if (monster.currentHealth > 0) {
@@ -860,11 +860,11 @@ public class DDHuntGame : MonoBehaviour
 
             float defense = monster.monsterModel.Defense;
             float damageDealt = Mathf.Min(damage, monster.currentHealth + defense);
-            monster.currentHealth -= damageDealt - defense;
+            monster.currentHealth -= Mathf.Max(damageDealt - defense, 0.0f);
             damage -= damageDealt;
 
             // Unlike the weapon attack, the shown total sums damage over every monster hit.
-            fullDamage += damageDealt - defense;
+            fullDamage += Mathf.Max(damageDealt - defense, 0.0f);
 
             if (monster.currentHealth > 0)
             {

@@ -49,7 +49,7 @@ public class DDMarketSinglePopup : MonoBehaviour
 
     #region Unity Methods
 
-    void OnAwake()
+    void Awake()
     {
         mProps = GetComponent<NavigationProperties>();
     }

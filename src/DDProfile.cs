@@ -237,6 +237,9 @@ public class DDProfile : MonoBehaviour
 			//name
 			nameLbl.text = player.Name;
 			
+			//haven
+			location.text = player.Haven == null || player.Haven.Location == null ? string.Empty : player.Haven.Location.Name;
+			
 			//fame
 			fame.text = player.Fame.ToString();
 			fameRoot.SetActiveRecursively(false);

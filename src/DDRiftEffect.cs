@@ -22,13 +22,13 @@ public class DDRiftEffect : MonoBehaviour
 
 	void Start()
 	{
-		_emitterA.minSize = 0.1f; _emitterA.minSize = 0.3f;
+		_emitterA.minSize = 0.1f; _emitterA.maxSize = 0.3f;
 		_emitterB.minSize = 0.1f; _emitterB.maxSize = 0.2f;
 		_emitterC.minSize = 0.1f; _emitterC.maxSize = 0.3f;
 		_emitterD.minSize = 0.1f; _emitterD.maxSize = 0.2f;
 		
 		// These hold each emitter's base size range, which SetSize multiplies.
-		mVectorA = new Vector2 (_emitterA.minSize, _emitterA.minSize);
+		mVectorA = new Vector2 (_emitterA.minSize, _emitterA.maxSize);
 		mVectorB = new Vector2 (_emitterB.minSize, _emitterB.maxSize);
 		mVectorC = new Vector2 (_emitterC.minSize, _emitterC.maxSize);
 		mVectorD = new Vector2 (_emitterD.minSize, _emitterD.maxSize);

@@ -365,8 +365,7 @@ public class DDRiftGameRoot : MonoBehaviour {
 	}
 
 	public void RiftReleased( GameObject sender ) {
-		// Releases from tears other than the active one are ignored. RiftHit passes the spirit
-		// here, so it only acts if that spirit object is mActiveTear.
+		// Releases from tears other than the active one are ignored.
 		if( sender == mActiveTear ) {
 			mOneTouch = false;
 			_particleShrinking.transform.localPosition = mParticleStartPos;
@@ -484,7 +483,7 @@ public class DDRiftGameRoot : MonoBehaviour {
 			Shake();
 
 			// reset the tears to their few aethyr state
-			RiftReleased( sender );
+			RiftReleased( mActiveTear );
 			OnPause( true );
 
 			NavigationPanel.Navigate( failPanel, NavigationButton.NavigationType.ShowPanelOnTop, true );
@@ -545,7 +544,7 @@ public class DDRiftGameRoot : MonoBehaviour {
 			script.Paused = pause;
 		}
 
-		// The timer starts only the first time the game is unpaused, and never after game over.
+		// The timer runs only while the game is unpaused, and never after game over.
 		if(!pause && !mTimerStarted && !mGameOver)
 		    mTimerStarted = true;
 	}
@@ -569,8 +568,10 @@ public class DDRiftGameRoot : MonoBehaviour {
 	}
 
     public void GetResults() {
-		// The handler is added every time GetResults runs, so each extra call adds another
-		// ShowResults callback. OnDestroy removes only one.
+		// The game ends here, so neither the timer nor a tear or spirit can end it a second time.
+		mGameOver = true;
+		OnPause( true );
+
 		SingletonMonoBehaviour<PlayerManager>.Instance.OnFinishRift += ShowResults;
 
 		// count any remaining aethyr

@@ -41,6 +41,15 @@ public class HuntModel : BaseModelResponse<HuntModel> {
     {
 		base.SerializeFrom(response, timestamp);
 		
+		// The lists are rebuilt on every parse, as RiftModel's are, so a hunt started again after leaving it
+		// does not hold its monsters and helpers twice.
+		mMonsters.Clear();
+		mTanks.Clear();
+		mAttackBonusFactors.Clear();
+		mAttackBonusPoints.Clear();
+		mDefenseBonusFactors.Clear();
+		mDefenseBonusPoints.Clear();
+		
 		SerializeFrom(response, "hunt_id", ref mHuntId);
 		SerializeFrom(response, "hunt_type", ref mHuntType);
 

@@ -31,11 +31,19 @@ public class InventoryItemModel : BaseResponse
 	#region methods
 
 	/// <summary>
-	/// The item comes from ItemDict, so item data must be loaded before the inventory is read.
+	/// The item comes from ItemDict, so item data must be loaded before the inventory is read. An
+	/// entry is read whole: what the response leaves out (a quantity, a price) is none, also when
+	/// an entry the player holds is read again.
 	/// </summary>
 	public override void SerializeFrom(WebServiceResponseModel response, DateTime timestamp)
 	{
 		base.SerializeFrom(response, timestamp);
+
+		mQty = 0;
+		mCondition = 0;
+		mUpgradeLevel = 0;
+		mRepairPrice = null;
+		mUpgradePrice = null;
 
 		if (SerializeFrom(response, "item_id", ref mId))
 		{

@@ -46,7 +46,7 @@ public class NavigationNode : MonoBehaviour
 				mBackKeyDown = true;
 				HandleAndroidBackKey();
 			}
-			else if(mBackKeyDown && Input.GetKeyUp(KeyCode.Escape)) {
+			if(mBackKeyDown && Input.GetKeyUp(KeyCode.Escape)) {
 				mBackKeyDown = false;
 			}
 		}

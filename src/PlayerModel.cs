@@ -262,17 +262,30 @@ public class PlayerModel : BaseModelResponse<PlayerModel>
 			}
 		}
 
-		// The inventory is replaced as a whole; each entry goes to the list of its kind.
+		// The inventory is replaced as a whole; each entry goes to the list of its kind. An entry the
+		// player held before is read again into the same object, as the market's views keep it.
 		BetterList<WebServiceResponseModel> inventory = response.GetArray<WebServiceResponseModel>("inventory");
 		if (inventory != null)
 		{
+			List<InventoryItemModel> held = new List<InventoryItemModel>();
+			held.AddRange(mWeaponInventory.Values);
+			held.AddRange(mArmourInventory.Values);
+			held.AddRange(mTacticalInventory.Values);
+			held.AddRange(mConsumableInventory.Values);
 			mWeaponInventory.Clear();
 			mArmourInventory.Clear();
 			mTacticalInventory.Clear();
 			mConsumableInventory.Clear();
 			for (int i = 0; i < inventory.size; ++i)
 			{
-				AddToInventory(InventoryItemModel.SerializeItem(inventory[i], timestamp));
+				InventoryItemModel item = InventoryItemModel.SerializeItem(inventory[i], timestamp);
+				InventoryItemModel before = item == null ? null : held.Find(h => h.Id == item.Id && h.GetType() == item.GetType());
+				if (before != null)
+				{
+					before.SerializeFrom(inventory[i], timestamp);
+					item = before;
+				}
+				AddToInventory(item);
 			}
 		}
 

@@ -284,7 +284,7 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
 		}
 		else
 		{
-			if(onComplete != null)
+			if(onComplete != null && Resources.Load(path + lookupName, typeof(Texture2D)) == null)
 			{
 				onComplete(null, storedData, true);
 			}

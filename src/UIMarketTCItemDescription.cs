@@ -104,6 +104,8 @@ public class UIMarketTCItemDescription : UIMarketItemDescription
 		SingletonMonoBehaviour< WebServiceManager >.Instance.RemoveResponseHandler( OnUpdate );			
 		SingletonMonoBehaviour< MarketManager >.Instance.OnUse -= OnResponse;
 		SingletonMonoBehaviour< MarketManager >.Instance.OnUpgradeItemLimit -= OnUpgradeLimit;
+		// Both descriptions are navigated with the window; only the one given an item redraws.
+		mItemModel = null;
 	}
 	
 	protected override void UpdateDisplay( bool checkForInventory )

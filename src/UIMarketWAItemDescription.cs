@@ -57,11 +57,13 @@ public class UIMarketWAItemDescription : UIMarketItemDescription
         WebServiceManager.Instance.RemoveResponseHandler(this.OnUpdate);
         MarketManager.Instance.OnRepair -= OnResponse;
         MarketManager.Instance.OnUpgrade -= OnResponse;
+        // Both descriptions are navigated with the window; only the one given an item redraws.
+        mItemModel = null;
     }
 
     /// <summary>
-    /// The right button upgrades an owned item and otherwise buys it, using aethyr when the
-    /// purchase price has an aethyr cost and cash if not.
+    /// The right button upgrades an owned item and otherwise buys it, using cash when the
+    /// purchase price has a cash cost and aethyr if not, the price UpdateDisplay shows on it.
     /// </summary>
     public void OnRightButtonClicked()
     {
@@ -77,7 +79,7 @@ public class UIMarketWAItemDescription : UIMarketItemDescription
         }
         else
         {
-            MarketManager.Instance.Buy(mItemModel, mItemModel.PurchasePrice.HasAethyrCost ? "aethyr" : "cash");
+            MarketManager.Instance.Buy(mItemModel, mItemModel.PurchasePrice.HasCashCost ? "cash" : "aethyr");
         }
     }
     

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -12,9 +13,50 @@ public static class Harness
 {
 	public const float FRAME = 0.05f;
 
+	static readonly StringWriter sLog = new StringWriter();
+
 	static Harness()
 	{
 		Scenes.Register();
+		Console.SetOut(new Tee(Console.Out, sLog));
+	}
+
+	/// <summary>What the run has logged (Debug.Log and the stand-ins' lines) since its start.</summary>
+	public static string Log
+	{
+		get { lock (sLog) { return sLog.ToString(); } }
+	}
+
+	/// <summary>Writes to the console and keeps a copy for the test.</summary>
+	class Tee : TextWriter
+	{
+		readonly TextWriter mConsole;
+		readonly StringWriter mCopy;
+
+		public Tee(TextWriter console, StringWriter copy)
+		{
+			mConsole = console;
+			mCopy = copy;
+		}
+
+		public override System.Text.Encoding Encoding
+		{
+			get { return mConsole.Encoding; }
+		}
+
+		public override void Write(char value)
+		{
+			Write(value.ToString());
+		}
+
+		public override void Write(string value)
+		{
+			mConsole.Write(value);
+			lock (mCopy)
+			{
+				mCopy.Write(value);
+			}
+		}
 	}
 
 	/// <summary>The servers' stand-in of this run, or null when the game's hosts can't be reached.</summary>
@@ -27,6 +69,10 @@ public static class Harness
 	public static void Start(bool keepPrefs = false, bool server = false)
 	{
 		Engine.Reset();
+		lock (sLog)
+		{
+			sLog.GetStringBuilder().Clear();
+		}
 		if (Server != null)
 		{
 			Server.Stop();
@@ -36,6 +82,9 @@ public static class Harness
 		{
 			Server = GameServer.Start(0);
 		}
+		// A new start has no downloads under way; the combiners' shared count of them is a static, which outlives
+		// Engine.Reset and still counts the downloads that an earlier test's reset cut off.
+		typeof(DynamicTextureCombiner.TextureCombiner).GetField("mSimultaneousDownloadCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 		Environment.SetEnvironmentVariable("GAME_STANDIN_URL", server ? Server.BaseUrl : null);
 		Environment.SetEnvironmentVariable("GAME_LOCATION", null);
 		Environment.SetEnvironmentVariable("GAME_NETWORK", null);

@@ -1,4 +1,4 @@
-// Stand-in for the game's servers (the game web service and the venue search; the content bucket later) on 127.0.0.1.
+// Stand-in for the game's servers (the game web service, the content bucket and the venue search) on 127.0.0.1.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Threading.Tasks;
 
 /// <summary>
 /// A small HTTP server on 127.0.0.1 that answers the requests the game's HTTP stand-in redirects to it
@@ -18,8 +17,9 @@ using System.Threading.Tasks;
 ///   file answers 404. HEAD or GET /content/ping.txt answers 200, and the pages the web views open
 ///   (/content/guide.html, /content/leaderboards/...) a small HTML page.
 /// - the venue search (api.foursquare.com): GET /v2/venues/search, the venues of venues.json nearest to ll.
-/// - the content bucket (hosts ending in s3.amazonaws.com): 501 until its stand-in is written.
-/// The data files are read from beside this assembly, the reply files on every call.
+/// - the content bucket (s3.amazonaws.com and hosts ending in .s3.amazonaws.com): <see cref="Bucket"/>, over the
+///   folder bucket/.
+/// The data files are read from beside this assembly, the reply files and the bucket's files on every call.
 /// </summary>
 public class GameServer
 {
@@ -39,6 +39,7 @@ public class GameServer
 	Thread mAcceptThread;
 	string mResponseFolder;
 	VenueSearch mVenues;
+	Bucket mBucket;
 	object mLock = new object();
 	List<GameServerRequest> mRequests = new List<GameServerRequest>();
 	Dictionary<string, Queue<Reply>> mReplies = new Dictionary<string, Queue<Reply>>();
@@ -56,6 +57,7 @@ public class GameServer
 		GameServer server = new GameServer();
 		server.mResponseFolder = Path.Combine(folder, "responses");
 		server.mVenues = new VenueSearch(Path.Combine(folder, "venues.json"));
+		server.mBucket = new Bucket(Path.Combine(folder, "bucket"));
 		server.mListener = new TcpListener(IPAddress.Loopback, port);
 		server.mListener.Start();
 		server.Port = ((IPEndPoint)server.mListener.LocalEndpoint).Port;
@@ -67,6 +69,14 @@ public class GameServer
 	}
 
 	public int Port { get; private set; }
+
+	/// <summary>
+	/// The content bucket's stand-in: the calls it received, its page size.
+	/// </summary>
+	public Bucket Bucket
+	{
+		get { return mBucket; }
+	}
 
 	/// <summary>
 	/// The value for GAME_STANDIN_URL, e.g. http://127.0.0.1:8085.
@@ -146,7 +156,11 @@ public class GameServer
 			{
 				return;
 			}
-			Task.Run(() => Serve(client));
+			// A thread per connection: Serve blocks on reads, and blocked pool threads would hold up the client's
+			// own requests when both run in one process, as in the tests (the bucket's downloads go in parallel).
+			Thread serve = new Thread(() => Serve(client));
+			serve.IsBackground = true;
+			serve.Start();
 		}
 	}
 
@@ -166,7 +180,7 @@ public class GameServer
 				}
 				int status;
 				string contentType;
-				string body = Answer(request, out status, out contentType);
+				byte[] body = Bucket.Serves(request.Host) ? mBucket.Answer(request, out status, out contentType) : Encoding.UTF8.GetBytes(Answer(request, out status, out contentType));
 				HttpMessage.Write(stream, status, contentType, body, request.Method == "HEAD");
 			}
 			catch (IOException)
@@ -180,14 +194,6 @@ public class GameServer
 
 	string Answer(HttpMessage request, out int status, out string contentType)
 	{
-		contentType = "text/plain; charset=utf-8";
-		if (request.Host.EndsWith("s3.amazonaws.com", StringComparison.Ordinal))
-		{
-			// The content bucket's stand-in is a separate piece of work; until it exists the bucket answers 501.
-			status = 501;
-			return "The content bucket is not served by this stand-in yet.";
-		}
-
 		if (request.Host == "api.foursquare.com")
 		{
 			contentType = "application/json; charset=utf-8";

@@ -118,9 +118,8 @@ class HttpMessage
 	/// Writes a complete response and asks the client to close the connection; a HEAD response carries the
 	/// headers only.
 	/// </summary>
-	public static void Write(Stream stream, int status, string contentType, string body, bool headOnly)
+	public static void Write(Stream stream, int status, string contentType, byte[] bytes, bool headOnly)
 	{
-		byte[] bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
 		StringBuilder head = new StringBuilder();
 		head.Append("HTTP/1.1 ").Append(status).Append(' ').Append(Reason(status)).Append("\r\n");
 		head.Append("Date: ").Append(DateTime.UtcNow.ToString("r")).Append("\r\n");
@@ -154,6 +153,7 @@ class HttpMessage
 		{
 		case 200: return "OK";
 		case 400: return "Bad Request";
+		case 403: return "Forbidden";
 		case 404: return "Not Found";
 		case 405: return "Method Not Allowed";
 		case 500: return "Internal Server Error";

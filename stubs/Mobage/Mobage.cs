@@ -147,13 +147,23 @@ namespace Mobage
 			mPays = pays;
 		}
 
+		internal static bool Pays
+		{
+			get { return mPays; }
+		}
+
+		internal static Error Unpaid()
+		{
+			return new Error("UNPAID", "The purchase was not paid: no billing service is available.");
+		}
+
 		/// <summary>When paying, the transaction id is "tx-" + item id + "-" + comment.</summary>
 		public static void createTransactionForItem(ItemData item, int quantity, string comment, createTransactionForItem_onCompleteCallback callback)
 		{
 			Debug.Log("Mobage: purchase of " + quantity + " x " + item.id + (mPays ? " paid" : " not paid"));
 			if (!mPays)
 			{
-				callback(CancelableAPIStatus.CANCELABLE_API_ERROR, new Error("UNPAID", "The purchase was not paid: no billing service is available."), null);
+				callback(CancelableAPIStatus.CANCELABLE_API_ERROR, Unpaid(), null);
 				return;
 			}
 			Transaction transaction = new Transaction();
@@ -166,9 +176,17 @@ namespace Mobage
 	{
 		public delegate void continueTransaction_onCompleteCallback(CancelableAPIStatus status, Error error, Transaction transaction);
 
-		/// <summary>Completes the transaction as it is.</summary>
+		/// <summary>
+		/// Like <see cref="BankDebit"/>: unpaid (CANCELABLE_API_ERROR with the "UNPAID" error, no transaction) unless a
+		/// test has called BankDebit.SetPaysForTests(true); then the transaction completes as it is.
+		/// </summary>
 		public static void continueTransaction(Transaction transaction, continueTransaction_onCompleteCallback callback)
 		{
+			if (!BankDebit.Pays)
+			{
+				callback(CancelableAPIStatus.CANCELABLE_API_ERROR, BankDebit.Unpaid(), null);
+				return;
+			}
 			callback(CancelableAPIStatus.CANCELABLE_API_OK, null, transaction);
 		}
 	}

@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// A checkbox. A tap (OnClick) toggles it. A change sends OnActivate(state) to its own object,
-/// and functionName(state) to eventReceiver when one is set. current is the checkbox that
-/// changed last. The host reads isChecked to show it.
+/// and functionName(state) to eventReceiver when one is set. current is the checkbox whose change
+/// is being sent (in a radio group, after the others were unchecked), and stays so after. The host reads
+/// isChecked to show it.
 /// With a radioButtonRoot (set by the view), the boxes below that root form a group: checking one unchecks the
 /// others, and a tap on the checked one leaves it checked.
 /// </summary>
@@ -28,7 +29,6 @@ public class UICheckbox : MonoBehaviour
 				return;
 			}
 			mChecked = value;
-			current = this;
 			if (value && radioButtonRoot != null)
 			{
 				foreach (UICheckbox other in radioButtonRoot.GetComponentsInChildren<UICheckbox>(true))
@@ -39,6 +39,7 @@ public class UICheckbox : MonoBehaviour
 					}
 				}
 			}
+			current = this;
 			gameObject.SendMessage("OnActivate", mChecked, SendMessageOptions.DontRequireReceiver);
 			if (eventReceiver != null && !string.IsNullOrEmpty(functionName) &&
 				!(eventReceiver == gameObject && functionName == "OnActivate"))

@@ -243,10 +243,16 @@ namespace UnityEngine
 		public double timestamp;
 	}
 
-	/// <summary>The device's position from the setting GAME_LOCATION ("lat,lng"); without it the user has not allowed it.</summary>
+	/// <summary>
+	/// The device's position from the setting GAME_LOCATION ("lat,lng"); without it the user has not allowed it.
+	/// As a phone's GPS, it takes a second from Start to its first fix.
+	/// </summary>
 	public class LocationService
 	{
+		const float FIX_TIME = 1f;
+
 		LocationServiceStatus mStatus = LocationServiceStatus.Stopped;
+		float mStartTime;
 
 		static string Setting
 		{
@@ -260,12 +266,20 @@ namespace UnityEngine
 
 		public LocationServiceStatus status
 		{
-			get { return mStatus; }
+			get
+			{
+				if (mStatus == LocationServiceStatus.Initializing && Time.realtimeSinceStartup - mStartTime >= FIX_TIME)
+				{
+					mStatus = LocationServiceStatus.Running;
+				}
+				return mStatus;
+			}
 		}
 
 		public void Start()
 		{
-			mStatus = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed;
+			mStatus = isEnabledByUser ? LocationServiceStatus.Initializing : LocationServiceStatus.Failed;
+			mStartTime = Time.realtimeSinceStartup;
 		}
 
 		public void Stop()
@@ -278,7 +292,7 @@ namespace UnityEngine
 			get
 			{
 				LocationInfo info = new LocationInfo();
-				if (mStatus == LocationServiceStatus.Running)
+				if (status == LocationServiceStatus.Running)
 				{
 					string[] parts = Setting.Split(',');
 					info.latitude = float.Parse(parts[0], CultureInfo.InvariantCulture);

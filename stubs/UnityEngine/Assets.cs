@@ -129,7 +129,10 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>Reads a PNG into the texture, resizing it; answers false for data it cannot read.</summary>
+		/// <summary>
+		/// Reads a PNG into the texture, resizing it and making it ARGB32 as the engine does; answers false for data
+		/// it cannot read, leaving the texture as it was.
+		/// </summary>
 		public bool LoadImage(byte[] data)
 		{
 			Png png;
@@ -141,6 +144,7 @@ namespace UnityEngine
 			{
 				return false;
 			}
+			mFormat = TextureFormat.ARGB32;
 			mWidth = png.Width;
 			mHeight = png.Height;
 			mPixels = new Color[mWidth * mHeight];

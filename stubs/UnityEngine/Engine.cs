@@ -800,9 +800,13 @@ namespace UnityEngine
 		/// <summary>Ends the run: every object is destroyed and nothing is left pending (a new start of the app).</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in Roots())
+			// A script's OnDestroy may make a new object (a manager asked for after its own end); those go too.
+			for (int pass = 0; pass < 5 && Roots().Count > 0; pass++)
 			{
-				DestroyNow(go);
+				foreach (GameObject go in Roots())
+				{
+					DestroyNow(go);
+				}
 			}
 			sCoroutines.Clear();
 			sDestroyQueue.Clear();
