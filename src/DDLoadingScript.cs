@@ -223,8 +223,13 @@ public class DDLoadingScript : MonoBehaviour {
 	
 	private IEnumerator DelayedLoadMainScene()
 	{
-		// Waits one frame so live objects are initialized before the scene change.
+		// Waits one frame so live objects are initialized before the scene change, and for the load that
+		// brought up the login scene to end, since SceneManager drops a load asked for during another.
 		yield return new WaitForEndOfFrame();
+		while (SingletonMonoBehaviour<SceneManager>.Instance.IsLoadingLevel)
+		{
+			yield return new WaitForEndOfFrame();
+		}
 		
 		SingletonMonoBehaviour<SceneManager>.Instance.LoadLevel("MainScene", true, 1);
 	}

@@ -266,7 +266,7 @@ public class DDProfile : MonoBehaviour
 			SetSkillData("rift",ref player, ref riftingSkill, ref riftingDamagePercentage, ref riftingProgress, ref riftingLevel);
 			
 			//trader
-			SetSkillData("lead",ref player, ref traderSkill, ref traderDamagePercentage, ref traderProgress, ref traderLevel);
+			SetSkillData("leader",ref player, ref traderSkill, ref traderDamagePercentage, ref traderProgress, ref traderLevel);
 			// The leader row is filled but kept hidden, like fame, bio, faction, income and
 			// recruits.
 			leaderRoot.SetActiveRecursively(false);

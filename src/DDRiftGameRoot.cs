@@ -545,8 +545,7 @@ public class DDRiftGameRoot : MonoBehaviour {
 		}
 
 		// The timer runs only while the game is unpaused, and never after game over.
-		if(!pause && !mTimerStarted && !mGameOver)
-		    mTimerStarted = true;
+		mTimerStarted = !pause && !mGameOver;
 	}
 
 	public void OnResume() {

@@ -132,6 +132,20 @@ public class HuntTests
 	}
 
 	[Fact]
+	public void AHuntTheServerCallsFailedShowsTheFailedPanelWhoseOkayLeaves()
+	{
+		Harness.SignIn();
+		Harness.Server.SetReply("Player", "FinishHunt", 200, "{\"success\": true, \"content\": {\"completed\": false}}");
+		StartHunt();
+		FightToTheEnd();
+
+		Harness.RunUntil(() => Commands.Show().Contains("The hunt failed"));
+		Assert.DoesNotContain("Panel Results", Commands.Show());
+		Commands.Execute("send \"Panel Failed/Okay\" OnClick", Harness.RunFor);
+		Harness.RunUntil(() => Application.loadedLevelName == "MainScene" && !SingletonMonoBehaviour<SceneManager>.Instance.IsLoadingLevel);
+	}
+
+	[Fact]
 	public void AHitBelowTheMonstersDefenceLeavesItsHealth()
 	{
 		Harness.SignIn();

@@ -68,6 +68,7 @@ public class MissionsTests
 
 		OpenMissions();
 		string screen = Commands.Show();
+		Assert.Equal("1", Harness.Find<UINotificationBadge>("missionBadge").numberIcon.text);
 		Assert.Contains("Reward \"+150 XP, +200 Cash\"", screen);
 		Assert.Contains("Name \"First Blood\"", screen);
 		DDMissionCell[] cells = Commands.Find("Panel Missions/ScrollGrid").GetComponentsInChildren<DDMissionCell>();
@@ -160,6 +161,11 @@ public class MissionsTests
 		Commands.Execute("send \"Panel Mission Info/_OkayButton\" OnClick", Harness.RunFor);
 		Harness.RunUntil(() => Commands.Find("MessagePopup") != null);
 		Assert.Contains("titleLabel \"Hunter's Advice\"", Commands.Show());
+		// The board has moved so that slot 103, Old Mill Library, is at the middle of the view.
+		Transform board = Commands.Find("Map/Map Board").transform;
+		Transform slot = Commands.Find("Map Board/Layer 1/Old Mill Library").transform;
+		Assert.Equal(-slot.localPosition.x * board.localScale.x, board.localPosition.x, 1);
+		Assert.Equal(-slot.parent.localPosition.y * board.localScale.y, board.localPosition.y, 1);
 
 		Commands.Execute("send MessagePopup OnDismissClick", Harness.RunFor);
 		Harness.RunUntil(() => Missions.IsReady());
@@ -185,8 +191,12 @@ public class MissionsTests
 		player.RefreshStats();
 		Harness.RunFor(2f);
 		Assert.False(OnScreen("Panel Dialogue"));
-		Commands.Execute("send \"Panel Clear Bonus/Okay\" OnClick", Harness.RunFor);
+		int boards = Harness.Calls().FindAll(c => c == "Gameboard/GetGameboard").Count;
+		// Rescan closes the panel and scans the board again, with no confirmation; the script waits for the new board.
+		Commands.Execute("send \"Panel Clear Bonus/Rescan\" OnClick", Harness.RunFor);
 		Harness.RunUntil(() => OnScreen("Panel Dialogue"));
+		Assert.Equal(boards + 1, Harness.Calls().FindAll(c => c == "Gameboard/GetGameboard").Count);
+		Assert.Null(Commands.Find("ConfirmPopup"));
 		Assert.Equal("The mill is quiet.", Line());
 		Assert.False(OnScreen("Panel Clear Bonus"));
 		Commands.Execute("send \"Panel Dialogue/Next\" OnClick", Harness.RunFor);

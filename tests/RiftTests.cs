@@ -223,6 +223,9 @@ public class RiftTests
 	public void TheTimerRunsOnlyInPlayAndItsEndFinishesTheRiftOnce()
 	{
 		Harness.SignIn();
+		// One tear of full size (0.5) and 40 aethyr, no spirit: 0.5 x RIFT_GAME_TIME_FACTOR 40 = 20 s of game time.
+		Harness.Server.SetReply("Player", "StartRift", 200, "{\"success\": true, \"content\": {\"rift\": {\"rift_id\": \"{rift_id}\", \"num_tears\": 1, \"num_spirits\": 0, \"total_aethyr\": 40, \"exp\": 25, \"success_aethyr_pct\": 50, \"tears\": [{\"rift_tear_id\": 1, \"x_pct\": 50, \"y_pct\": 50, \"size_pct\": 100, \"aethyr\": 40}], \"spirits\": [], \"rewards\": []}}}");
+		const float duration = 20f;
 		StartRift();
 
 		// It waits for the help to close, then drops by the frame's time over the rift's game time.
@@ -230,7 +233,8 @@ public class RiftTests
 		Assert.Equal(1f, Timer.sliderValue);
 		CloseHelp();
 		Harness.RunFor(2f);
-		Assert.Equal(1f - 2f / DURATION, Timer.sliderValue, 0.002f);
+		// Within a frame: RunFor may run one frame more.
+		Assert.Equal(1f - 2f / duration, Timer.sliderValue, Harness.FRAME / duration);
 
 		// It stands while the abort dialog asks, and runs on when the player goes back to the rift.
 		Commands.Execute("send DDRiftGameRoot/Exit OnClick", Harness.RunFor);
@@ -241,28 +245,33 @@ public class RiftTests
 		Assert.Equal(asked, Timer.sliderValue);
 		Commands.Execute("send Abort/CloseButton OnClick", Harness.RunFor);
 		Harness.RunFor(1f);
-		Assert.Equal(asked - 1f / DURATION, Timer.sliderValue, 0.002f);
+		Assert.Equal(asked - 1f / duration, Timer.sliderValue, Harness.FRAME / duration);
 		Assert.DoesNotContain("Leave the rift?", Commands.Show());
 
 		// The alert blinks below 20% of the time, faster below 10%.
 		GameObject alert = Commands.Find("DDRiftGameRoot").transform.Find("timerAlert").gameObject;
 		Assert.False(alert.activeSelf);
-		Harness.RunUntil(() => Timer.sliderValue < 0.19f, DURATION);
+		Harness.RunUntil(() => Timer.sliderValue < 0.19f, duration);
 		Assert.True(alert.activeSelf);
 		Assert.Equal(1f, alert.GetComponent<TweenAlpha>().duration);
-		Harness.RunUntil(() => Timer.sliderValue < 0.09f, DURATION);
+		Harness.RunUntil(() => Timer.sliderValue < 0.09f, duration);
 		Assert.Equal(0.5f, alert.GetComponent<TweenAlpha>().duration);
 
-		// Its end finishes the rift once, with no time left and nothing gathered.
-		Harness.RunUntil(() => Last("FinishRift") != null, DURATION);
+		// The player grabs the tear in the last moments; the end finishes the rift with what it gave so far, no time
+		// left, and the tear drains no more, so it neither seals nor ends the rift again.
+		Commands.Execute("send Tear OnPress true", Harness.RunFor);
+		Harness.RunUntil(() => Last("FinishRift") != null, duration);
 		GameServerRequest finish = Last("FinishRift");
+		float gathered = Gathered();
+		Assert.True(gathered > 5f);
 		Assert.Equal("0", finish.Form["time_remaining"]);
-		Assert.Equal("0", finish.Form["aethyr_gathered"]);
+		Assert.Equal(gathered, Number(finish.Form["aethyr_gathered"]), 0.06f);
 		Assert.Equal("0", finish.Form["success"]);
 		Harness.RunUntil(() => Text("Results/riftingSkill") == "+ 12", 10f);
-		Assert.Equal("+ 0", Text("Results/consumed"));
-		Assert.Equal("0% Rift not closed!", Text("Results/maxAethyr"));
-		Harness.RunFor(3f);
+		Assert.Equal("+ " + (int)Number(finish.Form["aethyr_gathered"]), Text("Results/consumed"));
+		Harness.RunFor(6f);
+		Assert.Equal(gathered, Gathered());
+		Assert.NotNull(Commands.Find("Tear"));
 		Assert.Equal(1, Calls("Player/FinishRift"));
 	}
 

@@ -1,9 +1,9 @@
-// Stand-in for the FingerGestures input library: finger events that the host raises (Tap, Drag) and the finger state.
+// Stand-in for the FingerGestures input library: finger events that the host raises (taps, drags) and the finger state.
 using UnityEngine;
 
 /// <summary>
-/// Static finger events and state. No touch screen is read: the host raises a tap with <see cref="Tap"/> and a
-/// drag with <see cref="Drag"/>.
+/// Static finger events and state. No touch screen is read: the host raises a tap with <see cref="Tap"/> (or
+/// <see cref="DoubleTap"/>, <see cref="TwoFingerTap"/>) and a drag with <see cref="Drag"/>.
 /// </summary>
 public class FingerGestures : MonoBehaviour
 {
@@ -58,11 +58,38 @@ public class FingerGestures : MonoBehaviour
 	/// <summary>A tap of finger 0 at a screen point: finger down, finger up, tap.</summary>
 	public static void Tap(Vector2 position)
 	{
-		Down(position);
-		Up(position, 0.1f);
+		Down(0, position);
+		Up(0, position, 0.1f);
 		if (OnTap != null)
 		{
 			OnTap(position);
+		}
+	}
+
+	/// <summary>A double tap of finger 0 at a screen point: two taps' finger downs and ups, then the double tap.</summary>
+	public static void DoubleTap(Vector2 position)
+	{
+		for (int i = 0; i < 2; i++)
+		{
+			Down(0, position);
+			Up(0, position, 0.1f);
+		}
+		if (OnDoubleTap != null)
+		{
+			OnDoubleTap(position);
+		}
+	}
+
+	/// <summary>A tap of fingers 0 and 1 together at a screen point: both down, both up, then the two-finger tap.</summary>
+	public static void TwoFingerTap(Vector2 position)
+	{
+		Down(0, position);
+		Down(1, position);
+		Up(0, position, 0.1f);
+		Up(1, position, 0.1f);
+		if (OnTwoFingerTap != null)
+		{
+			OnTwoFingerTap(position);
 		}
 	}
 
@@ -82,7 +109,7 @@ public class FingerGestures : MonoBehaviour
 		mDriver.mDragSteps = Mathf.Max(frames, 1);
 		mDriver.mDragStep = 0;
 		mDriver.mDragStartTime = Time.time;
-		Down(from);
+		Down(0, from);
 	}
 
 	void Update()
@@ -102,30 +129,30 @@ public class FingerGestures : MonoBehaviour
 		else
 		{
 			mDragStep = -1;
-			Up(mDragTo, Time.time - mDragStartTime);
+			Up(0, mDragTo, Time.time - mDragStartTime);
 		}
 	}
 
-	static void Down(Vector2 position)
+	static void Down(int index, Vector2 position)
 	{
-		Finger finger = GetFinger(0);
+		Finger finger = GetFinger(index);
 		finger.StartPosition = position;
 		finger.Position = position;
 		finger.DeltaPosition = Vector2.zero;
 		if (OnFingerDown != null)
 		{
-			OnFingerDown(0, position);
+			OnFingerDown(index, position);
 		}
 	}
 
-	static void Up(Vector2 position, float timeHeldDown)
+	static void Up(int index, Vector2 position, float timeHeldDown)
 	{
-		Finger finger = GetFinger(0);
+		Finger finger = GetFinger(index);
 		finger.Position = position;
 		finger.DeltaPosition = Vector2.zero;
 		if (OnFingerUp != null)
 		{
-			OnFingerUp(0, position, timeHeldDown);
+			OnFingerUp(index, position, timeHeldDown);
 		}
 	}
 

@@ -243,16 +243,10 @@ namespace UnityEngine
 		public double timestamp;
 	}
 
-	/// <summary>
-	/// The device's position from the setting GAME_LOCATION ("lat,lng"); without it the user has not allowed it.
-	/// As a phone's GPS, it takes a second from Start to its first fix.
-	/// </summary>
+	/// <summary>The device's position from the setting GAME_LOCATION ("lat,lng"); without it the user has not allowed it.</summary>
 	public class LocationService
 	{
-		const float FIX_TIME = 1f;
-
 		LocationServiceStatus mStatus = LocationServiceStatus.Stopped;
-		float mStartTime;
 
 		static string Setting
 		{
@@ -266,20 +260,12 @@ namespace UnityEngine
 
 		public LocationServiceStatus status
 		{
-			get
-			{
-				if (mStatus == LocationServiceStatus.Initializing && Time.realtimeSinceStartup - mStartTime >= FIX_TIME)
-				{
-					mStatus = LocationServiceStatus.Running;
-				}
-				return mStatus;
-			}
+			get { return mStatus; }
 		}
 
 		public void Start()
 		{
-			mStatus = isEnabledByUser ? LocationServiceStatus.Initializing : LocationServiceStatus.Failed;
-			mStartTime = Time.realtimeSinceStartup;
+			mStatus = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed;
 		}
 
 		public void Stop()
@@ -292,7 +278,7 @@ namespace UnityEngine
 			get
 			{
 				LocationInfo info = new LocationInfo();
-				if (status == LocationServiceStatus.Running)
+				if (mStatus == LocationServiceStatus.Running)
 				{
 					string[] parts = Setting.Split(',');
 					info.latitude = float.Parse(parts[0], CultureInfo.InvariantCulture);

@@ -1,0 +1,181 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class MapTests
+{
+	/// <summary>A board of two other places, as a rescan finds it.</summary>
+	const string OTHER_BOARD = "{\"success\": true, \"gameboard\": {\"gameboard_id\": 9002, \"world\": \"real\", \"slots\": [" +
+		"{\"gameboard_slot_id\": 111, \"slot_type_id\": \"Locn\", \"reference_id\": 211, \"description\": \"Riverside Commons\", \"building_set_id\": \"real\", \"building_id\": \"park\", \"position\": 1}," +
+		"{\"gameboard_slot_id\": 112, \"slot_type_id\": \"Locn\", \"reference_id\": 212, \"description\": \"Dockside Pub\", \"building_set_id\": \"real\", \"building_id\": \"tavern\", \"position\": 6}" +
+		"], \"activities_by_slot\": {}, \"folk\": [], \"decor\": []}}";
+
+	/// <summary>Signs in and shows the map (the news may come first), with the stand-in's board drawn.</summary>
+	internal static void OpenMap()
+	{
+		Harness.SignIn();
+		Commands.Execute("send Map OnClick", Harness.RunFor);
+		Harness.RunUntil(() => Commands.Find("Juniper Park") != null);
+	}
+
+	static List<GameServerRequest> Requests(string service, string method)
+	{
+		List<GameServerRequest> found = new List<GameServerRequest>();
+		foreach (GameServerRequest request in Harness.Server.Requests)
+		{
+			if (request.Service == service && request.Method == method)
+			{
+				found.Add(request);
+			}
+		}
+		return found;
+	}
+
+	static Transform Board
+	{
+		get { return Commands.Find("Map/Map Board").transform; }
+	}
+
+	[Fact]
+	public void BoardIsDrawnFromTheGameboardOfTheDevicesPlaceAndTheVenuesNearIt()
+	{
+		OpenMap();
+
+		GameServerRequest request = Requests("Gameboard", "GetGameboard")[0];
+		Assert.Equal("45.52", request.Form["latitude"]);
+		Assert.Equal("-122.68", request.Form["longitude"]);
+		Assert.False(request.Form.ContainsKey("force_new"));
+		JSONObject venues = new JSONObject(request.Form["foursquare_data"])["response"]["venues"];
+		Assert.Equal(15, venues.list.Count);
+		JSONObject nearest = (JSONObject)venues.list[0];
+		Assert.Equal("Lantern Cafe", nearest["name"].str);
+		Assert.Equal("cafe", ((JSONObject)nearest["categories"].list[0])["id"].str);
+
+		string screen = Commands.Show();
+		Assert.Contains("Lantern Cafe sprite=bld_cafe", screen);
+		Assert.Contains("Juniper Park sprite=bld_park", screen);
+		Assert.Contains("Old Mill Library sprite=bld_library", screen);
+		Assert.Contains("Ferryman's Tavern sprite=bld_tavern", screen);
+		Assert.Contains("Copperleaf Museum sprite=bld_museum", screen);
+		Assert.Contains("Hunt Count \"1 Hunts Remaining\"", screen);
+		Assert.Contains("Rift Count \"1 Rifts Open\"", screen);
+		Assert.Contains("monster texture=mon_ghoul_thumb.png", screen);
+		Assert.Contains("Ilsa Marr", screen);
+		Assert.Contains("Mara Quill", screen);
+		// The name label of the place nearest the view's centre, and the mission place's marker.
+		Assert.Contains("nameLabel \"Copperleaf Museum\"", screen);
+		Assert.True(Commands.Find("4Copperleaf Museum_indicator") != null);
+		Assert.Null(Commands.Find("0Lantern Cafe_indicator"));
+	}
+
+	[Fact]
+	public void TapOnASlotFocusesItAndOpensItsLocationPanel()
+	{
+		OpenMap();
+
+		Commands.Execute("tap \"Juniper Park\"", Harness.RunFor);
+		Harness.RunFor(1f);
+
+		// Juniper Park stands at (450, 500) on the board: zoomed to 1.5, 200 above it at the centre.
+		Assert.Equal(new Vector3(1.5f, 1.5f, 1f), Board.localScale);
+		Assert.Equal(new Vector3(-675f, -1050f, 50f), Board.localPosition);
+		Assert.Equal(Board.localPosition, LocationManager.Instance.CurrentMapPosition);
+		Assert.Equal(new Vector3(550f, 500f, 3.5f), Commands.Find("Map Board/Avatar").transform.localPosition);
+		Assert.Equal("Juniper Park", Harness.Find<UILabel>("Panel Location/locationName").text);
+		Assert.Null(Commands.Find("Panel Map/Rescan"));
+	}
+
+	[Fact]
+	public void RescanAsksFirstThenFetchesANewBoardAndRedrawsIt()
+	{
+		OpenMap();
+		Harness.RunFor(2f);
+		Harness.Server.SetReply("Gameboard", "GetGameboard", 200, OTHER_BOARD);
+
+		Commands.Execute("send Rescan OnClick", Harness.RunFor);
+		Harness.RunFor(0.5f);
+		Assert.Contains("Are you sure you want to scan for a new map?", Commands.Show());
+		Assert.Single(Requests("Gameboard", "GetGameboard"));
+
+		Commands.Execute("send ConfirmPopup OnConfirmClick", Harness.RunFor);
+		Harness.RunUntil(() => Commands.Find("Riverside Commons") != null);
+		Harness.RunFor(2f);
+
+		GameServerRequest rescan = Requests("Gameboard", "GetGameboard")[1];
+		Assert.Equal("1", rescan.Form["force_new"]);
+		Assert.Equal("45.52", rescan.Form["latitude"]);
+		Assert.Contains("Juniper Park", rescan.Form["foursquare_data"]);
+		string screen = Commands.Show();
+		Assert.Contains("Riverside Commons sprite=bld_park", screen);
+		Assert.Contains("Dockside Pub sprite=bld_tavern", screen);
+		Assert.DoesNotContain("Lantern Cafe", screen);
+		Assert.DoesNotContain("Hunt Activity", screen);
+		Assert.Contains("Hunt Count \"0 Hunts Remaining\"", screen);
+		Assert.Null(Commands.Find("Refresh Overlay"));
+	}
+
+	[Fact]
+	public void FailedRescanLiftsTheOverlayAndLetsThePlayerRescanAgain()
+	{
+		OpenMap();
+		Harness.RunFor(2f);
+		Harness.Server.SetReply("Gameboard", "GetGameboard", 200, "{\"success\": false, \"messages\": [\"No board here.\"]}");
+
+		Commands.Execute("send Rescan OnClick", Harness.RunFor);
+		Commands.Execute("send ConfirmPopup OnConfirmClick", Harness.RunFor);
+		Harness.RunUntil(() => Requests("Gameboard", "GetGameboard").Count == 2);
+		Harness.RunFor(3f);
+
+		Assert.Null(Commands.Find("Refresh Overlay"));
+		Assert.Contains("No board here.", Commands.Show());
+		Commands.Execute("send MessagePopup OnDismissClick", Harness.RunFor);
+		Commands.Execute("send Rescan OnClick", Harness.RunFor);
+		Assert.Contains("Are you sure you want to scan for a new map?", Commands.Show());
+	}
+
+	[Fact]
+	public void FingerDragPansTheBoardWithinItsLimits()
+	{
+		OpenMap();
+
+		// At scale 0.5 the 3200x2400 board is 1600x1200 on a 640x960 view: x within ±480, y within -240..300.
+		FingerGestures.Drag(new Vector2(100f, 200f), new Vector2(140f, 230f), 4);
+		Harness.RunFor(0.5f);
+		Assert.Equal(new Vector3(40f, 30f, 50f), Board.localPosition);
+
+		FingerGestures.Drag(new Vector2(100f, 200f), new Vector2(1100f, 900f), 10);
+		Harness.RunFor(1f);
+		Assert.Equal(new Vector3(480f, 300f, 50f), Board.localPosition);
+
+		FingerGestures.Drag(new Vector2(500f, 700f), new Vector2(-1500f, -900f), 10);
+		Harness.RunFor(1f);
+		Assert.Equal(new Vector3(-480f, -240f, 50f), Board.localPosition);
+		Assert.Equal(Board.localPosition, LocationManager.Instance.CurrentMapPosition);
+	}
+
+	[Fact]
+	public void DoubleTapZoomsInAndTwoFingerTapZoomsOutWithinTheScaleLimits()
+	{
+		OpenMap();
+		Vector2 point = new Vector2(300f, 450f);
+
+		FingerGestures.DoubleTap(point);
+		Harness.RunFor(0.5f);
+		Assert.Equal(0.75f, Board.localScale.x, 3);
+
+		for (int i = 0; i < 3; i++)
+		{
+			FingerGestures.DoubleTap(point);
+			Harness.RunFor(0.5f);
+		}
+		Assert.Equal(1.5f, Board.localScale.x, 3);
+
+		for (int i = 0; i < 5; i++)
+		{
+			FingerGestures.TwoFingerTap(point);
+			Harness.RunFor(0.5f);
+		}
+		Assert.Equal(0.25f, Board.localScale.x, 3);
+	}
+}
