@@ -155,7 +155,7 @@ public class DDBattle : MonoBehaviour
 			
 			opponentPanel.playerTitle.text = string.Empty;
 		}
-		opponentPanel.playerRating.text = "Friends: " + PlayerManager.Instance.CurrentBattle.Opponent.NumFriends;
+		opponentPanel.playerFriends.text = "Friends: " + PlayerManager.Instance.CurrentBattle.Opponent.NumFriends;
 		opponentPanel.playerCash.text = PlayerManager.Instance.CurrentBattle.Opponent.Cash.ToString();
 		opponentPanel.playerAethyr.text = PlayerManager.Instance.CurrentBattle.Opponent.Aethyr.ToString();
 		PlayerManager.Instance.CurrentBattle.Opponent.OnUpdateAvatarFull += UpdateOpponentAvatar;

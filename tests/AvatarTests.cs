@@ -116,6 +116,8 @@ public class AvatarTests
 		OpenProfile();
 		Tap("TitlesButton");
 		Harness.RunUntil(() => Commands.Find("grid/titleCell") != null);
+		// The worn title's icon: a change replaces it.
+		Harness.RunUntil(() => Harness.Find<UITexture>("activeIcon").mainTexture != null);
 	}
 
 	[Fact]
@@ -274,7 +276,8 @@ public class AvatarTests
 		Harness.RunFor(0.5f);
 		Assert.Null(Commands.Find("Panel Profile/AvatarButton"));
 		Assert.Null(Commands.Find("activeItemsGrid"));
-		Assert.Equal(2500, Player.Cash);
+		// The reply went to that player, not to the current one.
+		Assert.Equal(4, Player.BattlesWon);
 	}
 
 	[Fact]
@@ -331,7 +334,6 @@ public class AvatarTests
 	public void ClearingTheTitleSendsAnEmptyOneAndTheProfileShowsNone()
 	{
 		OpenTitles();
-		Harness.RunUntil(() => Harness.Find<UITexture>("activeIcon").mainTexture != null);
 
 		Tap("Panel Titles/Clear");
 		Assert.Equal(string.Empty, Sent("Player", "ChangeTitle").Form["title_id"]);

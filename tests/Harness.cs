@@ -82,6 +82,15 @@ public static class Harness
 		{
 			Server = GameServer.Start(0);
 		}
+		// A new start knows no players, items or other models yet: their caches are statics of the models' types.
+		foreach (Type type in typeof(PlayerModel).Assembly.GetTypes())
+		{
+			Type base_ = type.BaseType;
+			if (base_ != null && base_.IsGenericType && base_.GetGenericTypeDefinition() == typeof(BaseModelResponse<>))
+			{
+				((System.Collections.IDictionary)base_.GetField("mObjects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			}
+		}
 		// A new start has no downloads under way; the combiners' shared count of them is a static, which outlives
 		// Engine.Reset and still counts the downloads that an earlier test's reset cut off.
 		typeof(DynamicTextureCombiner.TextureCombiner).GetField("mSimultaneousDownloadCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);

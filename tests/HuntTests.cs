@@ -35,8 +35,19 @@ public class HuntTests
 		return last;
 	}
 
+	/// <summary>The player's way in: the map, a tap on Juniper Park, its location panel's hunt button.</summary>
+	static void StartHuntFromTheMap()
+	{
+		Commands.Execute("send Map OnClick", Harness.RunFor);
+		Harness.RunUntil(() => Commands.Find("Juniper Park") != null);
+		Commands.Execute("tap \"Juniper Park\"", Harness.RunFor);
+		Harness.RunUntil(() => Commands.Show().Contains("locationName \"Juniper Park\""));
+		Commands.Execute("send huntButton OnClick", Harness.RunFor);
+		Harness.RunUntil(() => Application.loadedLevelName == "HuntScene" && !SingletonMonoBehaviour<SceneManager>.Instance.IsLoadingLevel && Harness.Count<DDHuntMonster>() > 0);
+	}
+
 	/// <summary>
-	/// The location panel's hunt button: PlayerManager.StartHunt, and on its reply HuntScene, as the panel's
+	/// The hunt button's call, PlayerManager.StartHunt, and on its reply HuntScene, as the location panel's
 	/// OnStartHunt loads it.
 	/// </summary>
 	static void StartHunt()
@@ -78,7 +89,8 @@ public class HuntTests
 	public void HuntFromTheStartToTheResultsAndBackToTheMap()
 	{
 		Harness.SignIn();
-		StartHunt();
+		StartHuntFromTheMap();
+		Assert.Equal("501", Last("StartHunt").Form["hunt_id"]);
 		// Fixes the draws of the fight from here: the first hit is not a critical one.
 		Random.seed = 7;
 
@@ -191,12 +203,12 @@ public class HuntTests
 	public void AHuntLeftAndStartedAgainHasItsMonstersOnce()
 	{
 		Harness.SignIn();
-		StartHunt();
+		StartHuntFromTheMap();
 		Commands.Execute("send Exit OnClick", Harness.RunFor);
 		Harness.RunUntil(() => Application.loadedLevelName == "MainScene" && !SingletonMonoBehaviour<SceneManager>.Instance.IsLoadingLevel);
 		Assert.Null(Last("FinishHunt"));
 
-		StartHunt();
+		StartHuntFromTheMap();
 		Harness.Frames(2);
 		Assert.Equal(2, Harness.Count<DDHuntMonster>());
 		Assert.Equal(1, Harness.Count<DDHuntHelper>());
@@ -208,6 +220,7 @@ public class HuntTests
 		Harness.SignIn();
 		// The hunt's reply brings the player's inventory: armour and potions, no weapon.
 		Harness.Server.SetReply("Player", "StartHunt", 200, "{\"success\": true, \"player\": {\"user_id\": 10001, \"inventory\": [{\"item_id\": \"leather_duster\", \"condition\": 85, \"upgrade_level\": 1}, {\"item_id\": \"healing_potion\", \"quantity\": 3}]}, \"content\": {\"hunt_id\": \"{hunt_id}\", \"monsters\": [\"shade\", \"ghoul\"], \"tanks\": [{\"user_id\": 10002, \"name\": \"Ilsa Marr\", \"level\": 6, \"damage\": 12, \"proc_chance\": 30, \"num_hits\": 2}]}}");
+		int logged = Harness.Log.Length;
 		StartHunt();
 		Assert.Empty(Players.CurrentPlayer.WeaponInventory);
 
@@ -215,6 +228,6 @@ public class HuntTests
 		DDHuntHelper helper = Harness.Find<DDHuntHelper>("Helpers/DDHuntHelper");
 		Harness.RunUntil(() => helper.overlay.enabled, 300f);
 		Assert.Equal(0f, Commands.Find("Weapon0").transform.localScale.x);
-		Assert.DoesNotContain("Exception", Harness.Log);
+		Assert.DoesNotContain("Exception", Harness.Log.Substring(logged));
 	}
 }

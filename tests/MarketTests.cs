@@ -139,6 +139,7 @@ public class MarketTests
 		Harness.RunUntil(() => Text("TCItemDescription/quantityLabel") == "Owned: 1/999");
 		Assert.Equal("spirit_tonic", Sent("PurchaseItem")["item_id"]);
 		Assert.Equal("aethyr", Sent("PurchaseItem")["currency_id"]);
+		Harness.Frames(1);
 		Assert.Equal("170", Text("Status Bar/aethyrLabel"));
 	}
 

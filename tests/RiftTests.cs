@@ -103,7 +103,8 @@ public class RiftTests
 		Assert.Contains("title \"Close the Rift\"", screen);
 		CloseHelp();
 
-		// The player holds each tear a moment and lets go before the spirits strike, until all three are sealed.
+		// The player holds each tear a moment and lets go before the spirits strike, until all three are sealed. The
+		// server counts the tears' 60 aethyr and adds a skill bonus of 3.
 		Harness.Server.SetReply("Player", "FinishRift", 200, "{\"success\": true, \"content\": {\"aethyr_gathered\": 60, \"aethyr_total\": 63, \"aethyr_bonuses\": {\"Skill\": 3, \"Faction\": 0}, \"skill_changes\": {\"rift\": {\"value\": 12}}}}");
 		while (Commands.Find("Tear") != null)
 		{
@@ -124,7 +125,9 @@ public class RiftTests
 		Assert.Equal("3", finish.Form["rifts_closed_num"]);
 		Assert.Equal("1,2,3", finish.Form["rifts_closed_id_list"]);
 		Assert.Equal("", finish.Form["spirits_consumed_id_list"]);
-		Assert.InRange(Number(finish.Form["time_remaining"]), 1f, DURATION - 26f);
+		// The time left is the rest of the bar, which stands from the end on, in seconds of the rift's game time.
+		Assert.Equal(DURATION * Timer.sliderValue, Number(finish.Form["time_remaining"]), 0.01f);
+		Assert.True(Timer.sliderValue > 0f);
 
 		// The results count up the reply's aethyr, the bonus it adds and the skill XP.
 		Harness.RunUntil(() => Text("Results/riftingSkill") == "+ 12", 10f);

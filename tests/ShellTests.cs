@@ -125,6 +125,15 @@ public class ShellTests
 		Assert.True(Harness.Find<UICheckbox>("Panel Navigation Bar/News").isChecked);
 		Assert.False(Showing("Panel Map"));
 
+		// Chat comes on top without the navigation bar, which is back once chat is closed.
+		Tap("send \"Chat Tab\" OnClick");
+		Assert.True(Showing("Panel Chat"));
+		Assert.Null(Commands.Find("Panel Navigation Bar"));
+		Tap("key escape");
+		Assert.False(Showing("Panel Chat"));
+		Assert.True(Showing("Panel News"));
+		Assert.NotNull(Commands.Find("Panel Navigation Bar"));
+
 		foreach (string tab in new[] { "Market", "Missions", "News", "More" })
 		{
 			Tap("send \"Panel Navigation Bar/" + tab + "\" OnClick");
@@ -175,7 +184,7 @@ public class ShellTests
 		Assert.Equal("+ 1", Text("Panel Level Up/_staminaBonus"));
 		Assert.Equal("+ 10", Text("Panel Level Up/_gemBonus"));
 		// The items unlocked at level 6.
-		Assert.Equal(1, Commands.Find("Panel Level Up/_scrollGrid").transform.childCount);
+		Assert.Equal(1, Commands.Find("Panel Level Up/_scrollPanel/_scrollGrid").transform.childCount);
 		UITexture icon = Harness.Find<UITexture>("_scrollGrid/1/icon");
 		Harness.RunUntil(() => icon.mainTexture != null && icon.mainTexture.name == "itm_storm_crossbow.png", 10f);
 		Assert.False(SingletonMonoBehaviour<MissionManager>.Instance.IsReady(true));

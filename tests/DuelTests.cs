@@ -1,0 +1,207 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The duel: from a hunter's popup on the map (Battle) through Duel/EvaluateOpponent to BattleScene, its duel items,
+/// Duel/DuelOpponent, the replay of the rolls, the results and the way back to MainScene; the heal of another player
+/// (Player/HealPlayer) from the same popup.
+/// </summary>
+[Collection("Engine")]
+public class DuelTests
+{
+	static string Label(string path)
+	{
+		GameObject go = Commands.Find(path);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+
+	static void Tap(string path)
+	{
+		Commands.Execute("send \"" + path + "\" OnClick", Harness.RunFor);
+	}
+
+	static List<GameServerRequest> Requests(string service, string method)
+	{
+		List<GameServerRequest> found = new List<GameServerRequest>();
+		foreach (GameServerRequest request in Harness.Server.Requests)
+		{
+			if (request.Service == service && request.Method == method)
+			{
+				found.Add(request);
+			}
+		}
+		return found;
+	}
+
+	static PlayerModel Player
+	{
+		get { return SingletonMonoBehaviour<PlayerManager>.Instance.CurrentPlayer; }
+	}
+
+	static bool Loaded(string scene)
+	{
+		return Application.loadedLevelName == scene && !SingletonMonoBehaviour<SceneManager>.Instance.IsLoadingLevel;
+	}
+
+	/// <summary>Taps the hunter on the map and waits for their popup.</summary>
+	static void OpenPopup(string hunter)
+	{
+		MapTests.OpenMap();
+		Commands.Execute("tap \"" + hunter + "\"", Harness.RunFor);
+		Harness.RunUntil(() => Label("Panel Player Commands/nameLabel") == hunter);
+	}
+
+	/// <summary>The player's way into a duel: a tap on Mara Quill on the map, then Battle in her popup.</summary>
+	static void OpenDuel()
+	{
+		OpenPopup("Mara Quill");
+		Tap("commandGrid/battleButton");
+		Harness.RunUntil(() => Loaded("BattleScene") && Label("opponentPanel/playerCash") == "1800");
+	}
+
+	/// <summary>The damage effects the replay has put on one side.</summary>
+	static int Hits(string side)
+	{
+		return Commands.Find("DDBattle/" + side).GetComponentsInChildren<DDBattleDamageEffect>(true).Length;
+	}
+
+	[Fact]
+	public void BattleFromAHuntersPopupShowsBothSidesThenReplaysTheRollsIntoTheResultsAndGoesBack()
+	{
+		OpenDuel();
+
+		Assert.Equal("10003", Requests("Duel", "EvaluateOpponent")[0].Form["opponent_id"]);
+		Assert.Equal("Rowan Vale [5]", Label("playerPanel/playerName"));
+		Assert.Equal("Battle Rating: 1040", Label("playerPanel/playerRating"));
+		Assert.Equal("Haven: 5", Label("havenIcon/havenBonus"));
+		Assert.Equal("Duel Retaliation: 10", Label("retaliationIcon/retaliationBonus"));
+		Assert.Equal("Mara Quill [5]", Label("opponentPanel/playerName"));
+		Assert.Equal("Duelist", Label("opponentPanel/playerTitle"));
+		Assert.Equal("Friends: 4", Label("opponentPanel/playerFriends"));
+		Assert.Equal("", Label("opponentPanel/playerRating"));
+		Assert.Equal("90", Label("opponentPanel/playerAethyr"));
+		Harness.RunUntil(() => Label("playerPanel/playerFriends") == "Friends: 2");
+
+		Tap("DDBattle/Start");
+		// The rolls true, false, true, true, false: a hit on the opponent first, which shakes their side.
+		Harness.RunUntil(() => Hits("opponentRoot") == 1);
+		Assert.True(Commands.Find("DDBattle/opponentRoot").GetComponent<TweenPosition>().enabled);
+		Assert.Equal(0, Hits("playerRoot"));
+		Harness.RunUntil(() => Label("resultsPanel/resultsHeader") != null, 5f);
+
+		GameServerRequest duel = Requests("Duel", "DuelOpponent")[0];
+		Assert.Equal("10003", duel.Form["opponent_id"]);
+		Assert.False(duel.Form.ContainsKey("equipped_items"));
+		Assert.Equal(3, Hits("opponentRoot"));
+		Assert.Equal(2, Hits("playerRoot"));
+		Assert.False(Commands.Find("DDBattle/opponentRoot").GetComponent<TweenPosition>().enabled);
+		Assert.Equal("Victory!", Label("resultsHeader"));
+		Assert.Equal("Mara Quill", Label("resultsPanel/opponentName"));
+		Assert.Equal("+ 12 Skill", Label("resultsSkill"));
+		Assert.Equal("+ 85", Label("resultsCash"));
+		Assert.Equal("+ 4", Label("resultsAethyr"));
+		Assert.Equal("-8", Label("resultsHealth"));
+
+		Tap("resultsPanel/Finish");
+		Harness.RunUntil(() => Loaded("MainScene") && Commands.Find("Status Bar/growlPanel/skillType") != null);
+		Assert.Equal("77/100", Label("Status Bar/healthLabel"));
+		Assert.Equal("184", Label("Status Bar/aethyrLabel"));
+		Assert.Equal("Battle Skill", Label("skillType/Title"));
+		Assert.Single(Requests("Duel", "DuelOpponent"));
+	}
+
+	[Fact]
+	public void ADuelItemBoughtOrUsedShowsItsBonusAndTheUsedOnesCountDrops()
+	{
+		OpenDuel();
+		Assert.Equal("Equip", Label("Equip/itemButtonText"));
+		Assert.Null(Commands.Find("playerPanel/itemBonus"));
+
+		Tap("playerPanel/Equip");
+		Harness.RunUntil(() => Commands.Find("_itemsGrid/flash_powder") != null);
+		Assert.Equal("[aaaaaa]Stock: 2", Label("smoke_bomb/_cashCost"));
+		Assert.Equal("Use", Label("smoke_bomb/Button/_buttonLabel"));
+		Assert.Equal("+5", Label("smoke_bomb/_itemValue"));
+		Assert.Equal("$80", Label("flash_powder/_cashCost"));
+		Assert.Equal("Buy", Label("flash_powder/Button/_buttonLabel"));
+
+		Tap("flash_powder/Button");
+		Harness.RunUntil(() => Label("playerPanel/itemBonus") == "+3");
+		GameServerRequest purchase = Requests("Market", "PurchaseItem")[0];
+		Assert.Equal("flash_powder", purchase.Form["item_id"]);
+		Assert.Equal("cash", purchase.Form["currency_id"]);
+		Assert.Null(Commands.Find("Panel Items"));
+		Assert.Equal("Change", Label("Equip/itemButtonText"));
+		Harness.RunUntil(() => Harness.Find<UITexture>("playerPanel/itemIcon").mainTexture.name == "itm_flash_powder.png");
+
+		Tap("playerPanel/Equip");
+		Harness.RunUntil(() => Commands.Find("_itemsGrid/smoke_bomb") != null);
+		Tap("smoke_bomb/Button");
+		Harness.RunUntil(() => Label("playerPanel/itemBonus") == "+5");
+		Assert.Single(Requests("Market", "PurchaseItem"));
+
+		Tap("DDBattle/Start");
+		Harness.RunUntil(() => Player.TacticalInventory["smoke_bomb"].Qty == 1);
+		Assert.Equal("smoke_bomb", Requests("Duel", "DuelOpponent")[0].Form["equipped_items"]);
+		Tap("playerPanel/Equip");
+		Harness.RunUntil(() => Label("smoke_bomb/_cashCost") == "[aaaaaa]Stock: 1");
+	}
+
+	[Fact]
+	public void ALostDuelShowsItsLossesAndSkipEndsTheReplayAtOnce()
+	{
+		OpenDuel();
+		Harness.Server.SetReply("Duel", "DuelOpponent", 200, "{\"success\": true, \"content\": {\"player_won\": false, \"health_loss\": 20, " +
+			"\"xp_gain\": 2, \"cash_change\": 40, \"aethyr_change\": 3, \"duel_bonuses\": {}, \"rolls\": [false, false, false, false, true, false, false, false]}}");
+
+		Tap("DDBattle/Start");
+		Harness.RunUntil(() => Hits("playerRoot") == 1);
+		Tap("DDBattle/skipButton");
+
+		Assert.Equal("Defeat!", Label("resultsHeader"));
+		Assert.Equal("- 40", Label("resultsCash"));
+		Assert.Equal("- 3", Label("resultsAethyr"));
+		Assert.Equal("-20", Label("resultsHealth"));
+		Assert.Equal("+ 2 Skill", Label("resultsSkill"));
+		Assert.Null(Commands.Find("DDBattle/skipButton"));
+		Harness.RunFor(3f);
+		Assert.True(Hits("playerRoot") + Hits("opponentRoot") < 8);
+	}
+
+	[Fact]
+	public void RetreatLeavesTheDuelWithoutFighting()
+	{
+		OpenDuel();
+
+		Tap("DDBattle/Cancel");
+		Harness.RunUntil(() => Loaded("MainScene") && Commands.Find("Panel Map") != null);
+
+		Assert.Empty(Requests("Duel", "DuelOpponent"));
+	}
+
+	[Fact]
+	public void HealFromAnAssociatesPopupSendsHealPlayerAndShowsTheirNewHealth()
+	{
+		OpenPopup("Ilsa Marr");
+		Assert.Equal("Health: [ff2f2f]60/110", Label("Panel Player Commands/healthLabel"));
+
+		Tap("commandGrid/healButton");
+		Harness.RunUntil(() => Commands.Find("MessagePopup") != null);
+
+		Assert.Equal("10002", Requests("Player", "HealPlayer")[0].Form["target_id"]);
+		Assert.Equal("Heal", Label("MessagePopup/titleLabel"));
+		string message = Label("MessagePopup/messageLabel");
+		Assert.Contains("You healed [00eeff]Ilsa Marr[ffffff] [6] for [00ff00]25[ffffff] Health.", message);
+		Assert.Contains("has [00ff00]85[ffffff]/[00ff00]110[ffffff] Health.", message);
+		Assert.Contains("awarded [00eeff]5[ffffff] aethyr", message);
+		Assert.Equal(85, BaseModelResponse<PlayerModel>.Get(10002).Health);
+		SkillGrowlModel growl = (SkillGrowlModel)SingletonMonoBehaviour<PlayerManager>.Instance.GrowlQueue[0];
+		Assert.Equal("Heal Skill", growl.Title);
+		Assert.Equal(10, growl.Increase);
+		Assert.Equal(1, growl.Level);
+		Assert.Equal(30, growl.Progress);
+		Assert.Equal(80, growl.ProgressMax);
+		Assert.False(growl.LevelUp);
+	}
+}
