@@ -86,6 +86,7 @@ public class DuelTests
 		Tap("DDBattle/Start");
 		// The rolls true, false, true, true, false: a hit on the opponent first, which shakes their side.
 		Harness.RunUntil(() => Hits("opponentRoot") == 1);
+		Harness.Frames(1);
 		Assert.True(Commands.Find("DDBattle/opponentRoot").GetComponent<TweenPosition>().enabled);
 		Assert.Equal(0, Hits("playerRoot"));
 		Harness.RunUntil(() => Label("resultsPanel/resultsHeader") != null, 5f);
@@ -185,6 +186,8 @@ public class DuelTests
 	{
 		OpenPopup("Ilsa Marr");
 		Assert.Equal("Health: [ff2f2f]60/110", Label("Panel Player Commands/healthLabel"));
+		// Her popup has asked for the friends list, which holds her too.
+		Harness.RunUntil(() => Commands.Find("commandGrid/removeButton") != null);
 
 		Tap("commandGrid/healButton");
 		Harness.RunUntil(() => Commands.Find("MessagePopup") != null);

@@ -11,6 +11,11 @@ public class MapTests
 		"{\"gameboard_slot_id\": 112, \"slot_type_id\": \"Locn\", \"reference_id\": 212, \"description\": \"Dockside Pub\", \"building_set_id\": \"real\", \"building_id\": \"tavern\", \"position\": 6}" +
 		"], \"activities_by_slot\": {}, \"folk\": [], \"decor\": []}}";
 
+	/// <summary>The same board, its world turned to the other one.</summary>
+	const string OTHER_WORLD = "{\"success\": true, \"gameboard\": {\"gameboard_id\": 9001, \"world\": \"other\", \"slots\": [" +
+		"{\"gameboard_slot_id\": 103, \"slot_type_id\": \"Locn\", \"reference_id\": 203, \"description\": \"Old Mill Library\", \"building_set_id\": \"real\", \"building_id\": \"library\", \"position\": 2}" +
+		"], \"activities_by_slot\": {}, \"folk\": [], \"decor\": []}}";
+
 	/// <summary>Signs in and shows the map (the news may come first), with the stand-in's board drawn.</summary>
 	internal static void OpenMap()
 	{
@@ -61,6 +66,7 @@ public class MapTests
 		Assert.Contains("Hunt Count \"1 Hunts Remaining\"", screen);
 		Assert.Contains("Rift Count \"1 Rifts Open\"", screen);
 		Assert.Contains("monster texture=mon_ghoul_thumb.png", screen);
+		Assert.Equal(3, Harness.Count<MapCloud>());
 		Assert.Contains("Ilsa Marr", screen);
 		Assert.Contains("Mara Quill", screen);
 		// The name label of the place nearest the view's centre, and the mission place's marker.
@@ -132,6 +138,41 @@ public class MapTests
 		Commands.Execute("send MessagePopup OnDismissClick", Harness.RunFor);
 		Commands.Execute("send Rescan OnClick", Harness.RunFor);
 		Assert.Contains("Are you sure you want to scan for a new map?", Commands.Show());
+	}
+
+	[Fact]
+	public void RescanIntoTheOtherWorldBlursThenDrawsItsTexture()
+	{
+		OpenMap();
+		Harness.RunFor(2f);
+		Assert.Contains("Board texture=worldTextures0", Commands.Show());
+		Harness.Server.SetReply("Gameboard", "GetGameboard", 200, OTHER_WORLD);
+
+		Commands.Execute("send Rescan OnClick", Harness.RunFor);
+		Commands.Execute("send ConfirmPopup OnConfirmClick", Harness.RunFor);
+		Harness.RunUntil(() => Commands.Find("Juniper Park") == null);
+		Assert.False(SingletonMonoBehaviour<MissionManager>.Instance.IsReady(true));
+		Harness.RunUntil(() => SingletonMonoBehaviour<MissionManager>.Instance.IsReady(true), 10f);
+
+		string screen = Commands.Show();
+		Assert.Contains("Board texture=worldTextures1", screen);
+		Assert.Contains("Old Mill Library sprite=bld_library", screen);
+		Assert.Null(Commands.Find("Refresh Overlay"));
+	}
+
+	[Fact]
+	public void WithoutTheDevicesLocationTheBoardIsAskedAtZeroWithoutVenuesAndThePlayerIsToldToTurnItOn()
+	{
+		Harness.Start(server: true);
+		PlayerPrefs.SetInt("user_id", 10001);
+		Engine.LoadSceneNow("LoadingScene", false);
+		Harness.RunUntil(() => Requests("Gameboard", "GetGameboard").Count == 1, 60f);
+		Harness.RunUntil(() => Commands.Show().Contains("turn Location Services ON"));
+
+		GameServerRequest request = Requests("Gameboard", "GetGameboard")[0];
+		Assert.Equal("0", request.Form["latitude"]);
+		Assert.Equal("0", request.Form["longitude"]);
+		Assert.False(request.Form.ContainsKey("foursquare_data"));
 	}
 
 	[Fact]

@@ -62,7 +62,7 @@ public class RiftTests
 	}
 
 	/// <summary>
-	/// The location panel's rift button: PlayerManager.StartRift, and on its reply RiftsScene, as the panel's
+	/// What the location panel's rift button does: PlayerManager.StartRift, and on its reply RiftsScene, as the panel's
 	/// OnStartRift loads it.
 	/// </summary>
 	static void StartRift()
@@ -87,10 +87,17 @@ public class RiftTests
 	}
 
 	[Fact]
-	public void RiftFromTheStartToTheResultsAndBackToTheMap()
+	public void RiftFromTheLocationToTheResultsAndBackToTheMap()
 	{
+		// The map, the place with the rift, and its location panel's rift button.
 		Harness.SignIn();
-		StartRift();
+		Commands.Execute("send Map OnClick", Harness.RunFor);
+		Harness.RunUntil(() => Commands.Find("Old Mill Library") != null);
+		Commands.Execute("tap \"Old Mill Library\"", Harness.RunFor);
+		Harness.RunUntil(() => Commands.Find("riftSection/riftButton") != null);
+		Commands.Execute("send riftSection/riftButton OnClick", Harness.RunFor);
+		Harness.RunUntil(() => Application.loadedLevelName == "RiftsScene" && !SingletonMonoBehaviour<SceneManager>.Instance.IsLoadingLevel && Harness.Count<DDTearObject>() > 0);
+		Assert.Equal("601", Last("StartRift").Form["rift_id"]);
 
 		// The rift's tears (with the help arrows of a first rift) and spirits, the full timer, and the help on top.
 		string screen = Commands.Show();

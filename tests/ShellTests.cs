@@ -81,11 +81,14 @@ public class ShellTests
 
 		Harness.RunFor(0.5f);
 		Assert.Equal("Lvl 4", Text("Status Bar/levelLabel"));
-		Assert.Null(Commands.Find("growlPanel/skillType"));
 
-		// The bar (2 s, then 1 s) holds the growls back; both hunt growls come as one.
+		// The news shown at sign-in holds the growls back, and so does the bar (2 s, then 1 s) once the news is left.
+		Tap("send \"Panel Navigation Bar/Map\" OnClick");
+		Assert.Null(Commands.Find("growlPanel/skillType"));
+		Assert.Equal(2, Players.GrowlQueue.size);
 		Harness.RunUntil(() => Commands.Find("growlPanel/skillType") != null, 5f);
 		Assert.Equal("Lvl 5", Text("Status Bar/levelLabel"));
+		// Both hunt growls come as one.
 		Assert.Equal(0, Players.GrowlQueue.size);
 		Assert.Equal("Level 2", Text("skillType/Level"));
 		Harness.RunFor(4f);
@@ -172,6 +175,7 @@ public class ShellTests
 	public void LevelGainedInAReplyShowsTheSummaryAndAsksForAReviewWhenDismissed()
 	{
 		Harness.SignIn();
+		Tap("send \"Panel Navigation Bar/Map\" OnClick");
 		Harness.Server.SetReply("Player", "RefreshStats", 200, "{\"success\": true, \"player\": {\"user_id\": 10001, \"level\": 6, \"exp\": 610, \"exp_max\": 810}}");
 
 		Players.RefreshStats();
