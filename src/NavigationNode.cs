@@ -46,7 +46,7 @@ public class NavigationNode : MonoBehaviour
 				mBackKeyDown = true;
 				HandleAndroidBackKey();
 			}
-			if(mBackKeyDown && Input.GetKeyUp(KeyCode.Escape)) {
+			else if(mBackKeyDown && Input.GetKeyUp(KeyCode.Escape)) {
 				mBackKeyDown = false;
 			}
 		}

@@ -195,6 +195,7 @@ namespace UnityEngine
 	{
 		static readonly HashSet<KeyCode> sDown = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> sUp = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> sReleasing = new HashSet<KeyCode>();
 		static readonly LocationService sLocation = new LocationService();
 
 		public static LocationService location
@@ -202,11 +203,11 @@ namespace UnityEngine
 			get { return sLocation; }
 		}
 
-		/// <summary>A key pressed and released in the coming frame (the host's stand-in for the back key).</summary>
+		/// <summary>A key pressed in the coming frame and released in the frame after (the host's back key).</summary>
 		public static void PressKey(KeyCode key)
 		{
 			sDown.Add(key);
-			sUp.Add(key);
+			sReleasing.Add(key);
 		}
 
 		public static bool GetKeyDown(KeyCode key)
@@ -221,8 +222,16 @@ namespace UnityEngine
 
 		internal static void EndFrame()
 		{
-			sDown.Clear();
 			sUp.Clear();
+			foreach (KeyCode key in sReleasing)
+			{
+				if (!sDown.Contains(key))
+				{
+					sUp.Add(key);
+				}
+			}
+			sReleasing.ExceptWith(sUp);
+			sDown.Clear();
 		}
 	}
 
