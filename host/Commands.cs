@@ -116,15 +116,24 @@ public static class Commands
 		return words;
 	}
 
-	/// <summary>The first active object, parents before children, whose name (or copy's name) ends the path.</summary>
+	/// <summary>
+	/// The first active object, parents before children, whose name (or copy's name) ends the path; "path#N" is the
+	/// Nth such object (copies of one view share a name).
+	/// </summary>
 	public static GameObject Find(string path)
 	{
+		int wanted = 1;
+		int hash = path.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(path.Substring(hash + 1), out wanted))
+		{
+			path = path.Substring(0, hash);
+		}
 		string[] parts = path.Split('/');
 		foreach (GameObject root in Engine.Roots())
 		{
 			foreach (Transform t in root.GetComponentsInChildren<Transform>())
 			{
-				if (Matches(t, parts))
+				if (Matches(t, parts) && --wanted == 0)
 				{
 					return t.gameObject;
 				}
