@@ -117,8 +117,8 @@ public static class Commands
 	}
 
 	/// <summary>
-	/// The first active object, parents before children, whose name (or copy's name) ends the path; "path#N" is the
-	/// Nth such object (copies of one view share a name).
+	/// The first active object, parents before children, whose name (or copy's name) ends the path, one on the
+	/// screen before one on a hidden panel; "path#N" is the Nth such object (copies of one view share a name).
 	/// </summary>
 	public static GameObject Find(string path)
 	{
@@ -129,17 +129,32 @@ public static class Commands
 			path = path.Substring(0, hash);
 		}
 		string[] parts = path.Split('/');
+		List<GameObject> seen = new List<GameObject>();
+		List<GameObject> hidden = new List<GameObject>();
 		foreach (GameObject root in Engine.Roots())
 		{
 			foreach (Transform t in root.GetComponentsInChildren<Transform>())
 			{
-				if (Matches(t, parts) && --wanted == 0)
+				if (Matches(t, parts))
 				{
-					return t.gameObject;
+					(Seen(t) ? seen : hidden).Add(t.gameObject);
 				}
 			}
 		}
-		return null;
+		seen.AddRange(hidden);
+		return wanted <= seen.Count ? seen[wanted - 1] : null;
+	}
+
+	static bool Seen(Transform t)
+	{
+		for (; t != null; t = t.parent)
+		{
+			if (!OnScreen(t))
+			{
+				return false;
+			}
+		}
+		return true;
 	}
 
 	static bool Matches(Transform t, string[] parts)
@@ -171,7 +186,7 @@ public static class Commands
 
 	static void Show(Transform t, int depth, StringBuilder text)
 	{
-		if (t.GetComponentsInChildren<UIWidget>().Length == 0 && t.GetComponentsInChildren<UIInput>().Length == 0 && t.GetComponentsInChildren<UICheckbox>().Length == 0)
+		if (t.GetComponentsInChildren<UIWidget>().Length == 0 && t.GetComponentsInChildren<UIInput>().Length == 0 && t.GetComponentsInChildren<UICheckbox>().Length == 0 && t.GetComponentsInChildren<UISlider>().Length == 0)
 		{
 			return;
 		}
@@ -200,6 +215,11 @@ public static class Commands
 		if (input != null)
 		{
 			text.Append(" input=\"").Append(input.text).Append('"');
+		}
+		UISlider slider = t.GetComponent<UISlider>();
+		if (slider != null)
+		{
+			text.Append(" slider=").Append(slider.sliderValue.ToString("0.##", CultureInfo.InvariantCulture));
 		}
 		text.AppendLine();
 		foreach (Transform child in t)

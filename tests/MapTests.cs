@@ -16,6 +16,12 @@ public class MapTests
 		"{\"gameboard_slot_id\": 103, \"slot_type_id\": \"Locn\", \"reference_id\": 203, \"description\": \"Old Mill Library\", \"building_set_id\": \"real\", \"building_id\": \"library\", \"position\": 2}" +
 		"], \"activities_by_slot\": {}, \"folk\": [], \"decor\": []}}";
 
+	/// <summary>The same board after its hunt was won and its rift closed: the park and the library, nothing on them.</summary>
+	const string CLEARED_BOARD = "{\"success\": true, \"gameboard\": {\"gameboard_id\": 9001, \"world\": \"real\", \"slots\": [" +
+		"{\"gameboard_slot_id\": 102, \"slot_type_id\": \"Locn\", \"reference_id\": 202, \"description\": \"Juniper Park\", \"building_set_id\": \"real\", \"building_id\": \"park\", \"position\": 1}," +
+		"{\"gameboard_slot_id\": 103, \"slot_type_id\": \"Locn\", \"reference_id\": 203, \"description\": \"Old Mill Library\", \"building_set_id\": \"real\", \"building_id\": \"library\", \"position\": 2}" +
+		"], \"activities_by_slot\": {}, \"folk\": [], \"decor\": []}}";
+
 	/// <summary>Signs in and shows the map (the news may come first), with the stand-in's board drawn.</summary>
 	internal static void OpenMap()
 	{
@@ -130,14 +136,34 @@ public class MapTests
 
 		Commands.Execute("send Rescan OnClick", Harness.RunFor);
 		Commands.Execute("send ConfirmPopup OnConfirmClick", Harness.RunFor);
-		Harness.RunUntil(() => Requests("Gameboard", "GetGameboard").Count == 2);
-		Harness.RunFor(3f);
+		Harness.RunUntil(() => Commands.Show().Contains("No board here."));
+		Harness.RunFor(2f);
 
 		Assert.Null(Commands.Find("Refresh Overlay"));
-		Assert.Contains("No board here.", Commands.Show());
 		Commands.Execute("send MessagePopup OnDismissClick", Harness.RunFor);
 		Commands.Execute("send Rescan OnClick", Harness.RunFor);
 		Assert.Contains("Are you sure you want to scan for a new map?", Commands.Show());
+	}
+
+	[Fact]
+	public void AHuntAndARiftGoneFromTheSameBoardPlayTheirEndAndLeaveIt()
+	{
+		OpenMap();
+		Harness.RunFor(2f);
+		Harness.Server.SetReply("Gameboard", "GetGameboard", 200, CLEARED_BOARD);
+
+		Commands.Execute("send Rescan OnClick", Harness.RunFor);
+		Commands.Execute("send ConfirmPopup OnConfirmClick", Harness.RunFor);
+		Harness.RunUntil(() => Commands.Find("Lantern Cafe") == null);
+
+		// Drawn once more for their end, then gone: the hunt shakes and fades, the rift shows its closing.
+		Assert.Contains("Hunt Count \"0 Hunts Remaining\"", Commands.Show());
+		Assert.NotNull(Commands.Find("Hunts/Hunt Activity"));
+		Assert.Equal(1, Harness.Count<MapHuntAnimation>());
+		Assert.Equal(1, Harness.Count<MapRiftAnimation>());
+		Harness.RunUntil(() => Commands.Find("Rift Effect/Rift Close") != null, 5f);
+		Harness.RunUntil(() => Harness.Count<MapHuntAnimation>() == 0 && Harness.Count<MapRiftAnimation>() == 0, 5f);
+		Assert.Null(Commands.Find("Hunts/Hunt Activity"));
 	}
 
 	[Fact]

@@ -175,6 +175,7 @@ public class MissionsTests
 	public void ClearingBonusShowsTheCashAndAethyrAndTheBonusAndLevelUpPanelsHoldTheScript()
 	{
 		Harness.SignIn();
+		Commands.Execute("send \"Panel Navigation Bar/Map\" OnClick", Harness.RunFor);
 		Harness.RunUntil(() => Missions.IsReady());
 		PlayerManager player = SingletonMonoBehaviour<PlayerManager>.Instance;
 		Harness.Server.SetReply("Player", "RefreshStats", 200, "{\"success\": true, \"clearing_bonus\": {\"cash_bonus\": 250, \"aethyr_bonus\": 20}}");

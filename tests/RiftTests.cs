@@ -94,7 +94,7 @@ public class RiftTests
 		Commands.Execute("send Map OnClick", Harness.RunFor);
 		Harness.RunUntil(() => Commands.Find("Old Mill Library") != null);
 		Commands.Execute("tap \"Old Mill Library\"", Harness.RunFor);
-		Harness.RunUntil(() => Commands.Find("riftSection/riftButton") != null);
+		Harness.RunUntil(() => Text("Panel Location/locationName") == "Old Mill Library");
 		Commands.Execute("send riftSection/riftButton OnClick", Harness.RunFor);
 		Harness.RunUntil(() => Application.loadedLevelName == "RiftsScene" && !SingletonMonoBehaviour<SceneManager>.Instance.IsLoadingLevel && Harness.Count<DDTearObject>() > 0);
 		Assert.Equal("601", Last("StartRift").Form["rift_id"]);
@@ -172,14 +172,14 @@ public class RiftTests
 		Commands.Execute("send Tear OnPress true", Harness.RunFor);
 		Harness.RunFor(1f);
 		float before = first.AethyrDrained;
-		Harness.RunFor(0.5f);
-		Assert.InRange(first.AethyrDrained - before, 5.2f, 5.27f);
-		Assert.Equal(first.AethyrDrained, Gathered(), 1);
+		Harness.Frames(10);
+		Assert.Equal(10 * Harness.FRAME * 2f * 0.05f * 20f / (0.2135f - 0.0225f), first.AethyrDrained - before, 0.01f);
+		Assert.Equal(first.AethyrDrained, Gathered(), 0.051f);
 
 		// Another tear pressed meanwhile is not drained.
-		UICamera.Notify(second.gameObject, "OnPress", true);
+		Commands.Execute("send Tear#2 OnPress true", Harness.RunFor);
 		Harness.RunFor(1f);
-		UICamera.Notify(second.gameObject, "OnPress", false);
+		Commands.Execute("send Tear#2 OnPress false", Harness.RunFor);
 		Assert.Equal(0f, second.AethyrDrained);
 
 		// Held on, the tear seals, and the aethyr the draining left in it counts too; the other tear keeps the rift open.

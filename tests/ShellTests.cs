@@ -137,12 +137,14 @@ public class ShellTests
 		Assert.True(Showing("Panel News"));
 		Assert.NotNull(Commands.Find("Panel Navigation Bar"));
 
+		string previous = "News";
 		foreach (string tab in new[] { "Market", "Missions", "News", "More" })
 		{
 			Tap("send \"Panel Navigation Bar/" + tab + "\" OnClick");
 			Assert.True(Showing("Panel " + tab), tab);
 			Assert.True(Harness.Find<UICheckbox>("Panel Navigation Bar/" + tab).isChecked, tab);
-			Assert.False(Showing("Panel Market") && tab != "Market", tab);
+			Assert.False(Showing("Panel " + previous), tab);
+			previous = tab;
 		}
 
 		Tap("send \"Panel More/Settings\" OnClick");
@@ -208,6 +210,7 @@ public class ShellTests
 	public void SoundSwitchTappedTwiceIsKeptAcrossRestarts()
 	{
 		Harness.SignIn();
+		// The row mutes: ON (1) silences the game, as PlayerManager.EnableSound reads "settings_sound".
 		Assert.Equal("Mute Sound", Text("soundSetting/_titleLabel"));
 		Tap("send \"Panel Navigation Bar/More\" OnClick");
 		Tap("send \"Panel More/Settings\" OnClick");
@@ -255,11 +258,11 @@ public class ShellTests
 		Assert.False(view.Visible);
 		Assert.True(Showing("Panel Help"));
 
-		Tap("key escape");
+		Tap("key escape"); // closes help
 		Tap("send \"Panel More/Leaderboard\" OnClick");
 		Assert.True(Showing("Web View Panel"));
-		Assert.Equal("https://app.game.example/content/leaderboards/?username=Rowan Vale", WebView().Url);
 		WebViewObject board = WebView();
+		Assert.Equal("https://app.game.example/content/leaderboards/?username=Rowan Vale", board.Url);
 		Assert.True(board.Visible);
 		Tap("key escape");
 		Assert.False(board.Visible);

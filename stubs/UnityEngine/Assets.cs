@@ -248,6 +248,7 @@ namespace UnityEngine
 		public void Play()
 		{
 			isPlaying = clip != null;
+			PlayOneShot(clip);
 		}
 
 		public void Stop()
@@ -255,12 +256,15 @@ namespace UnityEngine
 			isPlaying = false;
 		}
 
+		/// <summary>Nothing is heard: the clip's name is logged.</summary>
 		public void PlayOneShot(AudioClip clip)
 		{
+			Debug.Log("Sound: " + (clip != null ? clip.name : "none"));
 		}
 
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
+			PlayOneShot(clip);
 		}
 	}
 
