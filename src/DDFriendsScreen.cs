@@ -175,6 +175,7 @@ public class DDFriendsScreen : MonoBehaviour
     private void SearchFriend(GameObject go)
     {
         Debug.LogWarning(this + "SearchFriend - Not implemented");
+        mCurrentPage = 0;
         SingletonMonoBehaviour<PlayerManager>.Instance.GetFriends(mCurrentFilter, searchInput.text, 0, 10, true);    
     }
 
@@ -352,7 +353,8 @@ public class DDFriendsScreen : MonoBehaviour
     {
         GenericPopup.Show("Added Friend", friend.Name, null);
         friendCodeInput.text = string.Empty;
-        // After adding, the list reloads from offset 0 while mCurrentPage keeps its value.
+        // After adding, the list reloads from the first page.
+        mCurrentPage = 0;
         SingletonMonoBehaviour<PlayerManager>.Instance.GetFriends(mCurrentFilter, searchInput.text, 0, 10, true);
     }
 

@@ -323,6 +323,8 @@ public class DDPlayerCommandsPopup : MonoBehaviour {
 
   void OnAddFriend(PlayerModel friend) {
     GenericPopup.Show("Added Friend", friend.Name);
+    NGUITools.SetActive(friendButton, false);
+    NGUITools.SetActive(removeButton, true);
   }
 
   void OnInviteToHaven() {
@@ -342,6 +344,8 @@ public class DDPlayerCommandsPopup : MonoBehaviour {
 
   void OnRemoveFriend() {
     GenericPopup.Show("Removed Friend", mPlayer.Name);
+    NGUITools.SetActive(friendButton, true);
+    NGUITools.SetActive(removeButton, false);
   }
 
   void OnGetFriends(BetterList<PlayerModel> friends, int count) {

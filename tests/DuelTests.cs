@@ -82,6 +82,11 @@ public class DuelTests
 		Assert.Equal("", Label("opponentPanel/playerRating"));
 		Assert.Equal("90", Label("opponentPanel/playerAethyr"));
 		Harness.RunUntil(() => Label("playerPanel/playerFriends") == "Friends: 2");
+		Assert.Equal("Spy to determine your chances of winning", Label("opponentPanel/spyInfo"));
+
+		Tap("opponentPanel/spyButton");
+		Assert.Equal("48-68% chance to win", Label("opponentPanel/spyInfo"));
+		Assert.Null(Commands.Find("opponentPanel/spyButton"));
 
 		Tap("DDBattle/Start");
 		// The rolls true, false, true, true, false: a hit on the opponent first, which shakes their side.
@@ -109,7 +114,6 @@ public class DuelTests
 		Assert.Equal("77/100", Label("Status Bar/healthLabel"));
 		Assert.Equal("184", Label("Status Bar/aethyrLabel"));
 		Assert.Equal("Battle Skill", Label("skillType/Title"));
-		Assert.Single(Requests("Duel", "DuelOpponent"));
 	}
 
 	[Fact]

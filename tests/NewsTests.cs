@@ -157,16 +157,16 @@ public class NewsTests
 	public void FriendAndHealerNamesOpenThatPlayersPopup()
 	{
 		OpenNews();
+		// The cell asks for the player's info, and the popup it opens asks again for its own labels.
 		Tap("N011/playerButton");
-		Harness.RunUntil(() => Shown("Panel Player Commands"));
+		Harness.RunUntil(() => Sent("Player", "OtherPlayerInfo").Count == 2 && Shown("Panel Player Commands"));
 		Assert.Equal("10004", Sent("Player", "OtherPlayerInfo")[0]["user_id"]);
 
 		Tap("Panel Player Commands/Close");
-		Harness.RunFor(0.5f);
-		int asked = Sent("Player", "OtherPlayerInfo").Count;
+		Harness.RunUntil(() => Commands.Find("Panel Player Commands") == null);
 		Tap("N012/playerButton");
-		Harness.RunUntil(() => Shown("Panel Player Commands"));
-		Assert.Equal("10002", Sent("Player", "OtherPlayerInfo")[asked]["user_id"]);
+		Harness.RunUntil(() => Sent("Player", "OtherPlayerInfo").Count == 4 && Shown("Panel Player Commands"));
+		Assert.Equal("10002", Sent("Player", "OtherPlayerInfo")[2]["user_id"]);
 	}
 
 	[Fact]
