@@ -124,8 +124,10 @@ public static class Commands
 	{
 		int wanted = 1;
 		int hash = path.LastIndexOf('#');
-		if (hash > 0 && int.TryParse(path.Substring(hash + 1), out wanted))
+		int n;
+		if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n))
 		{
+			wanted = n;
 			path = path.Substring(0, hash);
 		}
 		string[] parts = path.Split('/');
