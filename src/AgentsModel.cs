@@ -97,7 +97,14 @@ public class AgentsModel : BaseModelResponse<AgentsModel>
 		set { mAgentType = value; }
 	}
 
-	public LocationModel Location { get { return mLocation; } }
+	/// <summary>
+	/// Set by the hire screen to the location the agent is hired at, before AgentsManager.AssignAgent sends it.
+	/// </summary>
+	public LocationModel Location
+	{
+		get { return mLocation; }
+		set { mLocation = value; }
+	}
 
 	/// <summary>
 	/// Keyed by agent type: "cash" and "aethyr".

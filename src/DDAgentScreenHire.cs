@@ -33,6 +33,9 @@ public class DDAgentScreenHire : MonoBehaviour
     [SerializeField]
     private DDAgentPopover agentPopover;
 
+    // The location a hire is for; the location panel sets it before it opens this screen.
+    public LocationModel location;
+
     private BetterList<GameObject> mDisplayedObjects = new BetterList<GameObject>();
 
     void OnEnable()
@@ -145,6 +148,8 @@ public class DDAgentScreenHire : MonoBehaviour
 
     public void OnAssignClick(AgentsModel model)
     {
+        // The agent is hired at this screen's location: the popover shows it and AssignAgent sends it.
+        model.Location = location;
         // Set the agent before navigating so the popover opens on it.
         agentPopover.CurrentAgent = model;
         NavigationPanel.Navigate(changePanel, NavigationButton.NavigationType.ShowPanelOnTop, true);

@@ -80,7 +80,7 @@ public class DDHavenActionPopup : MonoBehaviour
                 _actionBackground.spriteName = "btn_green";
                 // Join and Resign need _havenModel set; Create instead needs _slotModel.
                 _havenName.text = _havenModel.Location.Name;
-                _memberCount.text = "Members: " + _havenModel.Members.size.ToString();
+                _memberCount.text = "Members: " + _havenModel.MemberCount.ToString();
                 _aethyrCost.text = SingletonMonoBehaviour<GameDataManager>.Instance.GameParameterDict["HAVEN_JOIN_COST_INCREMENT"].StringValue + " + ";
                 _cashCost.text = SingletonMonoBehaviour<GameDataManager>.Instance.GameParameterDict["HAVEN_JOIN_COST_INCREMENT"].StringValue;
 
@@ -91,7 +91,7 @@ public class DDHavenActionPopup : MonoBehaviour
                 _actionLabel.text = "Resign";
                 _actionBackground.spriteName = "btn_red";
                 _havenName.text = _havenModel.Location.Name;
-                _memberCount.text = "Members: " + _havenModel.Members.size.ToString();
+                _memberCount.text = "Members: " + _havenModel.MemberCount.ToString();
                 _aethyrCost.text = string.Empty;
                 _cashCost.text = string.Empty;
                 // Resign has no fees, so the fee block is hidden.

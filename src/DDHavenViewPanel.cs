@@ -81,6 +81,7 @@ public class DDHavenViewPanel : MonoBehaviour
 	
 	private void OnJoinResponse()
 	{
+		this.mIsPlayerHaven = true;
 		this.leaveButton.GetComponentInChildren<UILabel>().text = "Leave\nHaven";
 	}
 	

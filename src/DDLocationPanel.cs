@@ -429,6 +429,7 @@ public class DDLocationPanel : MonoBehaviour
 		
 		if (agent == null) 
 		{
+			hireAgentPanel.GetComponent<DDAgentScreenHire>().location = mSlot.Location;
 			NavigationPanel.Navigate (hireAgentPanel, NavigationButton.NavigationType.SwitchToPanel, true);
 		}
 		else
