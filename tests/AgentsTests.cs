@@ -2,45 +2,20 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 [Collection("Engine")]
 public class AgentsTests
 {
-	static List<GameServerRequest> Requests(string service, string method)
-	{
-		List<GameServerRequest> found = new List<GameServerRequest>();
-		foreach (GameServerRequest request in Harness.Server.Requests)
-		{
-			if (request.Service == service && request.Method == method)
-			{
-				found.Add(request);
-			}
-		}
-		return found;
-	}
-
-	static string Label(string path)
-	{
-		GameObject go = Commands.Find(path);
-		return go == null ? null : go.GetComponent<UILabel>().text;
-	}
-
 	static void Tap(string path)
 	{
 		Commands.Execute("send \"" + path + "\" OnClick", Harness.RunFor);
 	}
 
-	/// <summary>Shown: active, not parked at y = 2000 where hidden panels wait.</summary>
-	static bool Showing(string panel)
-	{
-		GameObject go = Commands.Find(panel);
-		return go != null && go.transform.localPosition.y == 0f;
-	}
-
 	static void OpenLocation(string name)
 	{
 		Commands.Execute("tap \"" + name + "\"", Harness.RunFor);
-		Harness.RunUntil(() => Label("Panel Location/locationName") == name);
+		Harness.RunUntil(() => Text("Panel Location/locationName") == name);
 	}
 
 	/// <summary>Waits for the screen, and a little more: its buttons listen from their Start, a frame after they appear.</summary>
@@ -66,7 +41,7 @@ public class AgentsTests
 		Harness.SignIn();
 		Tap("Panel Navigation Bar/More");
 		Tap("Panel More/Agents");
-		WaitFor(() => Label("Panel Agents/grid/gridCell/nameLbl") != null);
+		WaitFor(() => Text("Panel Agents/grid/gridCell/nameLbl") != null);
 	}
 
 	/// <summary>An Agent/List reply with one agent, at a location (id and name) or free (locationId 0).</summary>
@@ -84,19 +59,19 @@ public class AgentsTests
 		MapTests.OpenMap();
 		OpenLocation("Lantern Cafe");
 		Tap("Panel Location/agentButton");
-		WaitFor(() => Label("Panel Agent Hire/grid/gridCell/nameLbl") != null);
+		WaitFor(() => Text("Panel Agent Hire/grid/gridCell/nameLbl") != null);
 
 		// Only the free agent is offered, with its skill levels; Juno Hask works at Juniper Park.
 		string screen = Commands.Show();
 		Assert.Contains("nameLbl \"Pell Dunmore\"", screen);
 		Assert.DoesNotContain("Juno Hask", screen);
-		Assert.Equal("[2]", Label("gridCell/levelDemonStalker"));
-		Assert.Equal("[2]", Label("gridCell/levelStreetMage"));
-		Assert.Equal("Level: 2", Label("Panel Agent Hire/levelLabel"));
+		Assert.Equal("[2]", Text("gridCell/levelDemonStalker"));
+		Assert.Equal("[2]", Text("gridCell/levelStreetMage"));
+		Assert.Equal("Level: 2", Text("Panel Agent Hire/levelLabel"));
 
 		Tap("gridCell/assignButton");
-		WaitFor(() => Label("Panel Agent Manage/agentName") == "Pell Dunmore");
-		Assert.Equal("Lantern Cafe", Label("Panel Agent Manage/locationName"));
+		WaitFor(() => Text("Panel Agent Manage/agentName") == "Pell Dunmore");
+		Assert.Equal("Lantern Cafe", Text("Panel Agent Manage/locationName"));
 
 		// The server's list after the hire has the agent working there, two hours from full.
 		DateTime now = DateTime.UtcNow;
@@ -116,11 +91,11 @@ public class AgentsTests
 		WaitFor(() => Showing("Panel Agent Manage"));
 
 		Assert.False(Showing("Panel Agent Hire"));
-		Assert.Equal("Pell Dunmore", Label("Panel Agent Manage/agentName"));
-		Assert.Equal("Lantern Cafe", Label("Panel Agent Manage/locationName"));
-		Assert.Equal("Demon Stalker", Label("Panel Agent Manage/agentType"));
-		Assert.StartsWith("1:59:", Label("Panel Agent Manage/collectionCountdown"));
-		Assert.Equal("30/90", Label("Panel Agent Manage/agentCollectionPercentage"));
+		Assert.Equal("Pell Dunmore", Text("Panel Agent Manage/agentName"));
+		Assert.Equal("Lantern Cafe", Text("Panel Agent Manage/locationName"));
+		Assert.Equal("Demon Stalker", Text("Panel Agent Manage/agentType"));
+		Assert.StartsWith("1:59:", Text("Panel Agent Manage/collectionCountdown"));
+		Assert.Equal("30/90", Text("Panel Agent Manage/agentCollectionPercentage"));
 	}
 
 	[Fact]
@@ -129,13 +104,13 @@ public class AgentsTests
 		OpenAgentsFromMenu();
 
 		// Juno Hask's time is up: her cell shows the full amount and no countdown.
-		Assert.Equal("Juno Hask", Label("gridCell/nameLbl"));
-		Assert.Equal("Juniper Park", Label("gridCell/location"));
-		Assert.Equal("Demon Stalker", Label("gridCell/type"));
-		Assert.Equal("300/300", Label("gridCell/agentProgressLabel"));
+		Assert.Equal("Juno Hask", Text("gridCell/nameLbl"));
+		Assert.Equal("Juniper Park", Text("gridCell/location"));
+		Assert.Equal("Demon Stalker", Text("gridCell/type"));
+		Assert.Equal("300/300", Text("gridCell/agentProgressLabel"));
 		Assert.Null(Commands.Find("gridCell/timeRemaining"));
 		Assert.Null(Commands.Find("Pell Dunmore"));
-		Assert.Equal("2.5K", Label("Status Bar/cashLabel"));
+		Assert.Equal("2.5K", Text("Status Bar/cashLabel"));
 
 		TapAndWaitForList("gridCell/collectButton", "Agent", "Collect");
 
@@ -143,12 +118,12 @@ public class AgentsTests
 		Assert.Equal("10006", collect.Form["agent_id"]);
 		Assert.Equal("0", collect.Form["on_map"]);
 		Assert.Equal(2800, PlayerManager.Instance.CurrentPlayer.Cash);
-		Assert.Equal("2.8K", Label("Status Bar/cashLabel"));
+		Assert.Equal("2.8K", Text("Status Bar/cashLabel"));
 		Assert.Null(Commands.Find("MessagePopup"));
 
 		Harness.Server.SetReply("Agent", "Collect", 200, "{\"success\": true, \"content\": {\"agent_upgrade\": true}}");
 		TapAndWaitForList("gridCell/collectButton", "Agent", "Collect");
-		Assert.Equal("your agent has upgraded!", Label("MessagePopup/messageLabel"));
+		Assert.Equal("your agent has upgraded!", Text("MessagePopup/messageLabel"));
 	}
 
 	[Fact]
@@ -156,8 +131,8 @@ public class AgentsTests
 	{
 		OpenAgentsFromMenu();
 		Tap("gridCell/manageButton");
-		WaitFor(() => Label("Panel Agent Manage/agentName") == "Juno Hask");
-		Assert.Equal("Juniper Park", Label("Panel Agent Manage/locationName"));
+		WaitFor(() => Text("Panel Agent Manage/agentName") == "Juno Hask");
+		Assert.Equal("Juniper Park", Text("Panel Agent Manage/locationName"));
 
 		DateTime now = DateTime.UtcNow;
 		Harness.Server.SetReply("Agent", "List", 200, AgentList(10006, "Juno Hask", "NONE", 0, null, now, now, 0));
@@ -168,7 +143,7 @@ public class AgentsTests
 		Assert.Equal("202", retire.Form["location_id"]);
 		Assert.Equal("NONE", retire.Form["type"]);
 		Assert.Null(Commands.Find("Panel Agents/grid/gridCell"));
-		Assert.Equal("0/2", Label("Panel Agents/numAgents"));
+		Assert.Equal("0/2", Text("Panel Agents/numAgents"));
 		Assert.Null(AgentsManager.Instance.GetAgentByLocation(202));
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The avatar, the profile and the titles, driven from the sign-in by the player's taps: choosing the base model,
@@ -24,29 +25,11 @@ public class AvatarTests
 		Harness.RunFor(0.5f);
 	}
 
-	static string Label(string name)
-	{
-		return Harness.Find<UILabel>(name).text;
-	}
-
 	/// <summary>The last call of the method that reached the stand-in, once one has.</summary>
 	static GameServerRequest Sent(string service, string method)
 	{
 		Harness.RunUntil(() => Last(service, method) != null);
 		return Last(service, method);
-	}
-
-	static GameServerRequest Last(string service, string method)
-	{
-		GameServerRequest last = null;
-		foreach (GameServerRequest request in Harness.Server.Requests)
-		{
-			if (request.Service == service && request.Method == method)
-			{
-				last = request;
-			}
-		}
-		return last;
 	}
 
 	/// <summary>The flat colour of one of the bucket's avatar images.</summary>
@@ -99,7 +82,7 @@ public class AvatarTests
 		Harness.SignIn();
 		Tap("More");
 		Tap("Profile");
-		Harness.RunUntil(() => Last("Player", "OtherPlayerInfo") != null && Label("Panel Profile/nameLbl") != string.Empty);
+		Harness.RunUntil(() => Last("Player", "OtherPlayerInfo") != null && Text("Panel Profile/nameLbl") != string.Empty);
 	}
 
 	/// <summary>From the profile's avatar button to AvatarScene, its first list built and the outfit shown.</summary>
@@ -143,7 +126,7 @@ public class AvatarTests
 		Assert.Equal("B", Player.ModelId);
 		Harness.RunUntil(() => Shows(Harness.Find<UITexture>("avatarRoot"), Image("avatar_base_B")));
 		// The shop lists that model's clothing.
-		Assert.Equal("Long Hair", Label("clothingTable/000001/itemNameLabel"));
+		Assert.Equal("Long Hair", Text("clothingTable/000001/itemNameLabel"));
 	}
 
 	[Fact]
@@ -153,23 +136,23 @@ public class AvatarTests
 
 		// A hat from the shop, not owned: it shows on the avatar and goes into the cart.
 		Tap("clothingTable/000001");
-		Assert.Equal("Fedora", Label("infoNameLabel"));
+		Assert.Equal("Fedora", Text("infoNameLabel"));
 		Tap("itemOnBtn");
 		Harness.RunUntil(() => Shows(Harness.Find<UITexture>("avatarRoot"), Look("A", "a_shoes_boots", "a_pants_cargo", "a_jacket_canvas", "a_hair_short", "a_hat_fedora")));
-		Assert.Equal("300", Label("cartCashLabel"));
+		Assert.Equal("300", Text("cartCashLabel"));
 
 		// Goggles from the closet, owned: worn.
 		Tap("Closet");
 		Tap("Accessories");
 		Tap("clothingTable/000001");
-		Assert.Equal("Wear", Label("itemOnBtn/label"));
+		Assert.Equal("Wear", Text("itemOnBtn/label"));
 		Tap("itemOnBtn");
 		Harness.RunUntil(() => Shows(Harness.Find<UITexture>("avatarRoot"), Look("A", "a_shoes_boots", "a_pants_cargo", "a_jacket_canvas", "a_hair_short", "a_hat_fedora", "a_goggles_brass")));
 
 		// The jacket taken off.
 		Tap("Upper");
 		Tap("clothingTable/000001");
-		Assert.Equal("Canvas Jacket", Label("infoNameLabel"));
+		Assert.Equal("Canvas Jacket", Text("infoNameLabel"));
 		Tap("itemOffBtn");
 		Harness.RunUntil(() => Shows(Harness.Find<UITexture>("avatarRoot"), Look("A", "a_shoes_boots", "a_pants_cargo", "a_hair_short", "a_hat_fedora", "a_goggles_brass")));
 
@@ -193,12 +176,12 @@ public class AvatarTests
 		Tap("itemBuyBtn");
 		Assert.Equal("a_hat_fedora", Sent("Market", "PurchaseClothing").Form["clothing_ids"]);
 		Harness.RunUntil(() => Player.Wardrobe[fedora]);
-		Assert.Equal("2.1K", Label("currentCashLabel"));
-		Assert.Equal("0", Label("cartCashLabel"));
+		Assert.Equal("2.1K", Text("currentCashLabel"));
+		Assert.Equal("0", Text("cartCashLabel"));
 		// Gone from the shop, in the closet.
-		Assert.Equal("Hat [0]", Label("clothingTable/000000/placementLabel"));
+		Assert.Equal("Hat [0]", Text("clothingTable/000000/placementLabel"));
 		Tap("Closet");
-		Assert.Equal("Fedora", Label("clothingTable/000001/itemNameLabel"));
+		Assert.Equal("Fedora", Text("clothingTable/000001/itemNameLabel"));
 
 		// Bought while tried on, so it is saved with the outfit.
 		Tap("Save");
@@ -211,19 +194,19 @@ public class AvatarTests
 		OpenAvatarScene();
 		Tap("clothingTable/000001");
 		Tap("itemOnBtn");
-		Assert.Equal("300", Label("cartCashLabel"));
-		Assert.Equal("0", Label("cartGemsLabel"));
+		Assert.Equal("300", Text("cartCashLabel"));
+		Assert.Equal("0", Text("cartGemsLabel"));
 
 		// Reset puts the saved outfit back on and empties the cart.
 		Tap("Reset");
-		Assert.Equal("0", Label("cartCashLabel"));
+		Assert.Equal("0", Text("cartCashLabel"));
 		Harness.RunUntil(() => Shows(Harness.Find<UITexture>("avatarRoot"), Look("A", "a_shoes_boots", "a_pants_cargo", "a_jacket_canvas", "a_hair_short")));
 
 		Tap("clothingTable/000001");
 		Tap("itemOnBtn");
 		Tap("BuyAll");
 		Assert.Equal("a_hat_fedora", Sent("Market", "PurchaseClothing").Form["clothing_ids"]);
-		Harness.RunUntil(() => Label("cartCashLabel") == "0");
+		Harness.RunUntil(() => Text("cartCashLabel") == "0");
 	}
 
 	[Fact]
@@ -232,21 +215,21 @@ public class AvatarTests
 		OpenProfile();
 
 		Assert.Equal("10001", Last("Player", "OtherPlayerInfo").Form["user_id"]);
-		Assert.Equal("Rowan Vale", Label("Panel Profile/nameLbl"));
-		Assert.Equal("Novice Hunter", Label("Panel Profile/title"));
-		Assert.Equal("Lantern Cafe", Label("Panel Profile/location"));
-		Assert.Equal("4/7", Label("battlesWon"));
-		Assert.Equal("3", Label("BoardsCleared"));
-		Assert.Equal("1040", Label("rating"));
-		Assert.Equal("42", Label("totaleFiendsKills"));
-		Assert.Equal("5", Label("totalRiftsClosed"));
-		Assert.Equal("2500", Label("networth"));
+		Assert.Equal("Rowan Vale", Text("Panel Profile/nameLbl"));
+		Assert.Equal("Novice Hunter", Text("Panel Profile/title"));
+		Assert.Equal("Lantern Cafe", Text("Panel Profile/location"));
+		Assert.Equal("4/7", Text("battlesWon"));
+		Assert.Equal("3", Text("BoardsCleared"));
+		Assert.Equal("1040", Text("rating"));
+		Assert.Equal("42", Text("totaleFiendsKills"));
+		Assert.Equal("5", Text("totalRiftsClosed"));
+		Assert.Equal("2500", Text("networth"));
 		// Hunt level 3 with 260 XP: levels 3 and 4 start at 200 and 360.
-		Assert.Equal("Level: 3", Label("huntLevel"));
-		Assert.Equal("60/160", Label("huntProgress"));
-		Assert.Equal("+1.5% defense in hunts", Label("huntDamagePercentage"));
+		Assert.Equal("Level: 3", Text("huntLevel"));
+		Assert.Equal("60/160", Text("huntProgress"));
+		Assert.Equal("+1.5% defense in hunts", Text("huntDamagePercentage"));
 		Assert.Equal(60f / 160f, Harness.Find<UISlider>("huntSkill").sliderValue, 3);
-		Assert.Equal("Level: 2", Label("battleLevel"));
+		Assert.Equal("Level: 2", Text("battleLevel"));
 		Assert.NotNull(Commands.Find("Panel Profile/AvatarButton"));
 		Harness.RunUntil(() => Harness.Find<UITexture>("titleIcon").mainTexture != null);
 		Assert.Equal("title_novice_hunter.png", Harness.Find<UITexture>("titleIcon").mainTexture.name);
@@ -264,15 +247,15 @@ public class AvatarTests
 		// As the player commands popup opens it: the player first, then the panel.
 		profile.SetPlayer(BaseModelResponse<PlayerModel>.Get(10002));
 		NavigationPanel.Navigate(profile.GetComponent<UIPanel>(), NavigationButton.NavigationType.SwitchToPanel);
-		Harness.RunUntil(() => Label("Panel Profile/nameLbl") == "Ilsa Marr" && Label("battlesWon") == "15/20");
+		Harness.RunUntil(() => Text("Panel Profile/nameLbl") == "Ilsa Marr" && Text("battlesWon") == "15/20");
 
 		Assert.Equal("10002", Last("Player", "OtherPlayerInfo").Form["user_id"]);
-		Assert.Equal("Survivor", Label("Panel Profile/title"));
-		Assert.Equal("Lantern Cafe", Label("Panel Profile/location"));
-		Assert.Equal("9", Label("BoardsCleared"));
-		Assert.Equal("1210", Label("rating"));
-		Assert.Equal("Level: 4", Label("battleLevel"));
-		Assert.Equal("40/200", Label("battleProgress"));
+		Assert.Equal("Survivor", Text("Panel Profile/title"));
+		Assert.Equal("Lantern Cafe", Text("Panel Profile/location"));
+		Assert.Equal("9", Text("BoardsCleared"));
+		Assert.Equal("1210", Text("rating"));
+		Assert.Equal("Level: 4", Text("battleLevel"));
+		Assert.Equal("40/200", Text("battleProgress"));
 		Harness.RunFor(0.5f);
 		Assert.Null(Commands.Find("Panel Profile/AvatarButton"));
 		Assert.Null(Commands.Find("activeItemsGrid"));
@@ -306,7 +289,7 @@ public class AvatarTests
 		Tap("Profile");
 		Harness.RunUntil(() => Commands.Find("activeItemsGrid/noActivePrefab") != null);
 		Harness.RunFor(0.5f);
-		Assert.Equal("No active items", Label("activeItemsGrid/noActivePrefab"));
+		Assert.Equal("No active items", Text("activeItemsGrid/noActivePrefab"));
 		Assert.Null(Commands.Find("activeItemsGrid/activeItemPrefab"));
 	}
 
@@ -314,19 +297,19 @@ public class AvatarTests
 	public void ATitleChosenSendsChangeTitleAndShowsOnTheProfile()
 	{
 		OpenTitles();
-		Assert.Equal("Novice Hunter", Label("activeTitle"));
+		Assert.Equal("Novice Hunter", Text("activeTitle"));
 		// The player category first.
-		Assert.Equal("Survivor", Label("grid/titleCell/titleLabel"));
+		Assert.Equal("Survivor", Text("grid/titleCell/titleLabel"));
 
 		Tap("Panel Titles/Categories/Duel");
-		Assert.Equal("Duelist", Label("grid/titleCell/titleLabel"));
+		Assert.Equal("Duelist", Text("grid/titleCell/titleLabel"));
 		Tap("grid/titleCell");
 		Assert.Equal("duelist", Sent("Player", "ChangeTitle").Form["title_id"]);
-		Harness.RunUntil(() => Label("activeTitle") == "Duelist");
+		Harness.RunUntil(() => Text("activeTitle") == "Duelist");
 		Assert.Equal("Duelist", Player.Title.Name);
 
 		Tap("Panel Titles/Back");
-		Harness.RunUntil(() => Label("Panel Profile/title") == "Duelist");
+		Harness.RunUntil(() => Text("Panel Profile/title") == "Duelist");
 		Harness.RunUntil(() => Harness.Find<UITexture>("titleIcon").mainTexture != null && Harness.Find<UITexture>("titleIcon").mainTexture.name == "title_duelist.png");
 	}
 
@@ -337,12 +320,12 @@ public class AvatarTests
 
 		Tap("Panel Titles/Clear");
 		Assert.Equal(string.Empty, Sent("Player", "ChangeTitle").Form["title_id"]);
-		Harness.RunUntil(() => Label("activeTitle") == "No Title");
+		Harness.RunUntil(() => Text("activeTitle") == "No Title");
 		Assert.Equal("iconBlock", Harness.Find<UITexture>("activeIcon").mainTexture.name);
 		Assert.Null(Player.Title);
 
 		Tap("Panel Titles/Back");
-		Harness.RunUntil(() => Commands.Find("Panel Profile/title") != null && Label("Panel Profile/title") == string.Empty);
+		Harness.RunUntil(() => Commands.Find("Panel Profile/title") != null && Text("Panel Profile/title") == string.Empty);
 		Assert.Equal(2, Harness.Calls().FindAll(call => call == "Player/OtherPlayerInfo").Count);
 	}
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Mobage;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The bank, opened from the market's credits button: the currency packs of the table, a purchase through the Mobage
@@ -14,11 +15,6 @@ public class BankTests
 	static void Tap(string name)
 	{
 		Commands.Execute("send \"" + name + "\" OnClick", Harness.RunFor);
-	}
-
-	static string Text(string label)
-	{
-		return Harness.Find<UILabel>(label).text;
 	}
 
 	/// <summary>Signs in, opens the market and taps its credits button; waits for the bank's first tab.</summary>

@@ -3,6 +3,7 @@ using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// Chat from MainScene's chat tab: the preview of the newest global line, the chat panel's list, posting, the channel
@@ -19,18 +20,6 @@ public class ChatTests
 	static void Tap(string name)
 	{
 		Commands.Execute("send \"" + name + "\" OnClick", Harness.RunFor);
-	}
-
-	static string Text(string label)
-	{
-		return Harness.Find<UILabel>(label).text;
-	}
-
-	/// <summary>Shown: active and not parked at y = 2000, where hidden panels wait.</summary>
-	static bool Showing(string panel)
-	{
-		GameObject go = Commands.Find(panel);
-		return go != null && go.transform.localPosition.y == 0f;
 	}
 
 	static List<IReadOnlyDictionary<string, string>> Sent(string method)

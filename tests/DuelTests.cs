@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The duel: from a hunter's popup on the map (Battle) through Duel/EvaluateOpponent to BattleScene, its duel items,
@@ -10,28 +11,9 @@ using Xunit;
 [Collection("Engine")]
 public class DuelTests
 {
-	static string Label(string path)
-	{
-		GameObject go = Commands.Find(path);
-		return go == null ? null : go.GetComponent<UILabel>().text;
-	}
-
 	static void Tap(string path)
 	{
 		Commands.Execute("send \"" + path + "\" OnClick", Harness.RunFor);
-	}
-
-	static List<GameServerRequest> Requests(string service, string method)
-	{
-		List<GameServerRequest> found = new List<GameServerRequest>();
-		foreach (GameServerRequest request in Harness.Server.Requests)
-		{
-			if (request.Service == service && request.Method == method)
-			{
-				found.Add(request);
-			}
-		}
-		return found;
 	}
 
 	static PlayerModel Player
@@ -49,7 +31,7 @@ public class DuelTests
 	{
 		MapTests.OpenMap();
 		Commands.Execute("tap \"" + hunter + "\"", Harness.RunFor);
-		Harness.RunUntil(() => Label("Panel Player Commands/nameLabel") == hunter);
+		Harness.RunUntil(() => Text("Panel Player Commands/nameLabel") == hunter);
 	}
 
 	/// <summary>The player's way into a duel: a tap on Mara Quill on the map, then Battle in her popup.</summary>
@@ -57,7 +39,7 @@ public class DuelTests
 	{
 		OpenPopup("Mara Quill");
 		Tap("commandGrid/battleButton");
-		Harness.RunUntil(() => Loaded("BattleScene") && Label("opponentPanel/playerCash") == "1800");
+		Harness.RunUntil(() => Loaded("BattleScene") && Text("opponentPanel/playerCash") == "1800");
 	}
 
 	/// <summary>The damage effects the replay has put on one side.</summary>
@@ -72,20 +54,20 @@ public class DuelTests
 		OpenDuel();
 
 		Assert.Equal("10003", Requests("Duel", "EvaluateOpponent")[0].Form["opponent_id"]);
-		Assert.Equal("Rowan Vale [5]", Label("playerPanel/playerName"));
-		Assert.Equal("Battle Rating: 1040", Label("playerPanel/playerRating"));
-		Assert.Equal("Haven: 5", Label("havenIcon/havenBonus"));
-		Assert.Equal("Duel Retaliation: 10", Label("retaliationIcon/retaliationBonus"));
-		Assert.Equal("Mara Quill [5]", Label("opponentPanel/playerName"));
-		Assert.Equal("Duelist", Label("opponentPanel/playerTitle"));
-		Assert.Equal("Friends: 4", Label("opponentPanel/playerFriends"));
-		Assert.Equal("", Label("opponentPanel/playerRating"));
-		Assert.Equal("90", Label("opponentPanel/playerAethyr"));
-		Harness.RunUntil(() => Label("playerPanel/playerFriends") == "Friends: 2");
-		Assert.Equal("Spy to determine your chances of winning", Label("opponentPanel/spyInfo"));
+		Assert.Equal("Rowan Vale [5]", Text("playerPanel/playerName"));
+		Assert.Equal("Battle Rating: 1040", Text("playerPanel/playerRating"));
+		Assert.Equal("Haven: 5", Text("havenIcon/havenBonus"));
+		Assert.Equal("Duel Retaliation: 10", Text("retaliationIcon/retaliationBonus"));
+		Assert.Equal("Mara Quill [5]", Text("opponentPanel/playerName"));
+		Assert.Equal("Duelist", Text("opponentPanel/playerTitle"));
+		Assert.Equal("Friends: 4", Text("opponentPanel/playerFriends"));
+		Assert.Equal("", Text("opponentPanel/playerRating"));
+		Assert.Equal("90", Text("opponentPanel/playerAethyr"));
+		Harness.RunUntil(() => Text("playerPanel/playerFriends") == "Friends: 2");
+		Assert.Equal("Spy to determine your chances of winning", Text("opponentPanel/spyInfo"));
 
 		Tap("opponentPanel/spyButton");
-		Assert.Equal("48-68% chance to win", Label("opponentPanel/spyInfo"));
+		Assert.Equal("48-68% chance to win", Text("opponentPanel/spyInfo"));
 		Assert.Null(Commands.Find("opponentPanel/spyButton"));
 
 		Tap("DDBattle/Start");
@@ -94,7 +76,7 @@ public class DuelTests
 		Harness.Frames(1);
 		Assert.True(Commands.Find("DDBattle/opponentRoot").GetComponent<TweenPosition>().enabled);
 		Assert.Equal(0, Hits("playerRoot"));
-		Harness.RunUntil(() => Label("resultsPanel/resultsHeader") != null, 5f);
+		Harness.RunUntil(() => Text("resultsPanel/resultsHeader") != null, 5f);
 
 		GameServerRequest duel = Requests("Duel", "DuelOpponent")[0];
 		Assert.Equal("10003", duel.Form["opponent_id"]);
@@ -102,55 +84,55 @@ public class DuelTests
 		Assert.Equal(3, Hits("opponentRoot"));
 		Assert.Equal(2, Hits("playerRoot"));
 		Assert.False(Commands.Find("DDBattle/opponentRoot").GetComponent<TweenPosition>().enabled);
-		Assert.Equal("Victory!", Label("resultsHeader"));
-		Assert.Equal("Mara Quill", Label("resultsPanel/opponentName"));
-		Assert.Equal("+ 12 Skill", Label("resultsSkill"));
-		Assert.Equal("+ 85", Label("resultsCash"));
-		Assert.Equal("+ 4", Label("resultsAethyr"));
-		Assert.Equal("-8", Label("resultsHealth"));
+		Assert.Equal("Victory!", Text("resultsHeader"));
+		Assert.Equal("Mara Quill", Text("resultsPanel/opponentName"));
+		Assert.Equal("+ 12 Skill", Text("resultsSkill"));
+		Assert.Equal("+ 85", Text("resultsCash"));
+		Assert.Equal("+ 4", Text("resultsAethyr"));
+		Assert.Equal("-8", Text("resultsHealth"));
 
 		Tap("resultsPanel/Finish");
 		Harness.RunUntil(() => Loaded("MainScene") && Commands.Find("Status Bar/growlPanel/skillType") != null);
-		Assert.Equal("77/100", Label("Status Bar/healthLabel"));
-		Assert.Equal("184", Label("Status Bar/aethyrLabel"));
-		Assert.Equal("Battle Skill", Label("skillType/Title"));
+		Assert.Equal("77/100", Text("Status Bar/healthLabel"));
+		Assert.Equal("184", Text("Status Bar/aethyrLabel"));
+		Assert.Equal("Battle Skill", Text("skillType/Title"));
 	}
 
 	[Fact]
 	public void ADuelItemBoughtOrUsedShowsItsBonusAndTheUsedOnesCountDrops()
 	{
 		OpenDuel();
-		Assert.Equal("Equip", Label("Equip/itemButtonText"));
+		Assert.Equal("Equip", Text("Equip/itemButtonText"));
 		Assert.Null(Commands.Find("playerPanel/itemBonus"));
 
 		Tap("playerPanel/Equip");
 		Harness.RunUntil(() => Commands.Find("_itemsGrid/flash_powder") != null);
-		Assert.Equal("[aaaaaa]Stock: 2", Label("smoke_bomb/_cashCost"));
-		Assert.Equal("Use", Label("smoke_bomb/Button/_buttonLabel"));
-		Assert.Equal("+5", Label("smoke_bomb/_itemValue"));
-		Assert.Equal("$80", Label("flash_powder/_cashCost"));
-		Assert.Equal("Buy", Label("flash_powder/Button/_buttonLabel"));
+		Assert.Equal("[aaaaaa]Stock: 2", Text("smoke_bomb/_cashCost"));
+		Assert.Equal("Use", Text("smoke_bomb/Button/_buttonLabel"));
+		Assert.Equal("+5", Text("smoke_bomb/_itemValue"));
+		Assert.Equal("$80", Text("flash_powder/_cashCost"));
+		Assert.Equal("Buy", Text("flash_powder/Button/_buttonLabel"));
 
 		Tap("flash_powder/Button");
-		Harness.RunUntil(() => Label("playerPanel/itemBonus") == "+3");
+		Harness.RunUntil(() => Text("playerPanel/itemBonus") == "+3");
 		GameServerRequest purchase = Requests("Market", "PurchaseItem")[0];
 		Assert.Equal("flash_powder", purchase.Form["item_id"]);
 		Assert.Equal("cash", purchase.Form["currency_id"]);
 		Assert.Null(Commands.Find("Panel Items"));
-		Assert.Equal("Change", Label("Equip/itemButtonText"));
+		Assert.Equal("Change", Text("Equip/itemButtonText"));
 		Harness.RunUntil(() => Harness.Find<UITexture>("playerPanel/itemIcon").mainTexture.name == "itm_flash_powder.png");
 
 		Tap("playerPanel/Equip");
 		Harness.RunUntil(() => Commands.Find("_itemsGrid/smoke_bomb") != null);
 		Tap("smoke_bomb/Button");
-		Harness.RunUntil(() => Label("playerPanel/itemBonus") == "+5");
+		Harness.RunUntil(() => Text("playerPanel/itemBonus") == "+5");
 		Assert.Single(Requests("Market", "PurchaseItem"));
 
 		Tap("DDBattle/Start");
 		Harness.RunUntil(() => Player.TacticalInventory["smoke_bomb"].Qty == 1);
 		Assert.Equal("smoke_bomb", Requests("Duel", "DuelOpponent")[0].Form["equipped_items"]);
 		Tap("playerPanel/Equip");
-		Harness.RunUntil(() => Label("smoke_bomb/_cashCost") == "[aaaaaa]Stock: 1");
+		Harness.RunUntil(() => Text("smoke_bomb/_cashCost") == "[aaaaaa]Stock: 1");
 	}
 
 	[Fact]
@@ -164,11 +146,11 @@ public class DuelTests
 		Harness.RunUntil(() => Hits("playerRoot") == 1);
 		Tap("DDBattle/skipButton");
 
-		Assert.Equal("Defeat!", Label("resultsHeader"));
-		Assert.Equal("- 40", Label("resultsCash"));
-		Assert.Equal("- 3", Label("resultsAethyr"));
-		Assert.Equal("-20", Label("resultsHealth"));
-		Assert.Equal("+ 2 Skill", Label("resultsSkill"));
+		Assert.Equal("Defeat!", Text("resultsHeader"));
+		Assert.Equal("- 40", Text("resultsCash"));
+		Assert.Equal("- 3", Text("resultsAethyr"));
+		Assert.Equal("-20", Text("resultsHealth"));
+		Assert.Equal("+ 2 Skill", Text("resultsSkill"));
 		Assert.Null(Commands.Find("DDBattle/skipButton"));
 		Harness.RunFor(3f);
 		Assert.True(Hits("playerRoot") + Hits("opponentRoot") < 8);
@@ -189,7 +171,7 @@ public class DuelTests
 	public void HealFromAnAssociatesPopupSendsHealPlayerAndShowsTheirNewHealth()
 	{
 		OpenPopup("Ilsa Marr");
-		Assert.Equal("Health: [ff2f2f]60/110", Label("Panel Player Commands/healthLabel"));
+		Assert.Equal("Health: [ff2f2f]60/110", Text("Panel Player Commands/healthLabel"));
 		// Her popup has asked for the friends list, which holds her too.
 		Harness.RunUntil(() => Commands.Find("commandGrid/removeButton") != null);
 
@@ -197,8 +179,8 @@ public class DuelTests
 		Harness.RunUntil(() => Commands.Find("MessagePopup") != null);
 
 		Assert.Equal("10002", Requests("Player", "HealPlayer")[0].Form["target_id"]);
-		Assert.Equal("Heal", Label("MessagePopup/titleLabel"));
-		string message = Label("MessagePopup/messageLabel");
+		Assert.Equal("Heal", Text("MessagePopup/titleLabel"));
+		string message = Text("MessagePopup/messageLabel");
 		Assert.Contains("You healed [00eeff]Ilsa Marr[ffffff] [6] for [00ff00]25[ffffff] Health.", message);
 		Assert.Contains("has [00ff00]85[ffffff]/[00ff00]110[ffffff] Health.", message);
 		Assert.Contains("awarded [00eeff]5[ffffff] aethyr", message);

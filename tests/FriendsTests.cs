@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// Another player's popup (from a hunter on the map or a friend's cell): add and remove friend, haven invite, hire,
@@ -23,25 +24,6 @@ public class FriendsTests
 		Commands.Execute("send \"" + path + "\" OnClick", Harness.RunFor);
 	}
 
-	static string Label(string path)
-	{
-		GameObject go = Commands.Find(path);
-		return go == null ? null : go.GetComponent<UILabel>().text;
-	}
-
-	static List<GameServerRequest> Requests(string service, string method)
-	{
-		List<GameServerRequest> found = new List<GameServerRequest>();
-		foreach (GameServerRequest request in Harness.Server.Requests)
-		{
-			if (request.Service == service && request.Method == method)
-			{
-				found.Add(request);
-			}
-		}
-		return found;
-	}
-
 	/// <summary>Waits for the nth call of the method (1 = the first) and answers its form.</summary>
 	static IReadOnlyDictionary<string, string> Sent(string service, string method, int nth)
 	{
@@ -53,7 +35,7 @@ public class FriendsTests
 	static string Message()
 	{
 		Harness.RunUntil(() => Commands.Find("MessagePopup") != null);
-		string message = Label("MessagePopup/titleLabel") + ": " + Label("MessagePopup/messageLabel");
+		string message = Text("MessagePopup/titleLabel") + ": " + Text("MessagePopup/messageLabel");
 		Commands.Execute("send MessagePopup OnDismissClick", Harness.RunFor);
 		Harness.RunUntil(() => Commands.Find("MessagePopup") == null);
 		return message;
@@ -64,7 +46,7 @@ public class FriendsTests
 	{
 		MapTests.OpenMap();
 		Commands.Execute("tap \"" + hunter + "\"", Harness.RunFor);
-		Harness.RunUntil(() => Label("Panel Player Commands/nameLabel") == hunter && Requests("Player", "Friends").Count == 1);
+		Harness.RunUntil(() => Text("Panel Player Commands/nameLabel") == hunter && Requests("Player", "Friends").Count == 1);
 		Harness.RunUntil(() => Commands.Find("commandGrid/friendButton") != null || Commands.Find("commandGrid/removeButton") != null);
 	}
 
@@ -80,7 +62,7 @@ public class FriendsTests
 		Tap("Panel Navigation Bar/More");
 		Harness.RunFor(0.5f);
 		Tap("Panel More/Friends");
-		Harness.RunUntil(() => Commands.Find("friendsGrid/Friend Cell") != null && Label("pageCounter") != string.Empty);
+		Harness.RunUntil(() => Commands.Find("friendsGrid/Friend Cell") != null && Text("pageCounter") != string.Empty);
 		Harness.RunFor(0.5f);
 	}
 
@@ -88,9 +70,9 @@ public class FriendsTests
 	public void AddFriendInAHuntersPopupSendsTheirIdAndTurnsToRemoveWhichSendsRemoveFriend()
 	{
 		OpenPopup("Mara Quill");
-		Assert.Equal("Level 5", Label("Panel Player Commands/levelLabel"));
-		Assert.Equal("Duelist", Label("Panel Player Commands/titleLabel"));
-		Assert.Equal(string.Empty, Label("Panel Player Commands/havenLabel"));
+		Assert.Equal("Level 5", Text("Panel Player Commands/levelLabel"));
+		Assert.Equal("Duelist", Text("Panel Player Commands/titleLabel"));
+		Assert.Equal(string.Empty, Text("Panel Player Commands/havenLabel"));
 		// Not on the friends page.
 		Assert.Null(Commands.Find("commandGrid/removeButton"));
 
@@ -111,8 +93,8 @@ public class FriendsTests
 	{
 		OpenPopup("Ilsa Marr");
 
-		Assert.Equal("Lantern Cafe", Label("Panel Player Commands/havenLabel"));
-		Assert.Equal("Survivor", Label("Panel Player Commands/titleLabel"));
+		Assert.Equal("Lantern Cafe", Text("Panel Player Commands/havenLabel"));
+		Assert.Equal("Survivor", Text("Panel Player Commands/titleLabel"));
 		Assert.NotNull(Commands.Find("commandGrid/removeButton"));
 		Assert.Null(Commands.Find("commandGrid/friendButton"));
 	}
@@ -131,11 +113,11 @@ public class FriendsTests
 	public void HireSendsHireAllyOnlyOnceConfirmedAndTheCashComesBack()
 	{
 		OpenPopup("Mara Quill");
-		Assert.Equal("$140", Label("commandGrid/hireButton/hireCost"));
+		Assert.Equal("$140", Text("commandGrid/hireButton/hireCost"));
 
 		Tap("commandGrid/hireButton");
 		Harness.RunUntil(() => Commands.Find("ConfirmPopup") != null);
-		Assert.Equal("Hire this hunter as your ally?", Label("ConfirmPopup/messageLabel"));
+		Assert.Equal("Hire this hunter as your ally?", Text("ConfirmPopup/messageLabel"));
 		Commands.Execute("send ConfirmPopup OnDismissClick", Harness.RunFor);
 		Harness.RunFor(1f);
 		Assert.Empty(Requests("Player", "HireAlly"));
@@ -154,7 +136,7 @@ public class FriendsTests
 		OpenPopup("Ilsa Marr");
 
 		Tap("commandGrid/profileButton");
-		Harness.RunUntil(() => Label("Panel Profile/nameLbl") == "Ilsa Marr");
+		Harness.RunUntil(() => Text("Panel Profile/nameLbl") == "Ilsa Marr");
 		Assert.Equal("10002", Requests("Player", "OtherPlayerInfo")[1].Form["user_id"]);
 		Harness.RunUntil(() => Commands.Find("Panel Player Commands") == null);
 	}
@@ -164,22 +146,22 @@ public class FriendsTests
 	{
 		OpenFriends();
 
-		Assert.Equal("2 Friends", Label("numFriends"));
-		Assert.Equal("10001", Label("yourFriendCode"));
-		Assert.Equal("Page 1 / 1", Label("pageCounter"));
-		Assert.Equal("Ilsa Marr [6] ", Label("Friend Cell/topLabel"));
-		Assert.Equal("Lantern Cafe", Label("Friend Cell/middleLabel"));
-		Assert.Equal("Health: [ff2f2f]60/110", Label("Friend Cell/bottomLabel"));
-		Assert.Equal("Tobias Wren [4] ", Label("topLabel#2"));
-		Assert.Equal("Rift Walker", Label("titleLabel#2"));
+		Assert.Equal("2 Friends", Text("numFriends"));
+		Assert.Equal("10001", Text("yourFriendCode"));
+		Assert.Equal("Page 1 / 1", Text("pageCounter"));
+		Assert.Equal("Ilsa Marr [6] ", Text("Friend Cell/topLabel"));
+		Assert.Equal("Lantern Cafe", Text("Friend Cell/middleLabel"));
+		Assert.Equal("Health: [ff2f2f]60/110", Text("Friend Cell/bottomLabel"));
+		Assert.Equal("Tobias Wren [4] ", Text("topLabel#2"));
+		Assert.Equal("Rift Walker", Text("titleLabel#2"));
 		IReadOnlyDictionary<string, string> form = Sent("Player", "Friends", 1);
 		Assert.Equal(string.Empty, form["filter"]);
 		Assert.Equal("0", form["index"]);
 		Assert.Equal("10", form["count"]);
 
 		Tap("arrow#2");
-		Harness.RunUntil(() => Label("Panel Player Commands/nameLabel") == "Tobias Wren" && Commands.Find("commandGrid/removeButton") != null);
-		Assert.Equal("Level 4", Label("Panel Player Commands/levelLabel"));
+		Harness.RunUntil(() => Text("Panel Player Commands/nameLabel") == "Tobias Wren" && Commands.Find("commandGrid/removeButton") != null);
+		Assert.Equal("Level 4", Text("Panel Player Commands/levelLabel"));
 		// Tobias has no haven, the player has one: the invite is offered; no duel from a list.
 		Assert.NotNull(Commands.Find("commandGrid/havenButton"));
 		Assert.Null(Commands.Find("commandGrid/battleButton"));
@@ -189,13 +171,13 @@ public class FriendsTests
 	public void TheFriendsPagesGoTenAtATimeAndAFilterOrSearchStartsAgainAtPageOne()
 	{
 		OpenFriends(FIRST_PAGE, LAST_PAGE, FIRST_PAGE, LAST_PAGE, FIRST_PAGE);
-		Assert.Equal("Page 1 / 2", Label("pageCounter"));
-		Assert.Equal("12 Friends", Label("numFriends"));
+		Assert.Equal("Page 1 / 2", Text("pageCounter"));
+		Assert.Equal("12 Friends", Text("numFriends"));
 
 		Tap("pageNextBtn");
 		Assert.Equal("10", Sent("Player", "Friends", 2)["index"]);
-		Harness.RunUntil(() => Label("pageCounter") == "Page 2 / 2");
-		Assert.Equal("Pell Dunmore [3] ", Label("Friend Cell/topLabel"));
+		Harness.RunUntil(() => Text("pageCounter") == "Page 2 / 2");
+		Assert.Equal("Pell Dunmore [3] ", Text("Friend Cell/topLabel"));
 		Assert.Null(Commands.Find("Friend Cell#2"));
 		// There is no page after the last.
 		Tap("pageNextBtn");
@@ -206,18 +188,18 @@ public class FriendsTests
 		IReadOnlyDictionary<string, string> online = Sent("Player", "Friends", 3);
 		Assert.Equal("online", online["filter"]);
 		Assert.Equal("0", online["index"]);
-		Harness.RunUntil(() => Label("pageCounter") == "Page 1 / 2");
+		Harness.RunUntil(() => Text("pageCounter") == "Page 1 / 2");
 
 		Tap("pageLastBtn");
 		Assert.Equal("10", Sent("Player", "Friends", 4)["index"]);
-		Harness.RunUntil(() => Label("pageCounter") == "Page 2 / 2");
+		Harness.RunUntil(() => Text("pageCounter") == "Page 2 / 2");
 		Commands.Execute("type searchInput Ilsa", Harness.RunFor);
 		Tap("searchBtn");
 		IReadOnlyDictionary<string, string> search = Sent("Player", "Friends", 5);
 		Assert.Equal("Ilsa", search["like"]);
 		Assert.Equal("online", search["filter"]);
 		Assert.Equal("0", search["index"]);
-		Harness.RunUntil(() => Label("pageCounter") == "Page 1 / 2" && Label("Friend Cell/topLabel") == "Ilsa Marr [6] ");
+		Harness.RunUntil(() => Text("pageCounter") == "Page 1 / 2" && Text("Friend Cell/topLabel") == "Ilsa Marr [6] ");
 	}
 
 	[Fact]
@@ -225,7 +207,7 @@ public class FriendsTests
 	{
 		OpenFriends(FIRST_PAGE, LAST_PAGE, FIRST_PAGE);
 		Tap("pageNextBtn");
-		Harness.RunUntil(() => Label("pageCounter") == "Page 2 / 2");
+		Harness.RunUntil(() => Text("pageCounter") == "Page 2 / 2");
 
 		Tap("addFriendBtn");
 		Harness.RunFor(1f);
@@ -237,6 +219,6 @@ public class FriendsTests
 		Assert.Equal("Added Friend: Mara Quill", Message());
 		Assert.Equal(string.Empty, Harness.Find<UIInput>("friendCodeInput").text);
 		Assert.Equal("0", Sent("Player", "Friends", 3)["index"]);
-		Harness.RunUntil(() => Label("pageCounter") == "Page 1 / 2" && Label("Friend Cell/topLabel") == "Ilsa Marr [6] ");
+		Harness.RunUntil(() => Text("pageCounter") == "Page 1 / 2" && Text("Friend Cell/topLabel") == "Ilsa Marr [6] ");
 	}
 }

@@ -147,6 +147,47 @@ public static class Harness
 		return calls;
 	}
 
+	/// <summary>A tap on the button at the path, as the host's send OnClick.</summary>
+	public static void Tap(string path)
+	{
+		Commands.Execute("send \"" + path + "\" OnClick", RunFor);
+	}
+
+	/// <summary>The text of the label at the path, or null when there is none.</summary>
+	public static string Text(string path)
+	{
+		GameObject go = Commands.Find(path);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+
+	/// <summary>A panel on the screen: active and not parked at y = 2000, where hidden panels wait.</summary>
+	public static bool Showing(string panel)
+	{
+		GameObject go = Commands.Find(panel);
+		return go != null && go.transform.localPosition.y == 0f;
+	}
+
+	/// <summary>Each call of the service's method that reached the stand-in, in order.</summary>
+	public static List<GameServerRequest> Requests(string service, string method)
+	{
+		List<GameServerRequest> found = new List<GameServerRequest>();
+		foreach (GameServerRequest request in Server.Requests)
+		{
+			if (request.Service == service && request.Method == method)
+			{
+				found.Add(request);
+			}
+		}
+		return found;
+	}
+
+	/// <summary>The last call of the service's method that reached the stand-in, or null.</summary>
+	public static GameServerRequest Last(string service, string method)
+	{
+		List<GameServerRequest> found = Requests(service, method);
+		return found.Count > 0 ? found[found.Count - 1] : null;
+	}
+
 	public static T Find<T>(string name) where T : Component
 	{
 		return Commands.Find(name).GetComponent<T>();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// Havens from the More menu's haven button: the search (nearby and by name), a haven's view (members page by page,
@@ -18,36 +19,11 @@ public class HavensTests
 		Commands.Execute("send \"" + path + "\" OnClick", Harness.RunFor);
 	}
 
-	static string Label(string path)
-	{
-		GameObject go = Commands.Find(path);
-		return go == null ? null : go.GetComponent<UILabel>().text;
-	}
-
-	static List<GameServerRequest> Requests(string service, string method)
-	{
-		List<GameServerRequest> found = new List<GameServerRequest>();
-		foreach (GameServerRequest request in Harness.Server.Requests)
-		{
-			if (request.Service == service && request.Method == method)
-			{
-				found.Add(request);
-			}
-		}
-		return found;
-	}
-
 	/// <summary>Waits for the nth call of the method (1 = the first) and answers its form.</summary>
 	static IReadOnlyDictionary<string, string> Sent(string service, string method, int nth)
 	{
 		Harness.RunUntil(() => Requests(service, method).Count >= nth);
 		return Requests(service, method)[nth - 1].Form;
-	}
-
-	static bool Shown(string panel)
-	{
-		GameObject go = Commands.Find(panel);
-		return go != null && go.transform.localPosition.y == 0f;
 	}
 
 	/// <summary>Signs in and opens the haven search from the More menu, waiting for the nearby havens.</summary>
@@ -64,7 +40,7 @@ public class HavensTests
 	{
 		OpenSearch();
 		Tap("Panel Haven Search/manageButton");
-		Harness.RunUntil(() => Shown("Panel Haven") && Commands.Find("Member Cell") != null);
+		Harness.RunUntil(() => Showing("Panel Haven") && Commands.Find("Member Cell") != null);
 	}
 
 	/// <summary>The player leaves the haven as a LeaveHaven reply says, before any haven screen is opened.</summary>
@@ -83,10 +59,10 @@ public class HavensTests
 		Assert.Equal("45.52", nearby["latitude"]);
 		Assert.Equal("-122.68", nearby["longitude"]);
 		Assert.Equal("", nearby["name"]);
-		Assert.Equal("Lantern Cafe", Label("Haven Cell/nameLabel"));
-		Assert.Equal("2", Label("Haven Cell/membersLabel"));
-		Assert.Equal("Ferryman's Tavern", Label("Haven Cell/nameLabel#2"));
-		Assert.Equal("1", Label("Haven Cell/membersLabel#2"));
+		Assert.Equal("Lantern Cafe", Text("Haven Cell/nameLabel"));
+		Assert.Equal("2", Text("Haven Cell/membersLabel"));
+		Assert.Equal("Ferryman's Tavern", Text("Haven Cell/nameLabel#2"));
+		Assert.Equal("1", Text("Haven Cell/membersLabel#2"));
 		// The player has a haven to manage.
 		Assert.NotNull(Commands.Find("Panel Haven Search/manageButton"));
 
@@ -94,7 +70,7 @@ public class HavensTests
 			"\"member_count\": 1, \"location_id\": 204, \"name\": \"Ferryman's Tavern\"}}}");
 		Commands.Execute("type \"Panel Haven Search/searchInput\" Ferry", Harness.RunFor);
 		Tap("Panel Haven Search/searchButton");
-		Harness.RunUntil(() => Label("Haven Cell/nameLabel") == "Ferryman's Tavern");
+		Harness.RunUntil(() => Text("Haven Cell/nameLabel") == "Ferryman's Tavern");
 
 		Assert.Equal("Ferry", Sent("Haven", "FindNearby", 2)["name"]);
 		Assert.Null(Commands.Find("Haven Cell#2"));
@@ -106,28 +82,28 @@ public class HavensTests
 		OpenSearch();
 		Harness.Server.SetReply("Haven", "GetInfo", 200, TWELVE_MEMBERS);
 		Tap("Haven Cell#2");
-		Harness.RunUntil(() => Shown("Panel Haven") && Commands.Find("Member Cell") != null);
+		Harness.RunUntil(() => Showing("Panel Haven") && Commands.Find("Member Cell") != null);
 
 		Assert.Equal("302", Sent("Haven", "GetInfo", 1)["haven_id"]);
 		IReadOnlyDictionary<string, string> first = Sent("Haven", "ListMembers", 1);
 		Assert.Equal("302", first["haven_id"]);
 		Assert.Equal("0", first["index"]);
 		Assert.Equal("10", first["count"]);
-		Assert.Equal("Ferryman's Tavern", Label("Panel Haven/havenName"));
-		Assert.Equal("12", Label("Panel Haven/_membersCount"));
-		Assert.Equal("Page 1 / 2", Label("Panel Haven/pageCounter"));
-		Assert.Equal("Rowan Vale [5] ", Label("Member Cell/nameLabel"));
-		Assert.Equal("Ilsa Marr [6] ", Label("Member Cell/nameLabel#2"));
-		Assert.Equal("member", Label("Member Cell/roleLabel#2"));
+		Assert.Equal("Ferryman's Tavern", Text("Panel Haven/havenName"));
+		Assert.Equal("12", Text("Panel Haven/_membersCount"));
+		Assert.Equal("Page 1 / 2", Text("Panel Haven/pageCounter"));
+		Assert.Equal("Rowan Vale [5] ", Text("Member Cell/nameLabel"));
+		Assert.Equal("Ilsa Marr [6] ", Text("Member Cell/nameLabel#2"));
+		Assert.Equal("member", Text("Member Cell/roleLabel#2"));
 		// Another haven than the player's: neither join nor leave.
 		Assert.Null(Commands.Find("Panel Haven/leaveButton"));
 
 		Tap("Panel Haven/upgradesTab");
 		Assert.Null(Commands.Find("membersGrid"));
-		Assert.Equal("Level 2", Label("Upgrade Cell/levelLabel"));
-		Assert.Equal("+10% hunt attack", Label("Upgrade Cell/bonusLabel"));
-		Assert.Equal("10/300", Label("Upgrade Cell/progressLabel"));
-		Assert.Equal("Level 0", Label("Upgrade Cell/levelLabel#2"));
+		Assert.Equal("Level 2", Text("Upgrade Cell/levelLabel"));
+		Assert.Equal("+10% hunt attack", Text("Upgrade Cell/bonusLabel"));
+		Assert.Equal("10/300", Text("Upgrade Cell/progressLabel"));
+		Assert.Equal("Level 0", Text("Upgrade Cell/levelLabel#2"));
 		Assert.Null(Commands.Find("Upgrade Cell/upgradeButton"));
 
 		Tap("Panel Haven/membersTab");
@@ -136,7 +112,7 @@ public class HavensTests
 		Assert.Equal("302", second["haven_id"]);
 		Assert.Equal("10", second["index"]);
 		Assert.Equal("10", second["count"]);
-		Harness.RunUntil(() => Label("Panel Haven/pageCounter") == "Page 2 / 2");
+		Harness.RunUntil(() => Text("Panel Haven/pageCounter") == "Page 2 / 2");
 		// The last page has no next one.
 		Tap("Panel Haven/pageNextBtn");
 		Harness.RunFor(0.5f);
@@ -151,39 +127,39 @@ public class HavensTests
 		Tap("Panel Haven Search/nearbyButton");
 		Harness.RunUntil(() => Requests("Haven", "FindNearby").Count == 2);
 		Tap("Haven Cell#2");
-		Harness.RunUntil(() => Shown("Panel Haven") && Label("Panel Haven/leaveButton/Label") == "Join\nHaven");
+		Harness.RunUntil(() => Showing("Panel Haven") && Text("Panel Haven/leaveButton/Label") == "Join\nHaven");
 
 		Tap("Panel Haven/leaveButton");
-		Harness.RunUntil(() => Shown("Panel Haven Action"));
-		Assert.Equal("Join", Label("Panel Haven Action/actionButton/_actionLabel"));
-		Assert.Equal("Ferryman's Tavern", Label("Panel Haven Action/_havenName"));
-		Assert.Equal("Members: 2", Label("Panel Haven Action/_memberCount"));
-		Assert.Equal("200", Label("_havenFeesObject/_cashCost"));
+		Harness.RunUntil(() => Showing("Panel Haven Action"));
+		Assert.Equal("Join", Text("Panel Haven Action/actionButton/_actionLabel"));
+		Assert.Equal("Ferryman's Tavern", Text("Panel Haven Action/_havenName"));
+		Assert.Equal("Members: 2", Text("Panel Haven Action/_memberCount"));
+		Assert.Equal("200", Text("_havenFeesObject/_cashCost"));
 		Tap("Panel Haven Action/actionButton");
 
 		Assert.Equal("302", Sent("Player", "JoinHaven", 1)["haven_id"]);
 		Harness.RunUntil(() => Commands.Find("Panel Haven Action") == null && Requests("Haven", "GetInfo").Count == 2);
 		Assert.Equal(302, PlayerManager.Instance.CurrentPlayer.Haven.Id);
-		Assert.Equal("Ferryman's Tavern", Label("Panel Haven/havenName"));
-		Assert.Equal("Leave\nHaven", Label("Panel Haven/leaveButton/Label"));
+		Assert.Equal("Ferryman's Tavern", Text("Panel Haven/havenName"));
+		Assert.Equal("Leave\nHaven", Text("Panel Haven/leaveButton/Label"));
 
 		// The haven joined is now the player's: its button resigns from it.
 		Tap("Panel Haven/leaveButton");
-		Harness.RunUntil(() => Shown("Panel Haven Action"));
-		Assert.Equal("Resign", Label("Panel Haven Action/actionButton/_actionLabel"));
+		Harness.RunUntil(() => Showing("Panel Haven Action"));
+		Assert.Equal("Resign", Text("Panel Haven Action/actionButton/_actionLabel"));
 	}
 
 	[Fact]
 	public void LeaveSendsLeaveHavenAndClosesTheHaven()
 	{
 		OpenOwnHaven();
-		Assert.Equal("Lantern Cafe", Label("Panel Haven/havenName"));
-		Assert.Equal("Leave\nHaven", Label("Panel Haven/leaveButton/Label"));
+		Assert.Equal("Lantern Cafe", Text("Panel Haven/havenName"));
+		Assert.Equal("Leave\nHaven", Text("Panel Haven/leaveButton/Label"));
 
 		Tap("Panel Haven/leaveButton");
-		Harness.RunUntil(() => Shown("Panel Haven Action"));
-		Assert.Equal("Resign", Label("Panel Haven Action/actionButton/_actionLabel"));
-		Assert.Equal("Members: 2", Label("Panel Haven Action/_memberCount"));
+		Harness.RunUntil(() => Showing("Panel Haven Action"));
+		Assert.Equal("Resign", Text("Panel Haven Action/actionButton/_actionLabel"));
+		Assert.Equal("Members: 2", Text("Panel Haven Action/_memberCount"));
 		Assert.NotNull(Commands.Find("_memberGrid/Member Icon#2"));
 		Tap("Panel Haven Action/actionButton");
 
@@ -197,15 +173,15 @@ public class HavensTests
 	{
 		OpenOwnHaven();
 		Tap("Panel Haven/upgradesTab");
-		Assert.Equal("20/200", Label("Upgrade Cell/progressLabel"));
+		Assert.Equal("20/200", Text("Upgrade Cell/progressLabel"));
 
 		Tap("Upgrade Cell/upgradeButton");
-		Harness.RunUntil(() => Shown("Panel Haven Upgrade"));
-		Assert.Equal("Upgrade Armory", Label("Panel Haven Upgrade/_upgradeName"));
-		Assert.Equal("Level 1", Label("Panel Haven Upgrade/_level"));
-		Assert.Equal("+10% hunt attack", Label("Panel Haven Upgrade/_bonusEffect"));
-		Assert.Equal("20/200", Label("Panel Haven Upgrade/_progress"));
-		Assert.Equal("2500", Label("Panel Haven Upgrade/_maxCash"));
+		Harness.RunUntil(() => Showing("Panel Haven Upgrade"));
+		Assert.Equal("Upgrade Armory", Text("Panel Haven Upgrade/_upgradeName"));
+		Assert.Equal("Level 1", Text("Panel Haven Upgrade/_level"));
+		Assert.Equal("+10% hunt attack", Text("Panel Haven Upgrade/_bonusEffect"));
+		Assert.Equal("20/200", Text("Panel Haven Upgrade/_progress"));
+		Assert.Equal("2500", Text("Panel Haven Upgrade/_maxCash"));
 		// The suggestion is what the next level still needs.
 		Assert.Equal("180", Harness.Find<UIInput>("Panel Haven Upgrade/_donation").text);
 
@@ -216,7 +192,7 @@ public class HavensTests
 		Assert.Equal("armory", improve["equipment_id"]);
 		Assert.Equal("100", improve["contribution"]);
 		Harness.RunUntil(() => Commands.Find("Panel Haven Upgrade") == null);
-		Assert.Equal("120/200", Label("Upgrade Cell/progressLabel"));
+		Assert.Equal("120/200", Text("Upgrade Cell/progressLabel"));
 		Assert.Equal(2400, PlayerManager.Instance.CurrentPlayer.Cash);
 	}
 
@@ -228,8 +204,8 @@ public class HavensTests
 
 		// The watchtower's next level needs 2960 more, above the player's 2500.
 		Tap("Upgrade Cell/upgradeButton#2");
-		Harness.RunUntil(() => Shown("Panel Haven Upgrade"));
-		Assert.Equal("40/3K", Label("Panel Haven Upgrade/_progress"));
+		Harness.RunUntil(() => Showing("Panel Haven Upgrade"));
+		Assert.Equal("40/3K", Text("Panel Haven Upgrade/_progress"));
 		Commands.Execute("type \"Panel Haven Upgrade/_donation\" 9999", Harness.RunFor);
 		Tap("Panel Haven Upgrade/upgradeButton");
 		IReadOnlyDictionary<string, string> watchtower = Sent("Haven", "Improve", 1);
@@ -239,7 +215,7 @@ public class HavensTests
 
 		// After the first reply the armory's next level needs 80 more, below the cash.
 		Tap("Upgrade Cell/upgradeButton");
-		Harness.RunUntil(() => Shown("Panel Haven Upgrade"));
+		Harness.RunUntil(() => Showing("Panel Haven Upgrade"));
 		Commands.Execute("type \"Panel Haven Upgrade/_donation\" 9999", Harness.RunFor);
 		Tap("Panel Haven Upgrade/upgradeButton");
 		Assert.Equal("80", Sent("Haven", "Improve", 2)["contribution"]);

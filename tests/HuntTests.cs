@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The hunt: HuntScene from the hunt's start (Player/StartHunt) through taps on the weapons, the potion, the monsters'
@@ -78,11 +79,6 @@ public class HuntTests
 			Harness.RunUntil(() => weapon.localScale.x == 0f, 120f);
 		}
 		Harness.RunUntil(() => Last("FinishHunt") != null);
-	}
-
-	static string Text(string path)
-	{
-		return Harness.Find<UILabel>(path).text;
 	}
 
 	[Fact]

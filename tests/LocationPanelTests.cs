@@ -1,34 +1,16 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 [Collection("Engine")]
 public class LocationPanelTests
 {
-	static List<GameServerRequest> Requests(string service, string method)
-	{
-		List<GameServerRequest> found = new List<GameServerRequest>();
-		foreach (GameServerRequest request in Harness.Server.Requests)
-		{
-			if (request.Service == service && request.Method == method)
-			{
-				found.Add(request);
-			}
-		}
-		return found;
-	}
-
-	static string Label(string path)
-	{
-		GameObject go = Commands.Find(path);
-		return go == null ? null : go.GetComponent<UILabel>().text;
-	}
-
 	/// <summary>Taps the place on the board and waits for its location panel.</summary>
 	static void OpenLocation(string name)
 	{
 		Commands.Execute("tap \"" + name + "\"", Harness.RunFor);
-		Harness.RunUntil(() => Label("Panel Location/locationName") == name);
+		Harness.RunUntil(() => Text("Panel Location/locationName") == name);
 	}
 
 	static void Tap(string path)
@@ -84,8 +66,8 @@ public class LocationPanelTests
 	{
 		MapTests.OpenMap();
 		OpenLocation("Ferryman's Tavern");
-		Assert.Equal("Investigate", Label("customButton/customButtonTitle"));
-		Assert.Equal("Bar", Label("Panel Location/locationType"));
+		Assert.Equal("Investigate", Text("customButton/customButtonTitle"));
+		Assert.Equal("Bar", Text("Panel Location/locationType"));
 
 		Tap("eventSection/customButton");
 		Harness.RunUntil(() => Requests("Gameplay", "ActivityResponse").Count == 1);
@@ -101,7 +83,7 @@ public class LocationPanelTests
 	{
 		MapTests.OpenMap();
 		OpenLocation("Copperleaf Museum");
-		Assert.Equal("Museum", Label("Panel Location/locationType"));
+		Assert.Equal("Museum", Text("Panel Location/locationType"));
 		Harness.RunUntil(() => Requests("Gameplay", "ActivityResponse").Count > 0);
 		Harness.RunFor(1f);
 
@@ -124,16 +106,16 @@ public class LocationPanelTests
 		Harness.RunUntil(() => player.Haven == null);
 
 		OpenLocation("Juniper Park");
-		Assert.Equal("Establish", Label("havenButton/havenSubLabel"));
+		Assert.Equal("Establish", Text("havenButton/havenSubLabel"));
 		Tap("havenSection/havenButton");
 		Harness.RunFor(0.5f);
 		Assert.Null(Commands.Find("Panel Location"));
-		Assert.Equal("Juniper Park", Label("Panel Haven Action/_havenName"));
-		Assert.Equal("Create", Label("actionButton/_actionLabel"));
-		Assert.Equal("30", Label("_havenFeesObject/_cashCost"));
+		Assert.Equal("Juniper Park", Text("Panel Haven Action/_havenName"));
+		Assert.Equal("Create", Text("actionButton/_actionLabel"));
+		Assert.Equal("30", Text("_havenFeesObject/_cashCost"));
 
 		Tap("Panel Haven Action/actionButton");
-		Harness.RunUntil(() => Label("Panel Haven/havenName") == "Juniper Park");
+		Harness.RunUntil(() => Text("Panel Haven/havenName") == "Juniper Park");
 
 		Assert.Equal("202", Requests("Location", "EstablishHaven")[0].Form["location_id"]);
 		Assert.Equal(303, player.Haven.Id);
@@ -147,14 +129,14 @@ public class LocationPanelTests
 	{
 		MapTests.OpenMap();
 		OpenLocation("Lantern Cafe");
-		Assert.Equal("Manage", Label("havenButton/havenSubLabel"));
+		Assert.Equal("Manage", Text("havenButton/havenSubLabel"));
 		Tap("Panel Location/Close");
 		Harness.RunFor(1f);
 
 		OpenLocation("Ferryman's Tavern");
-		Assert.Equal("View", Label("havenButton/havenSubLabel"));
+		Assert.Equal("View", Text("havenButton/havenSubLabel"));
 		Tap("havenSection/havenButton");
-		Harness.RunUntil(() => Label("Panel Haven/havenName") == "Ferryman's Tavern");
+		Harness.RunUntil(() => Text("Panel Haven/havenName") == "Ferryman's Tavern");
 
 		Assert.Equal("302", Requests("Haven", "GetInfo")[0].Form["haven_id"]);
 		Assert.Null(Commands.Find("Panel Location"));
@@ -166,8 +148,8 @@ public class LocationPanelTests
 		MapTests.OpenMap();
 
 		Commands.Execute("tap \"Mara Quill\"", Harness.RunFor);
-		Harness.RunUntil(() => Label("Panel Player Commands/nameLabel") == "Mara Quill");
-		Assert.Equal("Level 5", Label("Panel Player Commands/levelLabel"));
+		Harness.RunUntil(() => Text("Panel Player Commands/nameLabel") == "Mara Quill");
+		Assert.Equal("Level 5", Text("Panel Player Commands/levelLabel"));
 		Assert.Equal("10003", Requests("Player", "OtherPlayerInfo")[0].Form["user_id"]);
 		// A duellist of a level that may be fought, outside the player's haven.
 		Assert.NotNull(Commands.Find("commandGrid/battleButton"));
@@ -177,8 +159,8 @@ public class LocationPanelTests
 		Harness.RunFor(1f);
 
 		Commands.Execute("tap \"Ilsa Marr\"", Harness.RunFor);
-		Harness.RunUntil(() => Label("Panel Player Commands/nameLabel") == "Ilsa Marr");
-		Assert.Equal("Level 6", Label("Panel Player Commands/levelLabel"));
+		Harness.RunUntil(() => Text("Panel Player Commands/nameLabel") == "Ilsa Marr");
+		Assert.Equal("Level 6", Text("Panel Player Commands/levelLabel"));
 		// An associate in the player's own haven.
 		Assert.NotNull(Commands.Find("commandGrid/healButton"));
 		Assert.Null(Commands.Find("commandGrid/battleButton"));
@@ -192,20 +174,20 @@ public class LocationPanelTests
 		Tap("Panel Navigation Bar/More");
 		Tap("Panel More/Faction");
 		Harness.RunFor(0.5f);
-		Assert.Equal("Leave", Label("knightsTemplarFactionBtn/knightsTemplarFactionLabel"));
-		Assert.Equal("Join", Label("umberWulfFactionBtn/umberWulfFactionLabel"));
+		Assert.Equal("Leave", Text("knightsTemplarFactionBtn/knightsTemplarFactionLabel"));
+		Assert.Equal("Join", Text("umberWulfFactionBtn/umberWulfFactionLabel"));
 		Assert.Contains("umberWulfFaction texture=faction_umberwulf", Commands.Show());
 
 		Tap("Panel Faction/umberWulfFactionBtn");
 		Tap("changePanel/changeBtn");
-		Harness.RunUntil(() => Label("umberWulfFactionBtn/umberWulfFactionLabel") == "Leave");
+		Harness.RunUntil(() => Text("umberWulfFactionBtn/umberWulfFactionLabel") == "Leave");
 		Assert.Equal("UMBR", Requests("Player", "ChangeFaction")[0].Form["faction_id"]);
-		Assert.Equal("Join", Label("knightsTemplarFactionBtn/knightsTemplarFactionLabel"));
+		Assert.Equal("Join", Text("knightsTemplarFactionBtn/knightsTemplarFactionLabel"));
 		Assert.Null(Commands.Find("changePanel"));
 
 		Tap("Panel Faction/umberWulfFactionBtn");
 		Tap("leavePanel/leaveBtn");
-		Harness.RunUntil(() => Requests("Player", "ChangeFaction").Count == 2 && Label("umberWulfFactionBtn/umberWulfFactionLabel") == "Join");
+		Harness.RunUntil(() => Requests("Player", "ChangeFaction").Count == 2 && Text("umberWulfFactionBtn/umberWulfFactionLabel") == "Join");
 		Assert.Equal("NONE", Requests("Player", "ChangeFaction")[1].Form["faction_id"]);
 		Assert.Equal(FactionType.NONE, PlayerManager.Instance.CurrentPlayer.Faction);
 	}

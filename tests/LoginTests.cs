@@ -1,23 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 [Collection("Engine")]
 public class LoginTests
 {
-	static GameServerRequest Last(string service, string method)
-	{
-		GameServerRequest last = null;
-		foreach (GameServerRequest request in Harness.Server.Requests)
-		{
-			if (request.Service == service && request.Method == method)
-			{
-				last = request;
-			}
-		}
-		return last;
-	}
-
 	[Fact]
 	public void ReturningPlayerSignsInAndSeesTheirStatsInMainScene()
 	{

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 [Collection("Engine")]
 public class MapTests
@@ -28,19 +29,6 @@ public class MapTests
 		Harness.SignIn();
 		Commands.Execute("send Map OnClick", Harness.RunFor);
 		Harness.RunUntil(() => Commands.Find("Juniper Park") != null);
-	}
-
-	static List<GameServerRequest> Requests(string service, string method)
-	{
-		List<GameServerRequest> found = new List<GameServerRequest>();
-		foreach (GameServerRequest request in Harness.Server.Requests)
-		{
-			if (request.Service == service && request.Method == method)
-			{
-				found.Add(request);
-			}
-		}
-		return found;
 	}
 
 	static Transform Board

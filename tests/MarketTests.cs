@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The market from MainScene's Market tab: the item lists by category, buying, repairing, upgrading, repair all, using,
@@ -34,11 +35,6 @@ public class MarketTests
 		Harness.RunUntil(() => Commands.Find("itemGrid/" + cell) != null);
 		Tap("itemGrid/" + cell);
 		Harness.RunUntil(() => Commands.Find("Panel Item Details") != null && Text("Panel Item Details/title").EndsWith(title));
-	}
-
-	static string Text(string label)
-	{
-		return Harness.Find<UILabel>(label).text;
 	}
 
 	static bool Shown(string name)

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// Missions and the server's mission scripts in MainScene: the list and its badge, a mission's details, claiming
@@ -13,19 +14,6 @@ public class MissionsTests
 
 	/// <summary>A script of one dialogue line, as any reply may carry it.</summary>
 	const string ONE_LINE_SCRIPT = "\"script\": [{\"op\": \"dialogue\", \"data\": [{\"character\": \"narrator\", \"text\": \"The mill is quiet.\"}]}]";
-
-	static GameServerRequest Last(string service, string method)
-	{
-		GameServerRequest last = null;
-		foreach (GameServerRequest request in Harness.Server.Requests)
-		{
-			if (request.Service == service && request.Method == method)
-			{
-				last = request;
-			}
-		}
-		return last;
-	}
 
 	static MissionManager Missions
 	{

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The news tab (DDNewsRoot): the stand-in's Player/GetMessages listed one cell per message, the cell chosen by the
@@ -18,11 +19,6 @@ public class NewsTests
 		Commands.Execute("send \"" + name + "\" OnClick", Harness.RunFor);
 	}
 
-	static string Text(string label)
-	{
-		return Harness.Find<UILabel>(label).text;
-	}
-
 	static Transform Grid()
 	{
 		return Commands.Find("Panel News/newsScrollPanel/ScrollGrid").transform;
@@ -34,13 +30,6 @@ public class NewsTests
 		Harness.SignIn();
 		Harness.RunUntil(() => Commands.Find("ScrollGrid/N012") != null);
 		Harness.Frames(2);
-	}
-
-	/// <summary>A panel in view: active and moved to the origin by the navigation.</summary>
-	static bool Shown(string panel)
-	{
-		GameObject go = Commands.Find(panel);
-		return go != null && go.transform.localPosition.y == 0f;
 	}
 
 	/// <summary>The form values of each call of the service's method that reached the stand-in, in order.</summary>
@@ -138,14 +127,14 @@ public class NewsTests
 		Harness.Server.SetReply("Haven", "ListMembers", 200, "{" + EPOCH + ", \"content\": {\"matches\": []}}");
 
 		Tap("N010/joinButton");
-		Harness.RunUntil(() => Shown("Panel Haven"));
+		Harness.RunUntil(() => Showing("Panel Haven"));
 		Harness.RunFor(0.5f);
 		Assert.Equal("302", Sent("Haven", "GetInfo")[0]["haven_id"]);
 		Assert.Equal("Ferryman's Tavern", Text("Panel Haven/havenName"));
 		Assert.Equal("Join\nHaven", Text("Panel Haven/leaveButton/Label"));
 
 		Tap("Panel Haven/leaveButton");
-		Harness.RunUntil(() => Shown("Panel Haven Action"));
+		Harness.RunUntil(() => Showing("Panel Haven Action"));
 		Tap("Panel Haven Action/actionButton");
 		Harness.RunUntil(() => Sent("Player", "JoinHaven").Count == 1);
 		Assert.Equal("302", Sent("Player", "JoinHaven")[0]["haven_id"]);
@@ -159,13 +148,13 @@ public class NewsTests
 		OpenNews();
 		// The cell asks for the player's info, and the popup it opens asks again for its own labels.
 		Tap("N011/playerButton");
-		Harness.RunUntil(() => Sent("Player", "OtherPlayerInfo").Count == 2 && Shown("Panel Player Commands"));
+		Harness.RunUntil(() => Sent("Player", "OtherPlayerInfo").Count == 2 && Showing("Panel Player Commands"));
 		Assert.Equal("10004", Sent("Player", "OtherPlayerInfo")[0]["user_id"]);
 
 		Tap("Panel Player Commands/Close");
 		Harness.RunUntil(() => Commands.Find("Panel Player Commands") == null);
 		Tap("N012/playerButton");
-		Harness.RunUntil(() => Sent("Player", "OtherPlayerInfo").Count == 4 && Shown("Panel Player Commands"));
+		Harness.RunUntil(() => Sent("Player", "OtherPlayerInfo").Count == 4 && Showing("Panel Player Commands"));
 		Assert.Equal("10002", Sent("Player", "OtherPlayerInfo")[2]["user_id"]);
 	}
 
@@ -174,9 +163,9 @@ public class NewsTests
 	{
 		OpenNews();
 		Tap("N001");
-		Harness.RunUntil(() => Shown("Panel Bank"));
-		Assert.True(Shown("Panel Market"));
-		Assert.False(Shown("Panel News"));
+		Harness.RunUntil(() => Showing("Panel Bank"));
+		Assert.True(Showing("Panel Market"));
+		Assert.False(Showing("Panel News"));
 	}
 
 	[Fact]
@@ -190,13 +179,13 @@ public class NewsTests
 		Tap("N002");
 		Harness.RunUntil(() => Commands.Find("MessagePopup") != null);
 		Assert.Contains("Mobage: purchase of 1 x credits_small not paid", Harness.Log);
-		Assert.False(Shown("Panel Market"));
+		Assert.False(Showing("Panel Market"));
 
 		Commands.Execute("send MessagePopup OnDismissClick", Harness.RunFor);
 		Tap("N001");
-		Harness.RunUntil(() => Shown("Panel Market"));
+		Harness.RunUntil(() => Showing("Panel Market"));
 		Harness.RunFor(0.5f);
-		Assert.False(Shown("Panel Bank"));
+		Assert.False(Showing("Panel Bank"));
 	}
 
 	[Fact]
@@ -204,7 +193,7 @@ public class NewsTests
 	{
 		OpenNews();
 		Tap("N003/linkButton");
-		Harness.RunUntil(() => Shown("Web View Panel"));
+		Harness.RunUntil(() => Showing("Web View Panel"));
 
 		GameObject page = Harness.Find<DDWebViewRoot>("Web View Panel")._thisWebView;
 		WebViewObject view = page.GetComponent<WebViewObject>();

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The rift: RiftsScene from the rift's start (Player/StartRift) through holding its tears while the spirits swarm,
@@ -25,11 +26,6 @@ public class RiftTests
 	static UISlider Timer
 	{
 		get { return Harness.Find<UISlider>("DDRiftGameRoot/Timer"); }
-	}
-
-	static string Text(string path)
-	{
-		return Harness.Find<UILabel>(path).text;
 	}
 
 	static GameServerRequest Last(string method)

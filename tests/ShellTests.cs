@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// MainScene's shell as the player drives it: the status bar, the panels and the back key, the level-up summary,
@@ -18,18 +19,6 @@ public class ShellTests
 	{
 		Commands.Execute(command, Harness.RunFor);
 		Harness.RunFor(0.5f);
-	}
-
-	/// <summary>Shown: active, not parked at y = 2000 where hidden panels wait.</summary>
-	static bool Showing(string panel)
-	{
-		GameObject go = Commands.Find(panel);
-		return go != null && go.transform.localPosition.y == 0f;
-	}
-
-	static string Text(string path)
-	{
-		return Harness.Find<UILabel>(path).text;
 	}
 
 	/// <summary>A new start of the app that keeps its saved settings, signing in again up to MainScene.</summary>
