@@ -36,15 +36,7 @@ public class BankTests
 
 	static IReadOnlyDictionary<string, string> Sent(string method)
 	{
-		IReadOnlyDictionary<string, string> form = null;
-		foreach (GameServerRequest request in Harness.Server.Requests)
-		{
-			if (request.Service == "Market" && request.Method == method)
-			{
-				form = request.Form;
-			}
-		}
-		return form;
+		return Last("Market", method).Form;
 	}
 
 	[Fact]

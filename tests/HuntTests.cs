@@ -25,15 +25,7 @@ public class HuntTests
 
 	static GameServerRequest Last(string method)
 	{
-		GameServerRequest last = null;
-		foreach (GameServerRequest request in Harness.Server.Requests)
-		{
-			if (request.Service == "Player" && request.Method == method)
-			{
-				last = request;
-			}
-		}
-		return last;
+		return Harness.Last("Player", method);
 	}
 
 	/// <summary>The player's way in: the map, a tap on Juniper Park, its location panel's hunt button.</summary>

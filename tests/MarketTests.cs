@@ -50,15 +50,7 @@ public class MarketTests
 	/// <summary>The form values of the last call of the market's method.</summary>
 	static IReadOnlyDictionary<string, string> Sent(string method)
 	{
-		IReadOnlyDictionary<string, string> form = null;
-		foreach (GameServerRequest request in Harness.Server.Requests)
-		{
-			if (request.Service == "Market" && request.Method == method)
-			{
-				form = request.Form;
-			}
-		}
-		return form;
+		return Last("Market", method).Form;
 	}
 
 	[Fact]

@@ -30,15 +30,7 @@ public class RiftTests
 
 	static GameServerRequest Last(string method)
 	{
-		GameServerRequest last = null;
-		foreach (GameServerRequest request in Harness.Server.Requests)
-		{
-			if (request.Service == "Player" && request.Method == method)
-			{
-				last = request;
-			}
-		}
-		return last;
+		return Harness.Last("Player", method);
 	}
 
 	static int Calls(string call)
