@@ -14,11 +14,6 @@ namespace UnityEngine
 		ReachableViaLocalAreaNetwork = 2
 	}
 
-	public enum RuntimePlatform
-	{
-		Android = 11
-	}
-
 	public static class Application
 	{
 		/// <summary>The folder a run keeps its files in: the setting GAME_DATA_DIR, else run/ under the current folder.</summary>
@@ -39,11 +34,6 @@ namespace UnityEngine
 		public static bool isEditor
 		{
 			get { return false; }
-		}
-
-		public static RuntimePlatform platform
-		{
-			get { return RuntimePlatform.Android; }
 		}
 
 		/// <summary>Reachable unless the setting GAME_NETWORK is "none", as a phone without a signal.</summary>
@@ -112,7 +102,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static int frameCount { get { return Engine.FrameCount; } }
 
 		public static float timeScale
 		{
@@ -154,7 +143,6 @@ namespace UnityEngine
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	/// <summary>The screen of a phone: the setting GAME_SCREEN ("640x960") gives its size.</summary>
@@ -247,9 +235,6 @@ namespace UnityEngine
 	{
 		public float latitude;
 		public float longitude;
-		public float altitude;
-		public float horizontalAccuracy;
-		public double timestamp;
 	}
 
 	/// <summary>The device's position from the setting GAME_LOCATION ("lat,lng"); without it the user has not allowed it.</summary>
@@ -333,10 +318,7 @@ namespace UnityEngine
 
 	public enum DeviceType
 	{
-		Unknown = 0,
-		Handheld = 1,
-		Console = 2,
-		Desktop = 3
+		Handheld = 1
 	}
 
 	public static class SystemInfo
@@ -398,12 +380,6 @@ namespace UnityEngine
 		public static void DeleteKey(string key)
 		{
 			Values.Remove(key);
-			Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
 			Save();
 		}
 

@@ -7,33 +7,15 @@ namespace UnityEngine
 {
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		ARGB4444 = 2,
 		RGB24 = 3,
 		RGBA32 = 4,
 		ARGB32 = 5
-	}
-
-	public enum FilterMode
-	{
-		Point = 0,
-		Bilinear = 1,
-		Trilinear = 2
-	}
-
-	public enum TextureWrapMode
-	{
-		Repeat = 0,
-		Clamp = 1
 	}
 
 	public class Texture : Object
 	{
 		protected int mWidth;
 		protected int mHeight;
-
-		public FilterMode filterMode = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
 
 		public virtual int width
 		{
@@ -102,11 +84,6 @@ namespace UnityEngine
 			{
 				Array.Copy(colors, row * blockWidth, mPixels, (y + row) * mWidth + x, blockWidth);
 			}
-		}
-
-		public void SetPixel(int x, int y, Color color)
-		{
-			mPixels[y * mWidth + x] = color;
 		}
 
 		public void Apply()
@@ -212,19 +189,10 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Shader shader;
-		public Texture mainTexture;
-		public Color color = Color.white;
 
 		public Material(Shader shader)
 		{
 			this.shader = shader;
-		}
-
-		public Material(Material source)
-		{
-			shader = source.shader;
-			mainTexture = source.mainTexture;
-			color = source.color;
 		}
 	}
 
@@ -239,9 +207,6 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f;
-		public bool loop;
-		public bool mute;
 
 		public bool isPlaying { get; private set; }
 
@@ -279,22 +244,11 @@ namespace UnityEngine
 		{
 			get { return false; }
 		}
-
-		public bool Play()
-		{
-			return false;
-		}
-
-		public bool Play(string animation)
-		{
-			return false;
-		}
 	}
 
 	public class ParticleEmitter : Component
 	{
 		public bool enabled = true;
-		public bool emit = true;
 		public float minSize = 0.1f;
 		public float maxSize = 0.1f;
 	}

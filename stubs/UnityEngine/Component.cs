@@ -173,8 +173,6 @@ namespace UnityEngine
 		internal bool mStarted;
 		internal bool mOnEnableSent;
 
-		public bool useGUILayout;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return Engine.StartCoroutine(this, routine, null);
@@ -183,12 +181,7 @@ namespace UnityEngine
 		/// <summary>Started by name: only these can be stopped with StopCoroutine(string).</summary>
 		public Coroutine StartCoroutine(string methodName)
 		{
-			return StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			IEnumerator routine = Engine.InvokeByName(this, methodName, value) as IEnumerator;
+			IEnumerator routine = Engine.InvokeByName(this, methodName, null) as IEnumerator;
 			if (routine == null)
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
@@ -200,11 +193,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName)
 		{
 			Engine.StopCoroutines(this, methodName);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this, null);
 		}
 	}
 

@@ -29,7 +29,7 @@ namespace UnityEngine
 		internal static string sLoadedLevelName = string.Empty;
 
 		/// <summary>The number of frames run so far.</summary>
-		public static int FrameCount { get; private set; }
+		internal static int FrameCount { get; private set; }
 
 		#region registry
 
@@ -70,22 +70,6 @@ namespace UnityEngine
 			{
 				AddSubtree(child, list);
 			}
-		}
-
-		internal static Object FindObjectOfType(Type type)
-		{
-			foreach (GameObject go in LiveObjects())
-			{
-				if (go.activeInHierarchy)
-				{
-					Component c = go.GetComponent(type);
-					if (c != null)
-					{
-						return c;
-					}
-				}
-			}
-			return null;
 		}
 
 		#endregion

@@ -26,14 +26,6 @@ namespace UnityEngine
 		{
 		}
 
-		public GameObject(string name, params Type[] components) : this(name, Engine.IsBuildingAsset)
-		{
-			foreach (Type type in components)
-			{
-				AddComponent(type);
-			}
-		}
-
 		internal GameObject(string name, bool asset)
 		{
 			this.name = name;
@@ -279,11 +271,6 @@ namespace UnityEngine
 		}
 
 		#endregion
-
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
-		}
 
 		/// <summary>
 		/// Finds an active object by name; a name with '/' is a path whose parts are parent and child

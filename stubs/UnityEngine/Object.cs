@@ -19,11 +19,6 @@ namespace UnityEngine
 			set { mName = value; }
 		}
 
-		public int GetInstanceID()
-		{
-			return mInstanceId;
-		}
-
 		#region null semantics
 
 		/// <summary>A destroyed object compares equal to null, as in the engine.</summary>
@@ -72,18 +67,6 @@ namespace UnityEngine
 			return Engine.Clone(original, null);
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object copy = Engine.Clone(original, null);
-			Transform t = copy is GameObject ? ((GameObject)copy).transform : (copy is Component ? ((Component)copy).transform : null);
-			if (t != null)
-			{
-				t.position = position;
-				t.rotation = rotation;
-			}
-			return copy;
-		}
-
 		/// <summary>Destroyed at the end of the frame, or after t seconds.</summary>
 		public static void Destroy(Object obj)
 		{
@@ -119,16 +102,6 @@ namespace UnityEngine
 			{
 				go.transform.root.gameObject.mKeepOnLoad = true;
 			}
-		}
-
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			return Engine.FindObjectOfType(typeof(T)) as T;
-		}
-
-		public static Object FindObjectOfType(Type type)
-		{
-			return Engine.FindObjectOfType(type);
 		}
 
 		#endregion

@@ -11,7 +11,6 @@ namespace UnityEngine
 		public float orthographicSize = 1f;
 		public float depth;
 		public int cullingMask = -1;
-		public Color backgroundColor = Color.black;
 
 		/// <summary>The first active camera tagged MainCamera.</summary>
 		public static Camera main

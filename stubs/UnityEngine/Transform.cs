@@ -131,18 +131,6 @@ namespace UnityEngine
 			return Find(name);
 		}
 
-		public bool IsChildOf(Transform other)
-		{
-			for (Transform t = this; t != null; t = t.mParent)
-			{
-				if (t == other)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return new List<Transform>(mChildren).GetEnumerator();
@@ -176,21 +164,9 @@ namespace UnityEngine
 			set { localPosition = mParent != null ? mParent.InverseTransformPoint(value) : value; }
 		}
 
-		public Quaternion rotation
-		{
-			get { return mParent != null ? mParent.rotation * mLocalRotation : mLocalRotation; }
-			set { localRotation = mParent != null ? Inverse(mParent.rotation) * value : value; }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return mParent != null ? Vector3.Scale(mParent.lossyScale, localScale) : localScale; }
-		}
-
-		public Vector3 eulerAngles
-		{
-			get { return mParent != null ? mParent.eulerAngles + mLocalEuler : mLocalEuler; }
-			set { localEulerAngles = mParent != null ? value - mParent.eulerAngles : value; }
 		}
 
 		#endregion
