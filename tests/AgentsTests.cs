@@ -12,12 +12,6 @@ public class AgentsTests
 		Commands.Execute("send \"" + path + "\" OnClick", Harness.RunFor);
 	}
 
-	static void OpenLocation(string name)
-	{
-		Commands.Execute("tap \"" + name + "\"", Harness.RunFor);
-		Harness.RunUntil(() => Text("Panel Location/locationName") == name);
-	}
-
 	/// <summary>Waits for the screen, and a little more: its buttons listen from their Start, a frame after they appear.</summary>
 	static void WaitFor(Func<bool> shown)
 	{
@@ -57,7 +51,7 @@ public class AgentsTests
 	public void HiringAtALocationWithoutAnAgentAssignsAFreeAgentThereAndItsAgentButtonThenManagesIt()
 	{
 		MapTests.OpenMap();
-		OpenLocation("Lantern Cafe");
+		LocationPanelTests.OpenLocation("Lantern Cafe");
 		Tap("Panel Location/agentButton");
 		WaitFor(() => Text("Panel Agent Hire/grid/gridCell/nameLbl") != null);
 
@@ -86,7 +80,7 @@ public class AgentsTests
 
 		Tap("Panel Agent Manage/Close");
 		Tap("Panel Agent Hire/Close");
-		OpenLocation("Lantern Cafe");
+		LocationPanelTests.OpenLocation("Lantern Cafe");
 		Tap("Panel Location/agentButton");
 		WaitFor(() => Showing("Panel Agent Manage"));
 

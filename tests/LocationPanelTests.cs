@@ -7,15 +7,10 @@ using static Harness;
 public class LocationPanelTests
 {
 	/// <summary>Taps the place on the board and waits for its location panel.</summary>
-	static void OpenLocation(string name)
+	internal static void OpenLocation(string name)
 	{
 		Commands.Execute("tap \"" + name + "\"", Harness.RunFor);
 		Harness.RunUntil(() => Text("Panel Location/locationName") == name);
-	}
-
-	static void Tap(string path)
-	{
-		Commands.Execute("send \"" + path + "\" OnClick", Harness.RunFor);
 	}
 
 	[Fact]
