@@ -52,21 +52,26 @@ public class HuntTests
 		Players.OnStartHunt -= load;
 	}
 
-	/// <summary>Waits for the weapons of the player's turn and taps the first button.</summary>
-	static void TapWeapon()
+	/// <summary>Waits for the weapons of the player's turn and taps the first button, or the first that shows the named weapon.</summary>
+	static void TapWeapon(string name = null)
 	{
 		Transform weapon = Commands.Find("Weapon0").transform;
 		Harness.RunUntil(() => weapon.localScale.x == 1f, 120f);
-		Commands.Execute("tap Weapon0", Harness.RunFor);
+		int button = 0;
+		while (name != null && Text("Weapon" + button + "/nameLabel") != name)
+		{
+			button++;
+		}
+		Commands.Execute("tap Weapon" + button, Harness.RunFor);
 	}
 
-	/// <summary>Taps a weapon each turn until no monster is left, then waits for the results.</summary>
-	static void FightToTheEnd()
+	/// <summary>Taps a weapon (the named one, if given) each turn until no monster is left, then waits for the results.</summary>
+	static void FightToTheEnd(string name = null)
 	{
 		Transform weapon = Commands.Find("Weapon0").transform;
 		while (Game.monsters.size > 0)
 		{
-			TapWeapon();
+			TapWeapon(name);
 			// The turn goes on once the weapons are put away.
 			Harness.RunUntil(() => weapon.localScale.x == 0f, 120f);
 		}
@@ -129,6 +134,29 @@ public class HuntTests
 		Commands.Execute("send Okay OnClick", Harness.RunFor);
 		Harness.RunUntil(() => Application.loadedLevelName == "MainScene" && !SingletonMonoBehaviour<SceneManager>.Instance.IsLoadingLevel);
 		Assert.Null(Players.CurrentHunt);
+	}
+
+	[Fact]
+	public void AHuntWithAWeaponBoughtInTheMarketReachesItsResults()
+	{
+		Harness.SignIn();
+		Harness.Tap("Market");
+		Harness.RunUntil(() => Commands.Find("itemGrid/(0001)healing_potion") != null);
+		Harness.Tap("Categories/Weapon");
+		Harness.RunUntil(() => Commands.Find("itemGrid/(0003)silver_sabre") != null);
+		Harness.Tap("itemGrid/(0003)silver_sabre");
+		Harness.RunUntil(() => Text("Panel Item Details/title") != null && Text("Panel Item Details/title").EndsWith("Silver Sabre"));
+		Harness.Tap("rightButton");
+		Harness.RunUntil(() => Players.CurrentPlayer.WeaponInventory.ContainsKey("silver_sabre"));
+
+		StartHunt();
+		Random.seed = 7;
+		FightToTheEnd("Silver Sabre");
+		GameServerRequest finish = Last("FinishHunt");
+		Assert.Equal("shade|silver_sabre,ghoul|silver_sabre", finish.Form["killed_monsters"]);
+		Assert.StartsWith("silver_sabre|" + Players.CurrentPlayer.WeaponInventory["silver_sabre"].Condition + ",", finish.Form["damaged_items"]);
+		Assert.True(Players.CurrentPlayer.WeaponInventory["silver_sabre"].Condition < 100);
+		Harness.RunUntil(() => Commands.Show().Contains("_monstersCountLabel \"2\""));
 	}
 
 	[Fact]

@@ -218,7 +218,7 @@ public class RiftTests
 	}
 
 	[Fact]
-	public void TheTimerRunsOnlyInPlayAndItsEndFinishesTheRiftOnce()
+	public void TheTimerRunsOnlyInPlayFasterWhileHeldAndItsEndFinishesTheRiftOnce()
 	{
 		Harness.SignIn();
 		// One tear of full size (0.5) and 40 aethyr, no spirit: 0.5 x RIFT_GAME_TIME_FACTOR 40 = 20 s of game time.
@@ -245,6 +245,16 @@ public class RiftTests
 		Harness.RunFor(1f);
 		Assert.Equal(asked - 1f / duration, Timer.sliderValue, Harness.FRAME / duration);
 		Assert.DoesNotContain("Leave the rift?", Commands.Show());
+
+		// Held, the timer bar runs ten times as fast; let go, at its pace again.
+		float held = Timer.sliderValue;
+		Commands.Execute("send Timer OnPress true", Harness.RunFor);
+		Harness.RunFor(0.5f);
+		Commands.Execute("send Timer OnPress false", Harness.RunFor);
+		Assert.Equal(held - 5f / duration, Timer.sliderValue, 10f * Harness.FRAME / duration);
+		held = Timer.sliderValue;
+		Harness.RunFor(1f);
+		Assert.Equal(held - 1f / duration, Timer.sliderValue, Harness.FRAME / duration);
 
 		// The alert blinks below 20% of the time, faster below 10%.
 		GameObject alert = Commands.Find("DDRiftGameRoot").transform.Find("timerAlert").gameObject;
