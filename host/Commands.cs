@@ -6,11 +6,15 @@ using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// show | send OBJECT MESSAGE [ARG] | tap OBJECT | type OBJECT TEXT | key escape | wait SECONDS | quit.
+/// show | send OBJECT MESSAGE [ARG] | tap OBJECT | doubletap OBJECT | twofingertap OBJECT | drag OBJECT DX DY |
+/// type OBJECT TEXT | key escape | pause | resume | wait SECONDS | quit.
 /// A name with spaces is written in double quotes; a name may be a path of names joined by '/'.
 /// </summary>
 public static class Commands
 {
+	/// <summary>A drag moves the finger over this many frames, then lifts it.</summary>
+	const int DRAG_FRAMES = 10;
+
 	/// <summary>Runs one command line; answers false for quit. wait hands its seconds to runFor.</summary>
 	public static bool Execute(string line, Action<float> runFor)
 	{
@@ -43,8 +47,18 @@ public static class Commands
 			Send(target, words[2], words.Count > 3 ? words[3] : null);
 			break;
 		case "tap":
-			Vector3 point = Camera.main.WorldToScreenPoint(target.transform.position);
-			FingerGestures.Tap(new Vector2(point.x, point.y));
+			FingerGestures.Tap(ScreenPoint(target));
+			break;
+		case "doubletap":
+			FingerGestures.DoubleTap(ScreenPoint(target));
+			break;
+		case "twofingertap":
+			FingerGestures.TwoFingerTap(ScreenPoint(target));
+			break;
+		case "drag":
+			Vector2 from = ScreenPoint(target);
+			Vector2 by = new Vector2(float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
+			FingerGestures.Drag(from, from + by, DRAG_FRAMES);
 			break;
 		case "type":
 			target.GetComponent<UIInput>().Submit(words.Count > 2 ? words[2] : string.Empty);
@@ -52,8 +66,13 @@ public static class Commands
 		case "key":
 			Input.PressKey(KeyCode.Escape);
 			break;
+		case "pause":
+		case "resume":
+			// The player leaves the app and comes back: OnApplicationPause(true), then (false).
+			Engine.QueuePause(words[0] == "pause");
+			break;
 		default:
-			Console.WriteLine("Commands: show, send OBJECT MESSAGE [ARG], tap OBJECT, type OBJECT TEXT, key escape, wait SECONDS, quit");
+			Console.WriteLine("Commands: show, send OBJECT MESSAGE [ARG], tap OBJECT, doubletap OBJECT, twofingertap OBJECT, drag OBJECT DX DY, type OBJECT TEXT, key escape, pause, resume, wait SECONDS, quit");
 			break;
 		}
 		return true;
@@ -80,6 +99,13 @@ public static class Commands
 		{
 			UICamera.Notify(target, message, false);
 		}
+	}
+
+	/// <summary>Where the object stands on the screen, as a finger touches it.</summary>
+	static Vector2 ScreenPoint(GameObject target)
+	{
+		Vector3 point = Camera.main.WorldToScreenPoint(target.transform.position);
+		return new Vector2(point.x, point.y);
 	}
 
 	static List<string> Split(string line)
@@ -222,6 +248,11 @@ public static class Commands
 		if (slider != null)
 		{
 			text.Append(" slider=").Append(slider.sliderValue.ToString("0.##", CultureInfo.InvariantCulture));
+		}
+		if (t.GetComponent<DDMapInput>() != null)
+		{
+			Vector3 p = t.localPosition;
+			text.Append(string.Format(CultureInfo.InvariantCulture, " position=({0:0.#}, {1:0.#}) scale={2:0.###}", p.x, p.y, t.localScale.x));
 		}
 		text.AppendLine();
 		foreach (Transform child in t)

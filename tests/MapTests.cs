@@ -189,47 +189,39 @@ public class MapTests
 		Assert.False(request.Form.ContainsKey("foursquare_data"));
 	}
 
+	/// <summary>A gesture typed as the host takes it, on the board's place on the screen, and the time it takes.</summary>
+	static void Gesture(string gesture, string move = "")
+	{
+		Commands.Execute(gesture + " \"Map Board\" " + move, Harness.RunFor);
+		Harness.RunFor(1f);
+	}
+
 	[Fact]
-	public void FingerDragPansTheBoardWithinItsLimits()
+	public void DragPansAndDoubleAndTwoFingerTapsZoomTheBoardWithinItsLimits()
 	{
 		OpenMap();
 
 		// At scale 0.5 the 3200x2400 board is 1600x1200 on a 640x960 view: x within ±480, y within -240..300.
-		FingerGestures.Drag(new Vector2(100f, 200f), new Vector2(140f, 230f), 4);
-		Harness.RunFor(0.5f);
+		Gesture("drag", "40 30");
 		Assert.Equal(new Vector3(40f, 30f, 50f), Board.localPosition);
-
-		FingerGestures.Drag(new Vector2(100f, 200f), new Vector2(1100f, 900f), 10);
-		Harness.RunFor(1f);
+		Assert.Contains("Map Board position=(40, 30) scale=0.5", Commands.Show());
+		Gesture("drag", "1000 700");
 		Assert.Equal(new Vector3(480f, 300f, 50f), Board.localPosition);
-
-		FingerGestures.Drag(new Vector2(500f, 700f), new Vector2(-1500f, -900f), 10);
-		Harness.RunFor(1f);
+		Gesture("drag", "-2000 -1600");
 		Assert.Equal(new Vector3(-480f, -240f, 50f), Board.localPosition);
 		Assert.Equal(Board.localPosition, LocationManager.Instance.CurrentMapPosition);
-	}
 
-	[Fact]
-	public void DoubleTapZoomsInAndTwoFingerTapZoomsOutWithinTheScaleLimits()
-	{
-		OpenMap();
-		Vector2 point = new Vector2(300f, 450f);
-
-		FingerGestures.DoubleTap(point);
-		Harness.RunFor(0.5f);
+		// A double tap zooms in by half up to 1.5, a two-finger tap out down to 0.25.
+		Gesture("doubletap");
 		Assert.Equal(0.75f, Board.localScale.x, 3);
-
 		for (int i = 0; i < 3; i++)
 		{
-			FingerGestures.DoubleTap(point);
-			Harness.RunFor(0.5f);
+			Gesture("doubletap");
 		}
 		Assert.Equal(1.5f, Board.localScale.x, 3);
-
 		for (int i = 0; i < 5; i++)
 		{
-			FingerGestures.TwoFingerTap(point);
-			Harness.RunFor(0.5f);
+			Gesture("twofingertap");
 		}
 		Assert.Equal(0.25f, Board.localScale.x, 3);
 	}

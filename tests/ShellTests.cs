@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using static Harness;
@@ -273,12 +274,12 @@ public class ShellTests
 	}
 
 	[Fact]
-	public void PausingTheGameSchedulesTheThreeAndSevenDayReminders()
+	public void PausingSchedulesTheRemindersAndResumingChecksTheTablesAndStats()
 	{
 		Harness.SignIn();
 		int threeDays = PlayerPrefs.GetInt("Notification_ThreeDayIdle");
 
-		Engine.SendPause(true);
+		Tap("pause");
 		EtceteraAndroid.Notification three = Scheduled(PlayerPrefs.GetInt("Notification_ThreeDayIdle"));
 		EtceteraAndroid.Notification seven = Scheduled(PlayerPrefs.GetInt("Notification_SevenDayIdle"));
 		Assert.Equal(3L * 24 * 3600, three.secondsFromNow);
@@ -289,7 +290,13 @@ public class ShellTests
 		Assert.Null(Scheduled(threeDays));
 		// Energy is not full (20/25): a reminder in 5 × ENERGY_REGEN_RATE (180) seconds.
 		Assert.Equal(900L, Scheduled(PlayerPrefs.GetInt("Notification_FullEnergy")).secondsFromNow);
-		Engine.SendPause(false);
+		Assert.Contains("Etcetera: notification " + threeDays + " cancelled", Harness.Log);
+
+		// Back in the game, the tables are checked and the stats synced again.
+		int calls = Harness.Calls().Count;
+		Func<List<string>> resumed = () => Harness.Calls().GetRange(calls, Harness.Calls().Count - calls);
+		Tap("resume");
+		Harness.RunUntil(() => resumed().Contains("Gameplay/CheckTableVersion") && resumed().Contains("Player/RefreshStats"));
 	}
 
 	static EtceteraAndroid.Notification Scheduled(int id)

@@ -1,4 +1,4 @@
-// Stand-in for the Prime31 Etcetera plug-in for Android (EtceteraAndroid): logs the review prompt and keeps the notifications.
+// Stand-in for the Prime31 Etcetera plug-in for Android (EtceteraAndroid): logs the review prompt and keeps and logs the notifications.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -44,5 +44,6 @@ public static class EtceteraAndroid
 	public static void cancelNotification(int notificationId)
 	{
 		ScheduledNotifications.RemoveAll(n => n.id == notificationId);
+		Debug.Log("Etcetera: notification " + notificationId + " cancelled");
 	}
 }
