@@ -242,20 +242,19 @@ public class AvatarTests
 		OpenProfile();
 		DDProfile profile = Harness.Find<DDProfile>("Panel Profile");
 		Tap("Map");
-		Harness.Server.SetReply("Player", "OtherPlayerInfo", 200, "{\"success\": true, \"system_epoch\": \"2026-01-01 00:00:00\", \"content\": {\"user_id\": \"{user_id}\", \"fame\": 300, \"battles_total\": 20, \"battles_won\": 15, \"boards_cleared\": 9, \"cvc_rating\": 1210, \"skills\": {\"duel\": {\"level\": 4, \"xp\": 400, \"description\": \"+4% duel attack\"}}}}");
 
-		// As the player commands popup opens it: the player first, then the panel.
+		// As the player commands popup opens it: the player first, then the panel. Her figures are her own.
 		profile.SetPlayer(BaseModelResponse<PlayerModel>.Get(10002));
 		NavigationPanel.Navigate(profile.GetComponent<UIPanel>(), NavigationButton.NavigationType.SwitchToPanel);
-		Harness.RunUntil(() => Text("Panel Profile/nameLbl") == "Ilsa Marr" && Text("battlesWon") == "15/20");
+		Harness.RunUntil(() => Text("Panel Profile/nameLbl") == "Ilsa Marr" && Text("battlesWon") == "8/12");
 
 		Assert.Equal("10002", Last("Player", "OtherPlayerInfo").Form["user_id"]);
 		Assert.Equal("Survivor", Text("Panel Profile/title"));
 		Assert.Equal("Lantern Cafe", Text("Panel Profile/location"));
-		Assert.Equal("9", Text("BoardsCleared"));
-		Assert.Equal("1210", Text("rating"));
-		Assert.Equal("Level: 4", Text("battleLevel"));
-		Assert.Equal("40/200", Text("battleProgress"));
+		Assert.Equal("5", Text("BoardsCleared"));
+		Assert.Equal("1120", Text("rating"));
+		Assert.Equal("Level: 3", Text("battleLevel"));
+		Assert.Equal("10/160", Text("battleProgress"));
 		Harness.RunFor(0.5f);
 		Assert.Null(Commands.Find("Panel Profile/AvatarButton"));
 		Assert.Null(Commands.Find("activeItemsGrid"));

@@ -133,8 +133,9 @@ public class HavensTests
 		Harness.RunUntil(() => Showing("Panel Haven Action"));
 		Assert.Equal("Join", Text("Panel Haven Action/actionButton/_actionLabel"));
 		Assert.Equal("Ferryman's Tavern", Text("Panel Haven Action/_havenName"));
-		Assert.Equal("Members: 2", Text("Panel Haven Action/_memberCount"));
-		Assert.Equal("200", Text("_havenFeesObject/_cashCost"));
+		// Haven 302's own figures: one member, a fee of 120 cash.
+		Assert.Equal("Members: 1", Text("Panel Haven Action/_memberCount"));
+		Assert.Equal("120", Text("_havenFeesObject/_cashCost"));
 		Tap("Panel Haven Action/actionButton");
 
 		Assert.Equal("302", Sent("Player", "JoinHaven", 1)["haven_id"]);

@@ -150,6 +150,12 @@ public class NewsTests
 		Tap("N011/playerButton");
 		Harness.RunUntil(() => Sent("Player", "OtherPlayerInfo").Count == 2 && Showing("Panel Player Commands"));
 		Assert.Equal("10004", Sent("Player", "OtherPlayerInfo")[0]["user_id"]);
+		// A player the map never showed: all the popup shows comes from his OtherPlayerInfo.
+		Harness.RunUntil(() => Text("Panel Player Commands/nameLabel") == "Tobias Wren");
+		Assert.Equal("Level 4", Text("Panel Player Commands/levelLabel"));
+		Assert.Equal("Rift Walker", Text("Panel Player Commands/titleLabel"));
+		Assert.Equal("Health: [ff2f2f]70/90", Text("Panel Player Commands/healthLabel"));
+		Assert.Equal("$120", Text("hireButton/hireCost"));
 
 		Tap("Panel Player Commands/Close");
 		Harness.RunUntil(() => Commands.Find("Panel Player Commands") == null);

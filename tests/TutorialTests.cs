@@ -44,6 +44,7 @@ public class TutorialTests
 		Harness.RunUntil(() => Commands.Find("ValueProposition") != null);
 		Assert.True(SingletonMonoBehaviour<TutorialManager>.Instance.TutorialCompleted);
 		Assert.DoesNotContain("Market/PurchaseItem", Harness.Calls());
+		Assert.Equal(480, SingletonMonoBehaviour<PlayerManager>.Instance.CurrentPlayer.Cash);
 
 		// The value proposition takes a tap once its label shows, and the player signs in.
 		Harness.RunFor(3.5f);
@@ -51,5 +52,15 @@ public class TutorialTests
 		Harness.RunUntil(() => Application.loadedLevelName == "MainScene" && SingletonMonoBehaviour<SessionManager>.Instance.CurrentSession != null, 60f);
 		Assert.Contains("Mobage/AuthorizeUser", Harness.Calls());
 		Assert.Equal(10001, PlayerPrefs.GetInt("user_id"));
+
+		// The funnel's stages reach the server, each with the funnel id it gave.
+		Harness.RunUntil(() => Harness.Requests("Gameplay", "Funnel").Count == 5);
+		List<string> stages = new List<string>();
+		foreach (GameServerRequest funnel in Harness.Requests("Gameplay", "Funnel"))
+		{
+			string id;
+			stages.Add(funnel.Form["stage"] + (funnel.Form.TryGetValue("funnel_id", out id) ? " " + id : string.Empty));
+		}
+		Assert.Equal(new[] { "get_funnel_id", "TUT-1 F-10001", "TUT-2 F-10001", "TUT-3 F-10001", "LOG-001 F-10001" }, stages);
 	}
 }

@@ -11,8 +11,6 @@ public static class EtceteraAndroid
 		public long secondsFromNow;
 		public string title;
 		public string subtitle;
-		public string tickerText;
-		public string extraData;
 	}
 
 	static int mNextId = 1;
@@ -34,8 +32,6 @@ public static class EtceteraAndroid
 		notification.secondsFromNow = secondsFromNow;
 		notification.title = title;
 		notification.subtitle = subtitle;
-		notification.tickerText = tickerText;
-		notification.extraData = extraData;
 		ScheduledNotifications.Add(notification);
 		Debug.Log("Etcetera: notification " + notification.id + " in " + secondsFromNow + " s: " + title + ": " + subtitle);
 		return notification.id;

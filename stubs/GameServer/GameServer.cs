@@ -14,8 +14,9 @@ using System.Threading;
 /// - the game web service (app.game.example, or any other host): POST /1.0.5/&lt;Service&gt;/&lt;Method&gt;/ answers
 ///   {"request":"Service/Method","response":&lt;responses/Service/Method.json&gt;}, where each {name} in the file is
 ///   replaced by the request's form value of that name (JSON-escaped; empty when absent); a call without a
-///   file answers 404. HEAD or GET /content/ping.txt answers 200, and the pages the web views open
-///   (/content/guide.html, /content/leaderboards/...) a small HTML page.
+///   file answers 404. A call about one player, haven or mission (a form value whose name ends in _id) answers
+///   from responses/Service/Method/&lt;value&gt;.json where that file is there. HEAD or GET /content/ping.txt
+///   answers 200.
 /// - the venue search (api.foursquare.com): GET /v2/venues/search, the venues of venues.json nearest to ll.
 /// - the content bucket (s3.amazonaws.com and hosts ending in .s3.amazonaws.com): <see cref="Bucket"/>, over the
 ///   folder bucket/.
@@ -124,17 +125,6 @@ public class GameServer
 		}
 	}
 
-	/// <summary>
-	/// Drops the replies set and not used yet; every call then answers from its file.
-	/// </summary>
-	public void ClearReplies()
-	{
-		lock (mLock)
-		{
-			mReplies.Clear();
-		}
-	}
-
 	void AcceptLoop()
 	{
 		while (true)
@@ -217,20 +207,6 @@ public class GameServer
 			contentType = "text/plain; charset=utf-8";
 			return "ok";
 		}
-		if (isGet && request.Path == "/content/guide.html")
-		{
-			status = 200;
-			contentType = "text/html; charset=utf-8";
-			return Page("Hunter's Guide", "<p>Tap a location on the map to hunt fiends, close rifts or visit a haven.</p>");
-		}
-		if (isGet && request.Path.StartsWith("/content/leaderboards", StringComparison.Ordinal))
-		{
-			string name;
-			HttpMessage.ParsePairs(request.Query).TryGetValue("username", out name);
-			status = 200;
-			contentType = "text/html; charset=utf-8";
-			return Page("Leaderboards", "<p>Standings for " + WebUtility.HtmlEncode(name ?? string.Empty) + ": 1. Ilsa Marr 2. Rowan Vale 3. Mara Quill</p>");
-		}
 
 		Match call = CALL_PATH.Match(request.Path);
 		if (request.Method == "POST" && call.Success)
@@ -266,6 +242,15 @@ public class GameServer
 		else
 		{
 			string file = Path.Combine(mResponseFolder, service, method + ".json");
+			foreach (KeyValuePair<string, string> pair in form)
+			{
+				string own = Path.Combine(mResponseFolder, service, method, pair.Value + ".json");
+				if (pair.Key.EndsWith("_id", StringComparison.Ordinal) && File.Exists(own))
+				{
+					file = own;
+					break;
+				}
+			}
 			if (!File.Exists(file))
 			{
 				status = 404;
@@ -317,10 +302,5 @@ public class GameServer
 			}
 		}
 		return escaped.ToString();
-	}
-
-	static string Page(string title, string content)
-	{
-		return "<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>" + title + "</title></head>\n<body><h1>" + title + "</h1>" + content + "</body></html>\n";
 	}
 }

@@ -50,22 +50,11 @@ namespace Mobage
 		public string transactionId;
 	}
 
-	/// <summary>Records the arguments it was started with.</summary>
+	/// <summary>The SDK's start: there is no SDK to set up here, so nothing of its arguments is kept.</summary>
 	public static class Mobage
 	{
-		public static ServerEnvironment Environment { get; private set; }
-		public static string AppId { get; private set; }
-		public static string Version { get; private set; }
-		public static string ConsumerKey { get; private set; }
-		public static string ConsumerSecret { get; private set; }
-
 		public static void initializeMobageWithStandardParameters(ServerEnvironment environment, string appId, string version, string consumerKey, string consumerSecret)
 		{
-			Environment = environment;
-			AppId = appId;
-			Version = version;
-			ConsumerKey = consumerKey;
-			ConsumerSecret = consumerSecret;
 		}
 	}
 

@@ -11,14 +11,6 @@ public class IgnoreTimeScale : MonoBehaviour
 	float mRealTimeDelta = 0f;
 
 	/// <summary>
-	/// The real seconds measured by the last UpdateRealTimeDelta.
-	/// </summary>
-	public float realTimeDelta
-	{
-		get { return mRealTimeDelta; }
-	}
-
-	/// <summary>
 	/// Real seconds since the previous call (0 on the first call); call once per frame.
 	/// </summary>
 	protected float UpdateRealTimeDelta()
