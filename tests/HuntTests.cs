@@ -57,12 +57,9 @@ public class HuntTests
 	{
 		Transform weapon = Commands.Find("Weapon0").transform;
 		Harness.RunUntil(() => weapon.localScale.x == 1f, 120f);
-		int button = 0;
-		while (name != null && Text("Weapon" + button + "/nameLabel") != name)
-		{
-			button++;
-		}
-		Commands.Execute("tap Weapon" + button, Harness.RunFor);
+		DDHuntWeaponButton button = name == null ? Game.weaponButtons[0] : System.Array.Find(Game.weaponButtons, b => b.nameLabel.text == name);
+		Assert.NotNull(button);
+		Commands.Execute("tap " + button.name, Harness.RunFor);
 	}
 
 	/// <summary>Taps a weapon (the named one, if given) each turn until no monster is left, then waits for the results.</summary>
@@ -139,13 +136,8 @@ public class HuntTests
 	[Fact]
 	public void AHuntWithAWeaponBoughtInTheMarketReachesItsResults()
 	{
-		Harness.SignIn();
-		Harness.Tap("Market");
-		Harness.RunUntil(() => Commands.Find("itemGrid/(0001)healing_potion") != null);
-		Harness.Tap("Categories/Weapon");
-		Harness.RunUntil(() => Commands.Find("itemGrid/(0003)silver_sabre") != null);
-		Harness.Tap("itemGrid/(0003)silver_sabre");
-		Harness.RunUntil(() => Text("Panel Item Details/title") != null && Text("Panel Item Details/title").EndsWith("Silver Sabre"));
+		MarketTests.OpenMarket();
+		MarketTests.ShowItem("Weapon", "(0003)silver_sabre", "Silver Sabre");
 		Harness.Tap("rightButton");
 		Harness.RunUntil(() => Players.CurrentPlayer.WeaponInventory.ContainsKey("silver_sabre"));
 

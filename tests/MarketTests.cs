@@ -16,7 +16,7 @@ public class MarketTests
 	}
 
 	/// <summary>Signs in, taps the Market tab and waits for the inventory's refresh to list the first tab.</summary>
-	static void OpenMarket()
+	internal static void OpenMarket()
 	{
 		Harness.SignIn();
 		Tap("Market");
@@ -29,7 +29,7 @@ public class MarketTests
 	}
 
 	/// <summary>Taps a tab, then the cell of the item, and waits for the details to be filled.</summary>
-	static void ShowItem(string tab, string cell, string title)
+	internal static void ShowItem(string tab, string cell, string title)
 	{
 		Tap("Categories/" + tab);
 		Harness.RunUntil(() => Commands.Find("itemGrid/" + cell) != null);
