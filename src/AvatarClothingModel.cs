@@ -97,7 +97,7 @@ public class AvatarClothingModel : BaseModelResponse<AvatarClothingModel>
 
         BaseResponse.SerializeTo(ref response, "model_id", mModelId);
         BaseResponse.SerializeTo(ref response, "hidden", mHidden);
-        // Needs category, placement and layers to be set; an entry read without them throws here.
+        // Needs category and placement to be set; an entry read without them throws here.
         response.SetString("category_id", mCategory.Id);
         response.SetString("placement_id", mPlacement.Id);
         BetterList<string> concealedPlacements = new BetterList<string>();
@@ -107,7 +107,7 @@ public class AvatarClothingModel : BaseModelResponse<AvatarClothingModel>
 
         WebServiceResponseModel layers = new WebServiceResponseModel();
         // Layers are keyed by their own Id, so two layers sharing an Id keep only the last one.
-        for (int i = 0; i < mLayers.size; i++)
+        for (int i = 0; mLayers != null && i < mLayers.size; i++)
         {
             WebServiceResponseModel serializedLayer = mLayers[i].SerializeTo();
             if (serializedLayer != null)
@@ -131,7 +131,7 @@ public class AvatarClothingModel : BaseModelResponse<AvatarClothingModel>
 
         BetterList<AvatarClothingLayerModel> orderedLayers = new BetterList<AvatarClothingLayerModel>();
         // Sorts a copy so the stored layer order is left unchanged.
-        for (int i = 0; i < mLayers.size; i++)
+        for (int i = 0; mLayers != null && i < mLayers.size; i++)
         {
             AvatarClothingLayerModel l = mLayers[i];
             orderedLayers.Add(l);
