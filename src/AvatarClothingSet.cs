@@ -99,7 +99,7 @@ public class AvatarClothingSet : IEnumerable<AvatarClothingModel>
 
         foreach (AvatarClothingModel clothing in this)
         {
-            for (int j = 0; j < clothing.Layers.size; j++)
+            for (int j = 0; clothing.Layers != null && j < clothing.Layers.size; j++)
             {
                 AvatarClothingLayerModel layer = clothing.Layers[j];
 
