@@ -115,10 +115,11 @@ public class AvatarImageModel : BaseResponse
 		}
 
 		/// <summary>
-		/// The hash reads mWornClothing without a null check, while Equals accepts null sets.
+		/// The hash uses the model id alone when mWornClothing is null, as Equals accepts null sets.
 		/// </summary>
 		public int GetHashCode( AvatarImageModel obj )
 		{
+			if ( obj.mWornClothing == null ) { return obj.mModelId != null ? obj.mModelId.GetHashCode() : 0; }
 			return obj.mWornClothing.GetHashCode( obj.mModelId );
 		}
 	}
