@@ -110,6 +110,7 @@ public class DDAgentScreenHire : MonoBehaviour
                     mDisplayedObjects.Add(obj);
                 }
             }
+            grid.Reposition();
         }
         UpdateDisplay();
     }
