@@ -108,6 +108,8 @@ public class DDAgentScreenManage : MonoBehaviour {
                     mDisplayedObjects.Add(obj);
                 }
             }
+
+            grid.Reposition();
         }
         UpdateDisplay();
     }
