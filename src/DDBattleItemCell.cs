@@ -67,6 +67,7 @@ public class DDBattleItemCell : MonoBehaviour {
 		}
 		else
 		{
+			mInStock = false;
 			_cashCost.text = "$" + mCashCost.ToString();
 		}
 	}
