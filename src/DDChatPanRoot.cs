@@ -57,6 +57,8 @@ public class DDChatPanRoot : MonoBehaviour
         SingletonMonoBehaviour<ChatManager>.Instance.OnUpdateChat += HandleChatManagerInstanceOnUpdateChat;
         // subscribes to the update results when a new post is entered
         SingletonMonoBehaviour<ChatManager>.Instance.OnPostToChat += ChatResponse;
+        // a failed post ends the wait for its response too
+        WebServiceManager.Instance.AddResponseHandler(PostResponse, "Chat", "Post");
         // subscribes to the update token function
         SingletonMonoBehaviour<ChatManager>.Instance.OnBuyChatTokens += UpdateTokens;
         // subscribes to close channel entering function
@@ -90,6 +92,7 @@ public class DDChatPanRoot : MonoBehaviour
         SingletonMonoBehaviour<ChatManager>.Instance.OnUpdateChat -= HandleChatManagerInstanceOnUpdateChat;
         // unsubscribes from the post chat log function in the manager
         SingletonMonoBehaviour<ChatManager>.Instance.OnPostToChat -= ChatResponse;
+        WebServiceManager.Instance.RemoveResponseHandler(PostResponse, "Chat", "Post");
         // unsubscribes to the update token function
         SingletonMonoBehaviour<ChatManager>.Instance.OnBuyChatTokens -= UpdateTokens;
         // unsubscribes to close channel entering function
@@ -294,6 +297,12 @@ public class DDChatPanRoot : MonoBehaviour
 		Debug.Log(this + " OnSubmit : type = none");
         string schar = NGUITools.StripSymbols(_chatInputField.text);
 
+		// A post is already waiting for its server response
+		if( mPosting )
+		{
+			return;
+		}
+
 		// Checks to see if there are characters in the input string
 		if( !string.IsNullOrEmpty(schar) )
 		{
@@ -327,6 +336,11 @@ public class DDChatPanRoot : MonoBehaviour
 		mPosting = false;
 		
 		UpdateTokens();
+	}
+
+	private void PostResponse(bool success, WebServiceResponseModel response, DateTime timestamp)
+	{
+		mPosting = false;
 	}
 
 	/// <summary>

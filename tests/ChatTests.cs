@@ -109,6 +109,8 @@ public class ChatTests
 	{
 		OpenChat();
 		Commands.Execute("type \"Chat Input\" Anyone near the mill?", Harness.RunFor);
+		// Submitted again before the reply: still one post, charged once.
+		Commands.Execute("type \"Chat Input\" Anyone near the mill?", Harness.RunFor);
 		Harness.RunUntil(() => Text("Grid/000/Message") == "Anyone near the mill?");
 		Assert.Equal("global_chat", Sent("Post")[0]["channel"]);
 		Assert.Equal("Anyone near the mill?", Sent("Post")[0]["message"]);
