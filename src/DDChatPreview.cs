@@ -20,9 +20,17 @@ public class DDChatPreview : MonoBehaviour
     {
         if(mChatMessage != null)
         {
-            // The texture request holds this callback; releasing it stops a callback into a
-            // destroyed object.
-            SingletonMonoBehaviour<ChatManager>.Instance.ReleaseChatAvatarTexture(mChatMessage.ChatAvatar, UpdatePreviewAvatarTexture);
+            if (PlayerModel.UseS3AvatarSystem())
+            {
+                mChatMessage.Player.OnUpdateAvatarHeadshot -= UpdateAvatarHeadshot;
+                mChatMessage.Player.ReleaseAvatarHeadshot();
+            }
+            else
+            {
+                // The texture request holds this callback; releasing it stops a callback into a
+                // destroyed object.
+                SingletonMonoBehaviour<ChatManager>.Instance.ReleaseChatAvatarTexture(mChatMessage.ChatAvatar, UpdatePreviewAvatarTexture);
+            }
         }
     }
 
