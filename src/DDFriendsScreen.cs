@@ -105,8 +105,10 @@ public class DDFriendsScreen : MonoBehaviour
         navProps.ReadyToNavigate = false;
         SingletonMonoBehaviour<PlayerManager>.Instance.OnGetFriends += OnGetFriends;
         SingletonMonoBehaviour<PlayerManager>.Instance.OnAddFriend += OnAddFriend;
-        // The request here uses the filter and search text left from the previous visit, since
-        // OnNavigate resets them only afterwards.
+        // The filter, page and search text are reset before the request so it matches the controls.
+        mCurrentFilter = PlayerManager.FriendsFilter.None;
+        mCurrentPage = 0;
+        searchInput.text = string.Empty;
         SingletonMonoBehaviour<PlayerManager>.Instance.GetFriends(mCurrentFilter, searchInput.text, 0, 10, true);
     }
 
