@@ -44,7 +44,7 @@ public class DDGrowl: MonoBehaviour {
 
 		// A growl arriving while the previous one slides out starts a new one after the slide-out
 		// time.
-		if (_animatingGrowlOut) {
+		if (_animatingGrowlOut && !_addMoreProgress) {
 			StartCoroutine (WaitForAnim ());
 		}
 	}
@@ -62,6 +62,7 @@ public class DDGrowl: MonoBehaviour {
 		_waitTime = 0f;
 		
 		yield return new WaitForSeconds(2.5f);
+		StartCoroutine(updateGrowl ());
 															
 		StartCoroutine(CheckGrowl ());
 	}
