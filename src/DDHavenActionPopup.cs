@@ -65,6 +65,8 @@ public class DDHavenActionPopup : MonoBehaviour
                 _aethyrCost.text = SingletonMonoBehaviour<GameDataManager>.Instance.GameParameterDict["HAVEN_JOIN_COST_INCREMENT"].StringValue + " + ";
                 _cashCost.text = SingletonMonoBehaviour<GameDataManager>.Instance.GameParameterDict["HAVEN_JOIN_COST_INCREMENT"].StringValue;
 
+                NGUITools.SetActive(_havenFeesObject, true);
+
                 // Create has no members yet, so any icons from an earlier use of this popup are
                 // removed.
                 for (int i = 0; i < mGridChildren.size; i++)
