@@ -17,6 +17,7 @@ public class DDLoadingScript : MonoBehaviour {
 	public Texture splash2048;
 	
 	bool mRetryPending = false;
+	bool mLoadStarted = false;
 	
 	// Use this for initialization
 	IEnumerator Start () {
@@ -71,14 +72,17 @@ public class DDLoadingScript : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Unity runs OnApplicationPause as a coroutine; resuming restarts the whole load sequence.
+	/// Unity runs OnApplicationPause as a coroutine; resuming starts the load sequence only if Start has not already done so.
 	/// </summary>
 	IEnumerator OnApplicationPause(bool pause)
 	{
 		if (!pause)
 		{
 			Resources.UnloadUnusedAssets();
-			yield return StartCoroutine(LoadGame());
+			if (!mLoadStarted)
+			{
+				yield return StartCoroutine(LoadGame());
+			}
 		}
 	}
 	
@@ -89,6 +93,7 @@ public class DDLoadingScript : MonoBehaviour {
 	
 	IEnumerator LoadGame()
 	{
+		mLoadStarted = true;
 		// Following checks should be in order due to dependencies
 		versionLabel.text = "1.0.5";
 		

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +18,12 @@ public class StartTests
 		Harness.Frames(2);
 		Assert.Equal("1.0.5", version.text);
 		Assert.Equal("You Find Yourself In A Dangerous And Unforgiving World...", Harness.Find<UILabel>("Loading/loadingLabel").text);
+
+		// Coming back to the app while it loads does not start the load again.
+		Commands.Execute("pause", Harness.RunFor);
+		Commands.Execute("resume", Harness.RunFor);
+		Harness.Frames(3);
+		Assert.Single(Regex.Matches(Harness.Log, "No save file found"));
 	}
 
 	[Fact]
