@@ -51,6 +51,7 @@ public class DDLocationPanel : MonoBehaviour
 	private SlotActivityModel mRiftActivity;
 	private SlotActivityModel mButtonActivity;
 	private SlotActivityModel mOnEntryActivity;
+	private SlotModel mOnEntryTriggeredSlot;
 
 	void Start ()
 	{
@@ -130,9 +131,13 @@ public class DDLocationPanel : MonoBehaviour
 
 			case SlotActivityModel.SlotActivityType.Trig:
 				mOnEntryActivity = slot.Activities[i];
-				// On-entry activities fire after a 0.25 second delay. Each repopulate of a slot
-				// with a Trig activity starts another coroutine and sends another response.
-				StartCoroutine(TriggerOnEntryActivity ());
+				// On-entry activities fire after a 0.25 second delay, once per entry to a slot and
+				// not again when the same slot repopulates.
+				if (mOnEntryTriggeredSlot != slot)
+				{
+					mOnEntryTriggeredSlot = slot;
+					StartCoroutine(TriggerOnEntryActivity ());
+				}
 					break;
 
 			default:
@@ -405,6 +410,7 @@ public class DDLocationPanel : MonoBehaviour
 		SingletonMonoBehaviour<LocationManager>.Instance.OnHavenEstablished -= GoToPlayerHaven;
 		SingletonMonoBehaviour<LocationManager>.Instance.OnHavenJoined -= GoToPlayerHaven;
 		SingletonMonoBehaviour<LocationManager>.Instance.OnGetHavenInfo -= HavenGetInfo;
+		mOnEntryTriggeredSlot = null;
 
 		// The thumbnail loaded in SetHunt is released by its texture name.
 		if (huntFiendImage.mainTexture != null) 
