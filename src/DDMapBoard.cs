@@ -783,6 +783,11 @@ public class DDMapBoard : MonoBehaviour
 	private IEnumerator DelayedInteractivePopup(GameObject interactive)
 	{
 		yield return new WaitForSeconds(0.5f);
+		if(interactive == null)
+		{
+			mInteracting = false;
+			yield break;
+		}
 		FolkModel folk		= interactive.GetComponent<DDMapInteractive>().folk;
 		var commandsPopup = DDPlayerCommandsPopup.Show(folk.Player);
 		commandsPopup.SetAllActive(false);
