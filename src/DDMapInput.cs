@@ -42,13 +42,13 @@ public partial class DDMapInput : MonoBehaviour
 	/// 960 is the reference height, so screen pixels are converted to board units. For example, on
 	/// a 480-pixel-high screen one pixel moves the board 2 units.
 	/// </summary>
-	float mScreenHeightFactor = 960f / Screen.height;
+	float mScreenHeightFactor;
 	
 	/// <summary>
 	/// This is the screen width in the same 960-high units. For example, a 1136x640 screen gives
 	/// 1704.
 	/// </summary>
-	float mAdjustedScreenWidth = (float)Screen.width / (float)Screen.height * 960f;
+	float mAdjustedScreenWidth;
 	
 	TweenPosition positionTweener;
 	
@@ -59,6 +59,7 @@ public partial class DDMapInput : MonoBehaviour
 	void Start()
 	{
 		mFingerList = new BetterList<FingerGestures.Finger>();
+		UpdateScreenFactors ();
 
 		positionTweener = gameObject.AddComponent<TweenPosition>();
 		positionTweener.enabled = false;
@@ -93,6 +94,7 @@ public partial class DDMapInput : MonoBehaviour
 	/// </summary>
 	void Update()
 	{
+		UpdateScreenFactors ();
 		if (mFingerList.size > 0)
 		{
 			Vector2 deltaDistance = new Vector2(0f, 0f);
@@ -142,6 +144,12 @@ public partial class DDMapInput : MonoBehaviour
 		}
 	}
 	
+	void UpdateScreenFactors ()
+	{
+		mScreenHeightFactor = 960f / Screen.height;
+		mAdjustedScreenWidth = (float)Screen.width / (float)Screen.height * 960f;
+	}
+
 	/// <summary>
 	/// Only fingers that land on the board, a slot or an interactive are tracked. mTouchingMap
 	/// reflects the most recent finger down and gates the tap handlers.
@@ -187,12 +195,13 @@ public partial class DDMapInput : MonoBehaviour
 			Vector2 screenCenter = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
 			// The delta is in raw screen pixels and is not scaled by mScreenHeightFactor.
 			Vector2 delta = fingerPos - screenCenter;
-			TweenTranslation (Translate (transform.localPosition - (Vector3)delta));
+			Vector3 recentre = transform.localPosition - (Vector3)delta;
 			
 			Vector3 newScale;
 			Vector3 scalePosition;
 			Scale (transform.localScale.x * 1.5f, out newScale, out scalePosition);
 			TweenScale(newScale, scalePosition);
+			TweenTranslation (Translate (recentre));
 		}
 	}
 	
