@@ -72,6 +72,7 @@ public class DDMarketActionPopup : MonoBehaviour
     void OnNavigate()
     {
         _slider.sliderValue = 0.0f;
+        mValue = 0.0f;
         _cashLabel.text = mRepairAll.Cost.CashCost.ToString();
         _aethyrLabel.text = mRepairAll.Cost.AethyrCost.ToString();
 
@@ -155,7 +156,8 @@ public class DDMarketActionPopup : MonoBehaviour
         if(mGridChildren.size > 0)
         {
             NGUITools.SetActive(_doneBtn,false);
-
+            NGUITools.SetActive(_okayBtn,true);
+            NGUITools.SetActive(_cnclBtn,true);
         }
         else
         {
