@@ -113,5 +113,6 @@ public class DDPopover : MonoBehaviour {
 		yield return new WaitForEndOfFrame();
 		
 		mUITable.Reposition();;
+		Initialize();
 	}
 }
