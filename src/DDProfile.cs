@@ -210,6 +210,7 @@ public class DDProfile : MonoBehaviour
 			
 			if (player == null)
 			{
+				navProps.ReadyToNavigate = true;
 				return;
 			}
 			
