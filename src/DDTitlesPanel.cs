@@ -78,7 +78,7 @@ public class DDTitlesPanel : MonoBehaviour {
 			}
 		}
 		
-		if ( activeIcon.mainTexture != iconBlock )
+		if ( activeIcon.mainTexture != null && activeIcon.mainTexture != iconBlock )
 		{
 			SingletonMonoBehaviour<ResourceManager>.Instance.UnloadFile( activeIcon.mainTexture.name );
 		}
@@ -108,10 +108,10 @@ public class DDTitlesPanel : MonoBehaviour {
 			if (title.SkillId == category)
 			{
 				GameObject cell = cellPool.ObtainItem();
-				// The cell is added even when the pool returns null.
-				mGridChildren.Add( cell );
+				// Only cells the pool actually returned are added.
 				if ( cell != null) 
 				{
+					mGridChildren.Add( cell );
 					DDTitleCell cellScript = cell.GetComponent<DDTitleCell>();
 					cellScript.Model = title;
 					if ( title.RankImage != string.Empty )
@@ -145,7 +145,7 @@ public class DDTitlesPanel : MonoBehaviour {
 	void OnChangeTitle( TitleModel title)
 	{		
 		// The previous active icon is unloaded unless it is the shared block texture.
-		if ( activeIcon.mainTexture != iconBlock )
+		if ( activeIcon.mainTexture != null && activeIcon.mainTexture != iconBlock )
 		{
 			SingletonMonoBehaviour<ResourceManager>.Instance.UnloadFile( activeIcon.mainTexture.name );
 			activeIcon.material = null;
