@@ -170,7 +170,7 @@ public class DynamicTextureCombiner : SingletonMonoBehaviour<DynamicTextureCombi
 		/// <summary>
 		/// Chains itself as both the error and continuation path, so a failed layer is skipped and
 		/// the next is taken. If no layer ever loaded, mCombinedColors stays null and the state
-		/// never reaches Finished.
+		/// reaches Finished with no combined texture.
 		/// </summary>
 		private void DequeueNextTexture () {
 			if (mTextureQueue.size > 0) {
@@ -181,6 +181,8 @@ public class DynamicTextureCombiner : SingletonMonoBehaviour<DynamicTextureCombi
 				mCombinedTexture = new Texture2D(mWidth, mHeight, TextureFormat.ARGB32, false);
 				mCombinedTexture.SetPixels(mCombinedColors);
 				mCombinedTexture.Apply(false);
+				mState = CombinerState.Finished;
+			} else {
 				mState = CombinerState.Finished;
 			}
 		}

@@ -225,10 +225,15 @@ public class TextureTests
 		try
 		{
 			Start(server, false);
+			// A combine none of whose layers loads ends with no texture, and the next one still runs.
+			List<KeyValuePair<Texture2D, bool>> missing = new List<KeyValuePair<Texture2D, bool>>();
+			SingletonMonoBehaviour<DynamicTextureCombiner>.Instance.CombineTextures(new string[] { "no_such_layer.png" }, "avatar_silhouette_A.png",
+				(texture, final) => missing.Add(new KeyValuePair<Texture2D, bool>(texture, final)));
 			List<KeyValuePair<Texture2D, bool>> calls = new List<KeyValuePair<Texture2D, bool>>();
 			SingletonMonoBehaviour<DynamicTextureCombiner>.Instance.CombineTextures(new string[] { "avatar_base_A.png", "a_jacket_canvas.png" }, "avatar_silhouette_A.png",
 				(texture, final) => calls.Add(new KeyValuePair<Texture2D, bool>(texture, final)));
 			Harness.RunUntil(() => calls.Exists(call => call.Value));
+			Assert.Null(missing.Find(call => call.Value).Key);
 
 			// The silhouette while the layers come, then the half-transparent jacket over the body.
 			Assert.Equal(2, calls.Count);
