@@ -282,6 +282,7 @@ public class DynamicTexturePacker : SingletonMonoBehaviour<DynamicTexturePacker>
 			// Releasing the previous count first stops each delivery from adding another user.
 			RemoveTexture( texture.name, package.groupName, false );
 			AddTexture( package.uiTexture, texture, package.groupName );
+			RewriteTexture( texture, package.groupName );
 
 			if( final )
 			{
@@ -299,10 +300,32 @@ public class DynamicTexturePacker : SingletonMonoBehaviour<DynamicTexturePacker>
 
 			RemoveTexture( texture.name, package.groupName, false );
 			AddTexture( package.uiTexture, texture, package.groupName, package.allocationSize );
+			RewriteTexture( texture, package.groupName );
 
 			if( final )
 			{
 				ResourceManager.Instance.UnloadFile( texture.name, false );
+			}
+		}
+	}
+
+	private void RewriteTexture(Texture2D texture, string groupName) {
+		if( atlasDictionary.ContainsKey( groupName ) == false )
+		{
+			return;
+		}
+
+		foreach( AtlasProperties atlasProps in atlasDictionary[ groupName ] )
+		{
+			if( atlasProps.isReadable )
+			{
+				foreach( TextureProperties textureProp in atlasProps.containedTextures )
+				{
+					if( textureProp.textureName == texture.name )
+					{
+						WriteTexture( atlasProps.atlas, texture, textureProp.pos );
+					}
+				}
 			}
 		}
 	}
