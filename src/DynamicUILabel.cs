@@ -110,7 +110,7 @@ public class DynamicUILabel : MonoBehaviour
 		if( panelContainer != null )
 		{
 			finalLineWidth = ( int ) ( panelContainer.transform.localScale.x * relativeWidth );
-			finalLineWidth += ( int ) ( panelContainer.transform.localScale.x + absoluteWidth );
+			finalLineWidth += ( int ) absoluteWidth;
 		}
 		else if( widgetContainer != null )
 		{
