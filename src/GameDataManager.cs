@@ -39,6 +39,10 @@ public class GameDataManager : SingletonMonoBehaviour<GameDataManager>
    /// </summary>
    private DateTime  mSystemEpoch  = DateTime.MinValue;
    /// <summary>
+   /// Server version that was known when the last table check was sent.
+   /// </summary>
+   private DateTime  mRequestedEpoch = DateTime.MinValue;
+   /// <summary>
    /// Version of the tables currently loaded. It is sent to the server as client_epoch and compared
    /// against the cached and reported epochs.
    /// </summary>
@@ -596,6 +600,7 @@ public class GameDataManager : SingletonMonoBehaviour<GameDataManager>
    {
       if (mReadyForCTV && mGameDataManagerStarted)
       {
+         mRequestedEpoch = mSystemEpoch;
          SingletonMonoBehaviour<WebServiceManager>.Instance.CallWebService("Gameplay", "CheckTableVersion", false, false, true,
                                           "client_epoch", mCurrentEpoch.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss"));
       }
@@ -613,10 +618,10 @@ public class GameDataManager : SingletonMonoBehaviour<GameDataManager>
    {
       if (success)
       {
-         // The loaded epoch becomes the last reported server epoch, not a value read from the
-         // response. If none has been reported yet, this is DateTime.MinValue, and the next
-         // startup deletes the cache.
-         mCurrentEpoch = mSystemEpoch;
+         // The loaded epoch becomes the server epoch known when the check was sent, not a value
+         // read from the response. It never moves backwards.
+         if (mRequestedEpoch > mCurrentEpoch)
+            mCurrentEpoch = mRequestedEpoch;
          
          SerializeDicts(response, timestamp);
 
@@ -624,6 +629,9 @@ public class GameDataManager : SingletonMonoBehaviour<GameDataManager>
          SerializeDictsToPrefs();
 
          mGameDataReady = true;
+
+         if (mSystemEpoch > mCurrentEpoch)
+            CheckTableVersion();
       }
    }
 
