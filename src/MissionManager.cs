@@ -247,9 +247,9 @@ sealed public class MissionManager : SingletonMonoBehaviour<MissionManager>
 		// played.
 		if ( IsReady(true) ) {
 			ScriptOperationModel scriptOperation
-				= GetPendingScriptOperation();
-			// A step is taken off the queue before the listener check. With no OnScript listener,
-			// that step is lost.
+				= null != OnScript ? GetPendingScriptOperation() : null;
+			// A step is taken off the queue only while an OnScript listener is subscribed, so the
+			// step waits until one is present.
 			if (null != OnScript && null != scriptOperation) {
 				Debug.Log(string.Format("Script Operation: {0}", scriptOperation.Operation));
 				
