@@ -59,8 +59,8 @@ public class NavigationNode : MonoBehaviour
 	}
 
 	private void HandleAndroidBackKey() {
-		if(mPanelStack == null) { return; }
-		// Throws when the stack is empty, because StackPeek does not check its size.
+		if(mPanelStack == null || mPanelStack.size == 0) { return; }
+		// StackPeek does not check its size, so an empty stack returns above.
 		NavigationProperties props = StackPeek().props;
 		if (props != null && props.canBeDismissed) {
 			Navigate(StackPeek(), NavigationButton.NavigationType.DismissPanel);
@@ -126,9 +126,8 @@ public class NavigationNode : MonoBehaviour
 				while(mPanelStack.size > 0) {
 					NavigationNode topNode = StackPeek().node;
 					// we can't hide a parent
-					if(IsAncestor(topNode)) {
-						ShowPanel(StackPeek(), false);
-						StackPop();
+					if(topNode != this && IsAncestor(topNode)) {
+						break;
 					}
 					else {
 						// search for any related panels
