@@ -199,7 +199,13 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
 			{
 				texture.name = fileName;
 				DebugUtils.PrintTextureMemoryInfo(texture, true);
-				onComplete(texture, storedData, true);
+				// Final unless the bucket's list holds the file, whose load below calls again.
+				bool inBucket = false;
+				for(int i = 0; i < mBucketList.size; i++)
+				{
+					inBucket |= mBucketList[i].Name == fileName;
+				}
+				onComplete(texture, storedData, !inBucket);
 			}
 		}
 		if(!mBucketInit)
@@ -361,6 +367,10 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
 			{
 				LoadToDisk(resource, DoneLoadingFile);
 			}
+			else
+			{
+				mLoadAllCount--;
+			}
 		}
 	}
 	
@@ -391,7 +401,7 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
 					onComplete(null, null, true);
 				}
 			}
-			AddDownloadToQueue(fileName, resource.Location, onComplete, null, 5, true);
+			AddDownloadToQueue(fileName, resource.Location, File.Exists(fileLoc) ? null : onComplete, null, 5, true);
 		}
 		else
 		{
@@ -794,6 +804,7 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
 			lr.count = downloadModel.ResponceRequests.size;
 			if(mLoadedResources.ContainsKey(downloadModel.Name))
 			{
+				Destroy(mLoadedResources[downloadModel.Name].texture);
 				mLoadedResources[downloadModel.Name] = lr;
 			}
 			else
