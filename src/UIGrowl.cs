@@ -64,7 +64,7 @@ public class UIGrowl : IgnoreTimeScale
 		// offset below.
 		if (mTimestamp + 3f < time)
 		{
-			if (mIndex >= mList.Count - 1)
+			if (mIndex < 0 || mIndex >= mList.Count)
 			{
 				delta = 0f;
 				Hide();
