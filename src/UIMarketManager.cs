@@ -285,7 +285,10 @@ public class UIMarketManager : MonoBehaviour
 
 		itemGrid.Reposition();
 		
-		elderGems.text = SingletonMonoBehaviour< PlayerManager >.Instance.CurrentPlayer.Credits.ToString();
+		if ( player != null )
+		{
+			elderGems.text = player.Credits.ToString();
+		}
 	}
 	
 	private void DisplayDetails( GameObject go )
