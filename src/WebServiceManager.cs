@@ -250,6 +250,18 @@ public class WebServiceManager : SingletonMonoBehaviour<WebServiceManager> {
 			
 			if (request.exception != null) {
 				Debug.Log ("Request Error: " + request.exception.Message);
+				if (showLoadingOverlay) {
+					LoadingOverlay.Hide();
+				}
+				var failedKey = string.Format("{0}/{1}", serviceName, methodName);
+				if (mResponseHandlers.ContainsKey(failedKey)) {
+					var failedHandlers = mResponseHandlers[failedKey] as BetterList<ResponseHandlerDelegate>;
+					var emptyResponse = new WebServiceResponseModel(new JSONObject());
+					for (var f=0; f < failedHandlers.size; f++) {
+						failedHandlers[f](false, emptyResponse, System.DateTime.MinValue);
+					}
+				}
+				yield break;
 			} else if (request.response.status != 200) {
 				string errorResponseText = request.response.Text;
 				Debug.Log(this + "> Error: [" + request.response.status + "] " + errorResponseText);
