@@ -91,7 +91,7 @@ public class WebServiceResponseModel
 
 	private void SetObject(string key, object value)
 	{
-		// Unsupported types, such as double or long, are silently skipped; a null value throws.
+		// Unsupported types, such as long, are silently skipped; a null value throws.
 		if (value.GetType() == typeof(string))
 		{
 			SetString(key, value as string);
@@ -99,6 +99,10 @@ public class WebServiceResponseModel
 		else if (value.GetType() == typeof(int))
 		{
 			SetInt(key, (int)value);
+		}
+		else if (value.GetType() == typeof(double))
+		{
+			mJson.SetField(key, new JSONObject(Convert.ToSingle(value)));
 		}
 		else if (value.GetType() == typeof(decimal))
 		{
@@ -164,9 +168,8 @@ public class WebServiceResponseModel
 			value = string.Empty;
 		}
 
-		// The value is quoted without escaping, so embedded quotes or backslashes change how the
-		// JSON is parsed.
-		mJson.SetField(key, new JSONObject("\"" + value + "\""));
+		// Quotes and backslashes in the value are escaped before it is quoted.
+		mJson.SetField(key, new JSONObject("\"" + EscapeJsonString(value) + "\""));
 	}
 
 	/// <summary>
@@ -387,8 +390,23 @@ public class WebServiceResponseModel
 	public void SetArray(string key, ArrayList value)
 	{
 		JSONObject array = new JSONObject(JSONObject.Type.ARRAY);
-		// Elements must already be JSONObject nodes; other values are added unconverted.
-		array.list.AddRange(value);
+		// JSONObject nodes are added as they are; other values are converted as SetObject does.
+		foreach (object item in value)
+		{
+			if (item == null || item is JSONObject)
+			{
+				array.list.Add(item);
+			}
+			else
+			{
+				WebServiceResponseModel element = new WebServiceResponseModel();
+				element.SetObject("0", item);
+				if (element.HasKey("0"))
+				{
+					array.list.Add(element.mJson["0"]);
+				}
+			}
+		}
 
 		mJson.SetField(key, array);
 	}
@@ -399,8 +417,8 @@ public class WebServiceResponseModel
 		
 		for (int i = 0; i < value.size; i++)
 		{
-			// Strings are quoted without escaping, as in SetString.
-			array.list.Add(new JSONObject("\"" + value[i] + "\""));
+			// Strings are escaped and quoted, as in SetString.
+			array.list.Add(new JSONObject("\"" + EscapeJsonString(value[i] ?? string.Empty) + "\""));
 		}
 		
 		mJson.SetField(key, array);
@@ -463,7 +481,12 @@ public class WebServiceResponseModel
 		string strValue = value.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss");
 		// Seconds are written without fractions, so a round trip drops sub-second precision;
 		// DateTime.MinValue also means absent on read.
-		mJson.SetField(key, new JSONObject(strValue)); 
+		mJson.SetField(key, new JSONObject("\"" + strValue + "\"")); 
+	}
+
+	private static string EscapeJsonString(string value)
+	{
+		return value.Replace("\\", "\\\\").Replace("\"", "\\\"");
 	}
 
 	private T GetTypedObject<T>(object obj)

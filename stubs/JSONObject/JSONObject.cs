@@ -66,8 +66,7 @@ public class JSONObject
 
 	/// <summary>
 	/// Parses JSON text. Text that is not valid JSON becomes a string node: the text between the quotes when
-	/// it is wrapped in double quotes (WebServiceResponseModel.SetString quotes values without escaping
-	/// them), otherwise the whole text (SetDateTime passes an unquoted date).
+	/// it is wrapped in double quotes, otherwise the whole text.
 	/// </summary>
 	public JSONObject(string json)
 	{
