@@ -70,20 +70,19 @@ public class DDHavenSearchPanel : MonoBehaviour
 	{
 		for (int i = 0; i < this.mSearchCells.size; i++)
 		{
-			GameObject gameObject = this.mSearchCells[i].gameObject;
-			UnityEngine.Object.DestroyImmediate(gameObject);
+			UnityEngine.Object.DestroyImmediate(this.mSearchCells[i].gameObject);
 		}
 		this.mSearchCells.Clear();
 		for (int j = 0; j < havens.size; j++)
 		{
 			HavenModel havenModel = havens[j];
-			GameObject gameObject2 = NGUITools.AddChild(this.searchGrid.gameObject, this.searchCellPrefab);
-			DDHavenSearchCell component = gameObject2.GetComponent<DDHavenSearchCell>();
-			component.havenViewPanel = this.havenViewPanel;
-			component.Populate(havenModel, j);
-			this.mSearchCells.Add(component);
+			GameObject cellObject = NGUITools.AddChild(this.searchGrid.gameObject, this.searchCellPrefab);
+			DDHavenSearchCell cell = cellObject.GetComponent<DDHavenSearchCell>();
+			cell.havenViewPanel = this.havenViewPanel;
+			cell.Populate(havenModel, j);
+			this.mSearchCells.Add(cell);
 			// Lets a drag on a row scroll the results panel.
-			component.Background.GetComponent<UIDragPanelContents>().draggablePanel = this.scrollPanel.GetComponent<UIDraggablePanel>();
+			cell.Background.GetComponent<UIDragPanelContents>().draggablePanel = this.scrollPanel.GetComponent<UIDraggablePanel>();
 		}
 		this.searchGrid.Reposition();
 		this.navProps.ReadyToNavigate = true;

@@ -117,8 +117,7 @@ public class DDHavenViewPanel : MonoBehaviour
 		this.havenName.text = haven.Location.Name;
 		for (int i = 0; i < this.mMemberCells.size; i++)
 		{
-			GameObject gameObject = this.mMemberCells[i].gameObject;
-			UnityEngine.Object.DestroyImmediate(gameObject);
+			UnityEngine.Object.DestroyImmediate(this.mMemberCells[i].gameObject);
 		}
 		this.mMemberCells.Clear();
 		// Asks for the first page of members; ListMembers fills in the rows when the reply
@@ -126,83 +125,82 @@ public class DDHavenViewPanel : MonoBehaviour
 		SingletonMonoBehaviour<LocationManager>.Instance.HavenListMembers(haven, 0, 10);
 		foreach (DDHavenUpgradeCell ddhavenUpgradeCell in this.mUpgradeCells.Values)
 		{
-			GameObject gameObject2 = ddhavenUpgradeCell.gameObject;
-			UnityEngine.Object.DestroyImmediate(gameObject2);
+			UnityEngine.Object.DestroyImmediate(ddhavenUpgradeCell.gameObject);
 		}
 		this.mUpgradeCells.Clear();
-		int num = 0;
+		int row = 0;
 		// One row for every equipment type, set to level 0 with the threshold for level 1. The
 		// loop below then overwrites the rows that have upgrades.
 		foreach (EquipmentModel equipmentModel in SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentDict.Values)
 		{
 			string attributeId = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[equipmentModel.Id][1].AttributeId;
-			GameObject gameObject3 = NGUITools.AddChild(this.upgradesGrid.gameObject, this.upgradeCellPrefab);
-			DDHavenUpgradeCell component = gameObject3.GetComponent<DDHavenUpgradeCell>();
-			component.background.color = ((num % 2 != 0) ? Color.white : Color.grey);
-			component.nameLabel.text = SingletonMonoBehaviour<GameDataManager>.Instance.LocalizationDict["equipment_name_" + equipmentModel.Id].ToString();
-			component.levelLabel.text = "Level 0";
-			component.bonusLabel.text = SingletonMonoBehaviour<GameDataManager>.Instance.LocalizationDict["equipment_attribute_" + attributeId];
-			component.progressBar.sliderValue = 0f;
-			component.equipment = equipmentModel;
-			component.upgrade = null;
-			SingletonMonoBehaviour<ResourceManager>.Instance.LoadFile(component.equipment.Image, string.Empty, string.Empty, new ResourceDownloadModel.ResourceDownloadCallbackDelegate(this.OnLoadIconTexture), component.icon, false);
-			int num2 = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[equipmentModel.Id][1].ProgressRequired;
-			component.progressLabel.text = "0/" + UnityHelper.Truncate(num2);
-			this.mUpgradeCells.Add(equipmentModel, component);
-			num++;
+			GameObject cellObject = NGUITools.AddChild(this.upgradesGrid.gameObject, this.upgradeCellPrefab);
+			DDHavenUpgradeCell upgradeCell = cellObject.GetComponent<DDHavenUpgradeCell>();
+			upgradeCell.background.color = ((row % 2 != 0) ? Color.white : Color.grey);
+			upgradeCell.nameLabel.text = SingletonMonoBehaviour<GameDataManager>.Instance.LocalizationDict["equipment_name_" + equipmentModel.Id].ToString();
+			upgradeCell.levelLabel.text = "Level 0";
+			upgradeCell.bonusLabel.text = SingletonMonoBehaviour<GameDataManager>.Instance.LocalizationDict["equipment_attribute_" + attributeId];
+			upgradeCell.progressBar.sliderValue = 0f;
+			upgradeCell.equipment = equipmentModel;
+			upgradeCell.upgrade = null;
+			SingletonMonoBehaviour<ResourceManager>.Instance.LoadFile(upgradeCell.equipment.Image, string.Empty, string.Empty, new ResourceDownloadModel.ResourceDownloadCallbackDelegate(this.OnLoadIconTexture), upgradeCell.icon, false);
+			int firstThreshold = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[equipmentModel.Id][1].ProgressRequired;
+			upgradeCell.progressLabel.text = "0/" + UnityHelper.Truncate(firstThreshold);
+			this.mUpgradeCells.Add(equipmentModel, upgradeCell);
+			row++;
 			// Clicks on a row background are sent to this panel.
-			component.background.GetComponent<UIButtonMessage>().target = base.gameObject;
+			upgradeCell.background.GetComponent<UIButtonMessage>().target = base.gameObject;
 		}
-		int num3 = 0;
-		int num4 = 0;
+		int totalLevels = 0;
+		int maxLevels = 0;
 		for (int j = 0; j < haven.Upgrades.size; j++)
 		{
 			HavenUpgradeModel havenUpgradeModel = haven.Upgrades[j];
 			// Each upgrade's equipment must be a key from EquipmentDict, or the lookup throws.
-			DDHavenUpgradeCell ddhavenUpgradeCell2 = this.mUpgradeCells[havenUpgradeModel.Equipment];
-			ddhavenUpgradeCell2.upgrade = havenUpgradeModel;
-			ddhavenUpgradeCell2.levelLabel.text = "Level " + havenUpgradeModel.Level;
-			num3 += havenUpgradeModel.Level;
+			DDHavenUpgradeCell upgradeCell = this.mUpgradeCells[havenUpgradeModel.Equipment];
+			upgradeCell.upgrade = havenUpgradeModel;
+			upgradeCell.levelLabel.text = "Level " + havenUpgradeModel.Level;
+			totalLevels += havenUpgradeModel.Level;
 			// The total counts every levelling entry of each upgraded equipment. Equipment without
 			// an upgrade adds nothing.
-			num4 += SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id].Count;
+			maxLevels += SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id].Count;
 			// Level 0 has no entry, so the default attribute text stays.
 			if (SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id].ContainsKey(havenUpgradeModel.Level))
 			{
-				string attributeId2 = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level].AttributeId;
+				string levelAttributeId = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level].AttributeId;
 				float value = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level].Value;
 				if (SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level].Unit == "percent")
 				{
-					ddhavenUpgradeCell2.bonusLabel.text = string.Concat(new object[]
+					upgradeCell.bonusLabel.text = string.Concat(new object[]
 					{
 						"+",
 						value,
 						"% ",
-						SingletonMonoBehaviour<GameDataManager>.Instance.LocalizationDict["equipment_attribute_" + attributeId2]
+						SingletonMonoBehaviour<GameDataManager>.Instance.LocalizationDict["equipment_attribute_" + levelAttributeId]
 					});
 				}
 				else
 				{
-					ddhavenUpgradeCell2.bonusLabel.text = string.Concat(new object[]
+					upgradeCell.bonusLabel.text = string.Concat(new object[]
 					{
 						"+",
 						value,
 						" ",
-						SingletonMonoBehaviour<GameDataManager>.Instance.LocalizationDict["equipment_attribute_" + attributeId2]
+						SingletonMonoBehaviour<GameDataManager>.Instance.LocalizationDict["equipment_attribute_" + levelAttributeId]
 					});
 				}
 			}
 			// Reads the same relative progress as the upgrade popup. The next level's entry has to
 			// be present, so a fully levelled item would throw here.
-			int num5 = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level + 1].ProgressRequired;
-			int num6 = (havenUpgradeModel != null) ? havenUpgradeModel.Progress : 0;
-			int num7 = (havenUpgradeModel.Level != 0) ? SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level].ProgressRequired : 0;
-			num6 -= num7;
-			num5 -= num7;
-			ddhavenUpgradeCell2.progressBar.sliderValue = (float)num6 / (float)num5;
-			ddhavenUpgradeCell2.progressLabel.text = UnityHelper.Truncate(num6) + "/" + UnityHelper.Truncate(num5);
+			int nextThreshold = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level + 1].ProgressRequired;
+			int progress = (havenUpgradeModel != null) ? havenUpgradeModel.Progress : 0;
+			int currentThreshold = (havenUpgradeModel.Level != 0) ? SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level].ProgressRequired : 0;
+			progress -= currentThreshold;
+			nextThreshold -= currentThreshold;
+			upgradeCell.progressBar.sliderValue = (float)progress / (float)nextThreshold;
+			upgradeCell.progressLabel.text = UnityHelper.Truncate(progress) + "/" + UnityHelper.Truncate(nextThreshold);
 		}
-		this._upgradesCount.text = num3 + " / " + num4;
+		this._upgradesCount.text = totalLevels + " / " + maxLevels;
 		this.upgradesGrid.repositionNow = true;
 	}
 	
@@ -210,8 +208,7 @@ public class DDHavenViewPanel : MonoBehaviour
 	{
 		for (int i = 0; i < this.mMemberCells.size; i++)
 		{
-			GameObject gameObject = this.mMemberCells[i].gameObject;
-			UnityEngine.Object.DestroyImmediate(gameObject);
+			UnityEngine.Object.DestroyImmediate(this.mMemberCells[i].gameObject);
 		}
 		this.mMemberCells.Clear();
 		this._membersCount.text = this.mHaven.MemberCount.ToString();
@@ -221,10 +218,10 @@ public class DDHavenViewPanel : MonoBehaviour
 		for (int j = 0; j < members.size; j++)
 		{
 			HavenMemberModel havenMemberModel = members[j];
-			GameObject gameObject2 = NGUITools.AddChild(this.membersGrid.gameObject, this.memberCellPrefab);
-			DDHavenMemberCell component = gameObject2.GetComponent<DDHavenMemberCell>();
-			component.SetData(havenMemberModel, j);
-			this.mMemberCells.Add(component);
+			GameObject cellObject = NGUITools.AddChild(this.membersGrid.gameObject, this.memberCellPrefab);
+			DDHavenMemberCell memberCell = cellObject.GetComponent<DDHavenMemberCell>();
+			memberCell.SetData(havenMemberModel, j);
+			this.mMemberCells.Add(memberCell);
 		}
 		this.membersGrid.Reposition();
 	}
@@ -253,25 +250,25 @@ public class DDHavenViewPanel : MonoBehaviour
 		// The popup resigns from the player's own haven; otherwise it joins this haven.
 		if (this.mIsPlayerHaven)
 		{
-			DDHavenActionPopup component = this.havenPopup.GetComponent<DDHavenActionPopup>();
-			component.Type = DDHavenActionPopup.HavenType.Resign;
-			component._havenModel = this.mHaven;
+			DDHavenActionPopup popup = this.havenPopup.GetComponent<DDHavenActionPopup>();
+			popup.Type = DDHavenActionPopup.HavenType.Resign;
+			popup._havenModel = this.mHaven;
 			NavigationPanel.Navigate(this.havenPopup, NavigationButton.NavigationType.ShowPanelOnTop, true);
 		}
 		else
 		{
-			DDHavenActionPopup component2 = this.havenPopup.GetComponent<DDHavenActionPopup>();
-			component2.Type = DDHavenActionPopup.HavenType.Join;
-			component2._havenModel = this.mHaven;
+			DDHavenActionPopup popup = this.havenPopup.GetComponent<DDHavenActionPopup>();
+			popup.Type = DDHavenActionPopup.HavenType.Join;
+			popup._havenModel = this.mHaven;
 			NavigationPanel.Navigate(this.havenPopup, NavigationButton.NavigationType.ShowPanelOnTop, true);
 		}
 	}
 	
 	private void OnUpgradeCellClick(DDHavenUpgradeCell upgradeCell)
 	{
-		DDHavenUpgradePopup component = this.upgradePopup.GetComponent<DDHavenUpgradePopup>();
-		component.mEquipmentModel = upgradeCell.equipment;
-		component.mUpgradeModel = upgradeCell.upgrade;
+		DDHavenUpgradePopup popup = this.upgradePopup.GetComponent<DDHavenUpgradePopup>();
+		popup.mEquipmentModel = upgradeCell.equipment;
+		popup.mUpgradeModel = upgradeCell.upgrade;
 		NavigationPanel.Navigate(this.upgradePopup, NavigationButton.NavigationType.ShowPanelOnTop, true);
 	}
 	
@@ -281,7 +278,7 @@ public class DDHavenViewPanel : MonoBehaviour
 	/// </summary>
 	private void Page(GameObject go)
 	{
-		int num = this.mCurrentPage;
+		int previousPage = this.mCurrentPage;
 		if (go.name.Contains("First"))
 		{
 			this.mCurrentPage = 0;
@@ -301,7 +298,7 @@ public class DDHavenViewPanel : MonoBehaviour
 			this.mCurrentPage = this.mMaxPages - 1;
 		}
 		// Members are fetched only when the page actually changes.
-		if (num != this.mCurrentPage)
+		if (previousPage != this.mCurrentPage)
 		{
 			SingletonMonoBehaviour<LocationManager>.Instance.HavenListMembers(this.mHaven, this.mCurrentPage * this.numPlayersPerPage, 10);
 		}
