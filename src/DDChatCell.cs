@@ -80,7 +80,7 @@ public class DDChatCell : MonoBehaviour
     }
 
     // Arranges the data structures to display the results in the cell
-    public void SetData(ChatMessageModel dataDict, int index)
+    public void SetData(ChatMessageModel chatMessage, int index)
     {
         // unload the title icon texture
         if (mTitle != null && mTitle.RankImage != string.Empty)
@@ -92,9 +92,9 @@ public class DDChatCell : MonoBehaviour
         }
 
 
-        if (dataDict.Player.Title != null)
+        if (chatMessage.Player.Title != null)
         {
-            mTitle = dataDict.Player.Title;
+            mTitle = chatMessage.Player.Title;
             PlayerTitle.text = mTitle.Name;
             if (mTitle.RankImage != string.Empty)
             {
@@ -110,27 +110,27 @@ public class DDChatCell : MonoBehaviour
         }
 
         // Checks to see if there is a style object and displays that, otherwise uses an alternating color palette
-        if (dataDict.StyleDict != null)
+        if (chatMessage.StyleDict != null)
         {
-            Background.GetComponent<UISlicedSprite>().color = UnityHelper.HexToColor(dataDict.StyleDict.Background);
+            Background.GetComponent<UISlicedSprite>().color = UnityHelper.HexToColor(chatMessage.StyleDict.Background);
             // The style's colour is inserted as an NGUI colour tag in front of the name.
-            PlayerName.text = "["+dataDict.StyleDict.Colour+"]" + dataDict.Player.Name;
+            PlayerName.text = "["+chatMessage.StyleDict.Colour+"]" + chatMessage.Player.Name;
 		}
 		else
 		{
 			// Without a style, rows alternate by index: even rows get the 0.16 grey and odd rows
 			// the 0.25 grey.
 			Background.GetComponent<UISlicedSprite>().color = (index%2 == 0) ? new Color(0.16f, 0.16f, 0.16f) : new Color(0.25f, 0.25f, 0.25f);
-			PlayerName.text = "[F8F6A2]" + dataDict.Player.Name;
+			PlayerName.text = "[F8F6A2]" + chatMessage.Player.Name;
         }
 		
-		Message.text = dataDict.Text;
+		Message.text = chatMessage.Text;
 		// Uses 12-hour hours and "t", the first letter of the AM/PM designator, so the time part
 		// reads like 03:05:09P.
-		Timestamp.text = dataDict.Timestamp.ToString("MM-dd   hh:mm:sst");
+		Timestamp.text = chatMessage.Timestamp.ToString("MM-dd   hh:mm:sst");
 
-		if (dataDict.HavenName != null){
-			Guild.text = dataDict.HavenName;
+		if (chatMessage.HavenName != null){
+			Guild.text = chatMessage.HavenName;
 		}else{
 			Guild.text = string.Empty;
 		}
@@ -150,7 +150,7 @@ public class DDChatCell : MonoBehaviour
 				mChatMessage.Player.OnUpdateAvatarHeadshot -= UpdateAvatarHeadshot;
 				mChatMessage.Player.ReleaseAvatarHeadshot();
 			}
-            mChatMessage = dataDict;
+            mChatMessage = chatMessage;
 			mChatMessage.Player.OnUpdateAvatarHeadshot += UpdateAvatarHeadshot;
 			mChatMessage.Player.GetAvatarHeadshot();
 		}
@@ -162,13 +162,13 @@ public class DDChatCell : MonoBehaviour
 				// with.
 				SingletonMonoBehaviour<ChatManager>.Instance.ReleaseChatAvatarTexture(mChatMessage.ChatAvatar, UpdateAvatarTexture);
 			}
-			mChatMessage = dataDict;
+			mChatMessage = chatMessage;
 			SingletonMonoBehaviour<ChatManager>.Instance.GetChatAvatarTexture(mChatMessage.ChatAvatar, UpdateAvatarTexture);
 		}
 
         // A title counts here only if it has a rank image. This must agree with the load condition
         // above.
-        bool hasTitle = dataDict.Player.Title != null && dataDict.Player.Title.RankImage != string.Empty;
+        bool hasTitle = chatMessage.Player.Title != null && chatMessage.Player.Title.RankImage != string.Empty;
         // Requires a UIAnchor on PlayerName, PlayerTitle and Guild. Awake only reads the offsets
         // when an anchor is present.
         nameAnchor.absoluteOffset.x = hasTitle ? nameOffset : messageOffset;

@@ -13,7 +13,7 @@ public class DDHavenMemberCell : MonoBehaviour
     private PlayerModel     mPlayerModel;
     private TitleModel		mTitle;
 
-    public void SetData(HavenMemberModel dataDict,int index)
+    public void SetData(HavenMemberModel member,int index)
     {
 
         
@@ -27,8 +27,8 @@ public class DDHavenMemberCell : MonoBehaviour
         	mPlayerModel.OnUpdateAvatarHeadshot -= UpdateAvatarTexture;
         }
 
-		mPlayerModel = dataDict.Player;
-		mMember = dataDict;
+		mPlayerModel = member.Player;
+		mMember = member;
         
         if (mPlayerModel.Title != null)
         {

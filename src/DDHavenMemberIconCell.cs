@@ -7,7 +7,7 @@ public class DDHavenMemberIconCell : MonoBehaviour
 
     private PlayerModel mPlayerModel;
 
-    public void SetData(HavenMemberModel dataDict)
+    public void SetData(HavenMemberModel member)
     {
 		//multishare
         if (mPlayerModel != null)
@@ -15,7 +15,7 @@ public class DDHavenMemberIconCell : MonoBehaviour
         	mPlayerModel.ReleaseAvatarHeadshot();
         	mPlayerModel.OnUpdateAvatarHeadshot -= UpdateAvatarTexture;
         }
-        mPlayerModel = dataDict.Player;
+        mPlayerModel = member.Player;
 
         // The handler is attached before the request, so an immediate result is not missed.
         mPlayerModel.OnUpdateAvatarHeadshot += UpdateAvatarTexture;
