@@ -21,11 +21,11 @@ public class AvatarClothingDict : BaseDictResponse<string, AvatarClothingModel>
         {
             string key = keys[i] as string;
 
-            AvatarClothingModel s = BaseModelResponse<AvatarClothingModel>.Get(key);
+            AvatarClothingModel clothingModel = BaseModelResponse<AvatarClothingModel>.Get(key);
             WebServiceResponseModel serializedClothing = response.GetSubResponse(key);
-            s.SerializeFrom(serializedClothing, timestamp);
+            clothingModel.SerializeFrom(serializedClothing, timestamp);
 
-            AddToDict(key, s);
+            AddToDict(key, clothingModel);
         }
     }
 

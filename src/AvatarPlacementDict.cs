@@ -20,11 +20,11 @@ public class AvatarPlacementDict : BaseDictResponse<string, AvatarPlacementModel
         {
             string key = keys[i] as string;
 
-            AvatarPlacementModel o = BaseModelResponse<AvatarPlacementModel>.Get(key);
-            WebServiceResponseModel serializedExpeditionAttributes = response.GetSubResponse(key);
-            o.SerializeFrom(serializedExpeditionAttributes, timestamp);
+            AvatarPlacementModel placementModel = BaseModelResponse<AvatarPlacementModel>.Get(key);
+            WebServiceResponseModel serializedPlacement = response.GetSubResponse(key);
+            placementModel.SerializeFrom(serializedPlacement, timestamp);
 
-            AddToDict(key, o);
+            AddToDict(key, placementModel);
         }
     }
 

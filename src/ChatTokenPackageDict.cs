@@ -20,11 +20,11 @@ public class ChatTokenPackageDict : BaseDictResponse<int, ChatTokenPackageModel>
         {
             int key = int.Parse(keys[i] as string);
 
-            ChatTokenPackageModel f = BaseModelResponse<ChatTokenPackageModel>.Get(key);
-            WebServiceResponseModel serializedSession = response.GetSubResponse(key.ToString());
-            f.SerializeFrom(serializedSession, timestamp);
+            ChatTokenPackageModel packageModel = BaseModelResponse<ChatTokenPackageModel>.Get(key);
+            WebServiceResponseModel serializedPackage = response.GetSubResponse(key.ToString());
+            packageModel.SerializeFrom(serializedPackage, timestamp);
 
-            AddToDict(key, f);
+            AddToDict(key, packageModel);
         }
     }
 

@@ -43,9 +43,9 @@ public class DialogueModel : BaseResponse
 	{
 		for (int i=0; i<response.size; i++)
 		{
-			WebServiceResponseModel toUpload = response[i];
+			WebServiceResponseModel lineResponse = response[i];
 			DialogueLineModel model = new DialogueLineModel ();
-			model.SerializeFrom (toUpload, timestamp);
+			model.SerializeFrom (lineResponse, timestamp);
 			mDialogueLines.Add (model);
 		}
 	}

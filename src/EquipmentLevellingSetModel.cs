@@ -27,13 +27,13 @@ public class EquipmentLevellingSetModel : BaseModelResponse<EquipmentLevellingSe
         ArrayList keys = response.Keys;
         for (int i = 0; i < keys.Count; i++)
         {
-            int levellingModel = int.Parse(keys[i] as string);
+            int level = int.Parse(keys[i] as string);
 
             EquipmentLevellingModel model = new EquipmentLevellingModel();
             WebServiceResponseModel serializedLevelings = response.GetSubResponse(keys[i] as string);
             model.SerializeFrom(serializedLevelings, timestamp);
 
-            mEquipmentLevels.Add(levellingModel, model);
+            mEquipmentLevels.Add(level, model);
         }
     }
 

@@ -20,8 +20,8 @@ public class FactionDict : BaseDictResponse<string, FactionModel>
             string key = keys[i] as string;
 
             FactionModel f = BaseModelResponse<FactionModel>.Get(key);
-            WebServiceResponseModel serializedSession = response.GetSubResponse(key);
-            f.SerializeFrom(serializedSession, timestamp);
+            WebServiceResponseModel serializedFaction = response.GetSubResponse(key);
+            f.SerializeFrom(serializedFaction, timestamp);
 
             AddToDict(key, f);
         }

@@ -20,8 +20,8 @@ public class HavenRoleDict : BaseDictResponse<string, HavenRoleModel>
             string key = keys[i] as string;
 
             HavenRoleModel h = BaseModelResponse<HavenRoleModel>.Get(key);
-            WebServiceResponseModel serializedSession = response.GetSubResponse(key);
-            h.SerializeFrom(serializedSession, timestamp);
+            WebServiceResponseModel serializedRole = response.GetSubResponse(key);
+            h.SerializeFrom(serializedRole, timestamp);
 
             AddToDict(key, h);
         }

@@ -20,8 +20,8 @@ public class LocationCategoryDict : BaseDictResponse<string, LocationCategoryMod
             string key = keys[i] as string;
 
             LocationCategoryModel l = BaseModelResponse<LocationCategoryModel>.Get(key);
-            WebServiceResponseModel serializedSession = response.GetSubResponse(key);
-            l.SerializeFrom(serializedSession, timestamp);
+            WebServiceResponseModel serializedCategory = response.GetSubResponse(key);
+            l.SerializeFrom(serializedCategory, timestamp);
 
             AddToDict(key, l);
         }

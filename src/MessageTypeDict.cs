@@ -18,11 +18,11 @@ public class MessageTypeDict : BaseDictResponse<string, MessageTypeModel>
         for (int i = 0; i < keys.Count; i++)
         {
             string key = keys[i] as string;
-            MessageTypeModel monsterModel = BaseModelResponse<MessageTypeModel>.Get(key);
-            WebServiceResponseModel serializedMonster = response.GetSubResponse(key.ToString());
-            monsterModel.SerializeFrom(serializedMonster, timestamp);
+            MessageTypeModel messageTypeModel = BaseModelResponse<MessageTypeModel>.Get(key);
+            WebServiceResponseModel serializedMessageType = response.GetSubResponse(key.ToString());
+            messageTypeModel.SerializeFrom(serializedMessageType, timestamp);
 
-            AddToDict(key, monsterModel);
+            AddToDict(key, messageTypeModel);
         }
     }
 

@@ -16,11 +16,11 @@ public class NewsModel : BaseResponse
 		mMessages = new BetterList<NewsMessageModel> ();
 		ArrayList keys = response.Keys;
 		for (int i = 0; i < keys.Count; i++) {
-			NewsMessageModel messages = new NewsMessageModel ();
-			messages.SerializeFrom (response.GetSubResponse (keys [i] as string), timestamp);
+			NewsMessageModel message = new NewsMessageModel ();
+			message.SerializeFrom (response.GetSubResponse (keys [i] as string), timestamp);
 			// Set after reading, because the key is not part of the message's own data.
-			messages.Index = keys [i] as string;
-			mMessages.Add (messages);
+			message.Index = keys [i] as string;
+			mMessages.Add (message);
 		}
 	}
 	

@@ -19,8 +19,8 @@ public class TitleDict : BaseDictResponse<string, TitleModel>
         {
             string key = keys[i] as string;
             TitleModel t = BaseModelResponse<TitleModel>.Get(key);
-            WebServiceResponseModel serializedSession = response.GetSubResponse(key);
-            t.SerializeFrom(serializedSession, timestamp);
+            WebServiceResponseModel serializedTitle = response.GetSubResponse(key);
+            t.SerializeFrom(serializedTitle, timestamp);
 
             AddToDict(key, t);
         }
