@@ -33,10 +33,10 @@ public class DDChatInput : MonoBehaviour
 		if(chatGrid != null)
 		{
 			// Strips the invalid characters out
-			string schar = NGUITools.StripSymbols(mInput.text);
+			string strippedText = NGUITools.StripSymbols(mInput.text);
 			
 			// Checks to see if there is anything of value here
-			if(!string.IsNullOrEmpty(schar))
+			if(!string.IsNullOrEmpty(strippedText))
 			{
 				// Clear out the string so it is ready for formatting
 				mInput.text = string.Empty;

@@ -295,7 +295,7 @@ public class DDChatPanRoot : MonoBehaviour
 	private void OnSubmit()
 	{
 		Debug.Log(this + " OnSubmit : type = none");
-        string schar = NGUITools.StripSymbols(_chatInputField.text);
+        string message = NGUITools.StripSymbols(_chatInputField.text);
 
 		// A post is already waiting for its server response
 		if( mPosting )
@@ -304,10 +304,10 @@ public class DDChatPanRoot : MonoBehaviour
 		}
 
 		// Checks to see if there are characters in the input string
-		if( !string.IsNullOrEmpty(schar) )
+		if( !string.IsNullOrEmpty(message) )
 		{
 			// Getting request dictionary ready for the server request
-			SingletonMonoBehaviour<ChatManager>.Instance.PostToChat(mCurrentChannel, schar);
+			SingletonMonoBehaviour<ChatManager>.Instance.PostToChat(mCurrentChannel, message);
 
 			// The Return that triggered this post must not select the input again.
 			mPosting = true;

@@ -94,31 +94,31 @@ public class DDHuntResults : MonoBehaviour
 		
 		PlayerManager.Instance.GrowlQueue.Add(huntSkillGrowl);
 		
-		BarAnimationModel growlM = new BarAnimationModel();
+		BarAnimationModel lifeBarAnimation = new BarAnimationModel();
 		endLevel = currentPlayer.Skills["life"].Level;
-		growlM.EndLevel = endLevel;
+		lifeBarAnimation.EndLevel = endLevel;
 		
 		endProgress = currentPlayer.Skills["life"].XP;
 		progressNextMax = GameDataManager.Instance.SkillLevellingDict["life"][endLevel + 1].XPRequired;
 		progressMax = GameDataManager.Instance.SkillLevellingDict["life"][endLevel].XPRequired;
 		// A share of the current level's span, e.g. XP 150 between 100 and 200 gives 0.5.
 		float endPerc = (endProgress - progressMax)/(float)(progressNextMax - progressMax);
-		growlM.EndPercentage = endPerc;
-		growlM.PrevExp = endProgress - huntResult.PlayerExp;
+		lifeBarAnimation.EndPercentage = endPerc;
+		lifeBarAnimation.PrevExp = endProgress - huntResult.PlayerExp;
 		
 		startProgress = endProgress - (huntResult.PlayerExp);
 		startLevel = startProgress < GameDataManager.Instance.SkillLevellingDict["life"][endLevel].XPRequired ? endLevel - 1 : endLevel;
-		growlM.StartLevel = startLevel;
+		lifeBarAnimation.StartLevel = startLevel;
 		if(startProgress < GameDataManager.Instance.SkillLevellingDict["life"][endLevel].XPRequired)
-			growlM.LevelUp = true;
+			lifeBarAnimation.LevelUp = true;
 		
 		prevProgressNextMax = GameDataManager.Instance.SkillLevellingDict["life"][startLevel + 1].XPRequired;
 		prevProgressMax = GameDataManager.Instance.SkillLevellingDict["life"][startLevel].XPRequired;
 		float startPerc = (startProgress - prevProgressMax)/(float)(prevProgressNextMax - prevProgressMax);
-		growlM.StartPercentage = startPerc;
-		growlM.PrevMaxExp = prevProgressNextMax - prevProgressMax;
+		lifeBarAnimation.StartPercentage = startPerc;
+		lifeBarAnimation.PrevMaxExp = prevProgressNextMax - prevProgressMax;
 		
-		PlayerManager.Instance.BarAnimationQueue.Add(growlM);
+		PlayerManager.Instance.BarAnimationQueue.Add(lifeBarAnimation);
 	}
 	
 	void Update()

@@ -81,9 +81,9 @@ public class DDHuntWeaponButton : MonoBehaviour
 		minDamage = weapon.Item.Attributes.HuntDamage.Value * 0.9f;
 		maxDamage = weapon.Item.Attributes.HuntDamage.Value * 1.1f;
 		
-		float av = 0.9f + weapon.UpgradeLevel * 0.1f;
-		minDamage *= av;
-		maxDamage *= av;
+		float upgradeFactor = 0.9f + weapon.UpgradeLevel * 0.1f;
+		minDamage *= upgradeFactor;
+		maxDamage *= upgradeFactor;
 		
 		damageLabel.text = ((int)minDamage).ToString () + "-" + ((int)maxDamage);
 		conditionLabel.text = weapon.Condition.ToString () + "%";

@@ -17,7 +17,7 @@ public class DDMapBuildings : MonoBehaviour
 
 		for (int i = 0 ; i < atlases.Length ; ++i)
 		{
-			for (int j = 0, list = atlases[i].spriteList.Count; j < list; ++j)
+			for (int j = 0, count = atlases[i].spriteList.Count; j < count; ++j)
 			{
 				var sprite = atlases[i].spriteList[j];
 				// Dictionary.Add throws if two atlases share a sprite name, so sprite names must

@@ -337,14 +337,14 @@ public partial class DDMapInput : MonoBehaviour
 		// The half-width of the board minus the half-width of the screen gives the pan range. For
 		// example, a board 3000 wide on a 1704-wide view allows x from -648 - rightLimit to 648 +
 		// leftLimit.
-		float x = -boardSize.x * 0.5f + mAdjustedScreenWidth * 0.5f - rightLimit;
-		float y = boardSize.x * 0.5f - mAdjustedScreenWidth * 0.5f + leftLimit;
+		float minX = -boardSize.x * 0.5f + mAdjustedScreenWidth * 0.5f - rightLimit;
+		float maxX = boardSize.x * 0.5f - mAdjustedScreenWidth * 0.5f + leftLimit;
 		
 		// 480 is half the 960-unit reference height.
 		float topLimitFactor = -boardSize.y * 0.5f + 480f - topLimit;
 		float bottomLimitFactor = boardSize.y * 0.5f - 480f + bottomLimit;
 
-		position.x = Mathf.Clamp (position.x, x, y);
+		position.x = Mathf.Clamp (position.x, minX, maxX);
 		position.y = Mathf.Clamp (position.y, topLimitFactor, bottomLimitFactor);
 		
 		return position;

@@ -283,9 +283,9 @@ public class DDPlayerCommandsPopup : MonoBehaviour {
 
     string defaultColor = "[ffffff]";
     string nameColor = "[00eeff]";
-    string gain = "[00ff00]";
+    string gainColor = "[00ff00]";
 
-    GenericPopup.Show("Heal", "Great work! \nYou healed " + nameColor + name + defaultColor + " [" + level + "] for " + gain + healthGain + defaultColor + " Health.\n" + nameColor + name + defaultColor + " has " + gain + currentHealth + defaultColor + "/" + gain + maxHealth + defaultColor + " Health.\nFor this heal, you were awarded " + nameColor + aethyrEarned + defaultColor + " aethyr");
+    GenericPopup.Show("Heal", "Great work! \nYou healed " + nameColor + name + defaultColor + " [" + level + "] for " + gainColor + healthGain + defaultColor + " Health.\n" + nameColor + name + defaultColor + " has " + gainColor + currentHealth + defaultColor + "/" + gainColor + maxHealth + defaultColor + " Health.\nFor this heal, you were awarded " + nameColor + aethyrEarned + defaultColor + " aethyr");
 
     // build the skill growl
     PlayerModel mCurrentPlayer = SingletonMonoBehaviour<PlayerManager>.Instance.CurrentPlayer;

@@ -530,8 +530,8 @@ public class DDRiftGameRoot : MonoBehaviour {
 	}
 
 	void OnPause( bool pause ) {
-		foreach( GameObject sts in TearList ) {
-			DDTearObject ddto = sts.GetComponent<DDTearObject>();
+		foreach( GameObject tear in TearList ) {
+			DDTearObject ddto = tear.GetComponent<DDTearObject>();
 			ddto.PlayRift( !pause );
 			// Once the game is over, tears are disabled as well as paused.
 			if( mGameOver ) {

@@ -51,7 +51,7 @@ public class DynamicTextureCombiner : SingletonMonoBehaviour<DynamicTextureCombi
 		private float mInterval = 0;
 
 		private delegate void ErrorDelegate();
-		private delegate void SuccessDelegate(TextureQueueItem textureName, byte[] textureBytes);
+		private delegate void SuccessDelegate(TextureQueueItem textureItem, byte[] textureBytes);
 
 		/// <summary>
 		/// The uvRect is in 0..1 fractions of each source image. All layers are assumed to share

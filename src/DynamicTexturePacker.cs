@@ -76,7 +76,7 @@ public class DynamicTexturePacker : SingletonMonoBehaviour<DynamicTexturePacker>
 		}
 		// Converts pixel position and size to normalised UVs. For example, a 128x128 texture at
 		// (256, 0) in a 1024 atlas gives (0.25, 0, 0.125, 0.125).
-		Rect pixelRect = new Rect(
+		Rect uvRect = new Rect(
 			textureProp.pos.x / texture.width,
 			textureProp.pos.y / texture.height,
 			textureProp.size.x / texture.width,
@@ -85,7 +85,7 @@ public class DynamicTexturePacker : SingletonMonoBehaviour<DynamicTexturePacker>
 
 		uiTexture.material = material;
 		uiTexture.mainTexture = texture;
-		uiTexture.uvRect = pixelRect;
+		uiTexture.uvRect = uvRect;
 		uiTexture.MakePixelPerfect();
 
 	}

@@ -334,9 +334,9 @@ public class WebServiceManager : SingletonMonoBehaviour<WebServiceManager> {
 				}
 				// The "request" field echoes "service/method", possibly with escaped slashes;
 				// stripping backslashes makes it match keys built in AddResponseHandler.
-				string response = jsonResponse.GetString("request").Replace("\\", string.Empty);
-				if (mResponseHandlers.ContainsKey(response) && !terminatingError) {
-					var handlers = mResponseHandlers[response] as BetterList<ResponseHandlerDelegate>;
+				string requestKey = jsonResponse.GetString("request").Replace("\\", string.Empty);
+				if (mResponseHandlers.ContainsKey(requestKey) && !terminatingError) {
+					var handlers = mResponseHandlers[requestKey] as BetterList<ResponseHandlerDelegate>;
 					for (var i=0; i < handlers.size; i++) {
 						var handler = handlers[i];
 						handler(success, contentResponse, timestamp);
