@@ -91,7 +91,7 @@ public class DDBattleItemsMenu : MonoBehaviour
 			// recorded in lootItems so the shop pass below skips it.
 			if (item.Item.Attributes != null && item.Item.Attributes.HasAttributeModel("duel_initiative"))
 			{
-				lootItems.Add((TacticalItemModel)item.Item);
+				lootItems.Add(item.Item);
 				AddInventoryCell(item, j, item.Qty);
 				++ j;
 			}

@@ -327,7 +327,7 @@ public class DDFriendsScreen : MonoBehaviour
 
         // Ceiling of count over page size, at least 1: 25 friends at 10 per page gives 3 pages, 0
         // friends gives 1.
-        mMaxPages = (int)Mathf.Max(Mathf.CeilToInt((float)count / (float)numFriendPerPage), 1);
+        mMaxPages = Mathf.Max(Mathf.CeilToInt((float)count / (float)numFriendPerPage), 1);
         pageCounter.text = "Page " + (mCurrentPage+1).ToString() + " / " + mMaxPages.ToString();
 
         // Old cells are destroyed immediately so the grid repositions only the new ones this
@@ -383,7 +383,7 @@ public class DDFriendsScreen : MonoBehaviour
         // Index of the first friend on the current page within the filtered list.
         int startingPoint = mCurrentPage * numFriendPerPage;
 
-        mMaxPages = (int)Mathf.Max(Mathf.CeilToInt((float)mFilteredFriends.size / (float)numFriendPerPage), 1);
+        mMaxPages = Mathf.Max(Mathf.CeilToInt((float)mFilteredFriends.size / (float)numFriendPerPage), 1);
         pageCounter.text = "Page " + (mCurrentPage + 1).ToString() + " / " + mMaxPages.ToString();
 
         // Cells are reused by slot; new ones are created only when the page holds more friends

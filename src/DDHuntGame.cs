@@ -757,11 +757,11 @@ public class DDHuntGame : MonoBehaviour
         }
 
         // Critical hit?
-        if (SingletonMonoBehaviour<TutorialManager>.Instance.InTutorial && (int) weapon.Condition == 100)
+        if (SingletonMonoBehaviour<TutorialManager>.Instance.InTutorial && weapon.Condition == 100)
         {
             mIsCriticalHit = false;
         }
-        else if(SingletonMonoBehaviour<TutorialManager>.Instance.InTutorial && (int) weapon.Condition == 99)
+        else if(SingletonMonoBehaviour<TutorialManager>.Instance.InTutorial && weapon.Condition == 99)
         {
             mIsCriticalHit = true;
         }

@@ -52,7 +52,7 @@ public class DDPopover : MonoBehaviour {
 		mCount = chatChannels.size;
 		
 		for (int i = 0; i < mCount; i++) {
-			GameObject go = NGUITools.AddChild(_popGrid, _popCellPrefab) as GameObject;
+			GameObject go = NGUITools.AddChild(_popGrid, _popCellPrefab);
 			UIButtonMessage script = go.GetComponent<UIButtonMessage>();
 			// Button clicks are sent to this object's parent, which is expected to handle the
 			// channel choice.

@@ -224,7 +224,7 @@ public class DDRiftGameRoot : MonoBehaviour {
 	}
 
 	void SpawnRift( TearModel tear ) {
-		GameObject currTear = (GameObject)NGUITools.AddChild( gameObject, TearPrefabMin );
+		GameObject currTear = NGUITools.AddChild( gameObject, TearPrefabMin );
 		DDTearObject tearScript = currTear.GetComponent<DDTearObject>();
 		TearList.Add( currTear );
 
@@ -250,8 +250,8 @@ public class DDRiftGameRoot : MonoBehaviour {
 
 		// tear location
 		currTear.transform.localPosition = new Vector3(
-				((float)mNativeResolution.x * ((float)tear.XPct / 100f)) * (mMaxScreenX / 100f) - ((mNativeResolution.x / 2) - (mNativeResolution.x * (mMinScreenX / 100f))),
-				((float)mNativeResolution.y * ((float)tear.YPct / 100f)) * (mMaxScreenY / 100f) - ((mNativeResolution.y / 2) - (mNativeResolution.y * (mMinScreenY / 100f))),
+				(mNativeResolution.x * ((float)tear.XPct / 100f)) * (mMaxScreenX / 100f) - ((mNativeResolution.x / 2) - (mNativeResolution.x * (mMinScreenX / 100f))),
+				(mNativeResolution.y * ((float)tear.YPct / 100f)) * (mMaxScreenY / 100f) - ((mNativeResolution.y / 2) - (mNativeResolution.y * (mMinScreenY / 100f))),
 				currTear.transform.localPosition.z
 			);
 
@@ -275,7 +275,7 @@ public class DDRiftGameRoot : MonoBehaviour {
 	}
 
 	public void SpawnSpirit( SpiritModel spirit ) {
-		GameObject currSpirit = (GameObject)NGUITools.AddChild( gameObject, SpiritPrefab );
+		GameObject currSpirit = NGUITools.AddChild( gameObject, SpiritPrefab );
 		SpiritList.Add( currSpirit );
 
 		DDSpiritAI script = currSpirit.GetComponent<DDSpiritAI>();
@@ -425,7 +425,7 @@ public class DDRiftGameRoot : MonoBehaviour {
 		}
 
 		// attach some particles
-		GameObject particle = (GameObject)NGUITools.AddChild(gameObject, _particleCloseExplosion);
+		GameObject particle = NGUITools.AddChild(gameObject, _particleCloseExplosion);
 		particle.transform.localPosition = sender.transform.localPosition;
 		particle.SetActiveRecursively(true);
 		StartCoroutine(TurnOff(particle, 0.5f));
@@ -444,7 +444,7 @@ public class DDRiftGameRoot : MonoBehaviour {
 	}
 
 	public void AddFloatingText( GameObject go, string colour, string text ) {
-		GameObject currDamage = (GameObject)NGUITools.AddChild( gameObject, _damageLabel );
+		GameObject currDamage = NGUITools.AddChild( gameObject, _damageLabel );
 		UILabel dmg = currDamage.GetComponent<UILabel>();
 
 		dmg.MakePixelPerfect();

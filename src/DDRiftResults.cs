@@ -63,7 +63,7 @@ public class DDRiftResults : MonoBehaviour {
 		}
 
 		foreach( string key in rewards ) {
-			GameObject currReward = (GameObject)NGUITools.AddChild( ScrollGrid.gameObject, RewardPrefab );
+			GameObject currReward = NGUITools.AddChild( ScrollGrid.gameObject, RewardPrefab );
 			mGridChildren.Add( currReward );
 
 			UITexture texture = currReward.GetComponentInChildren<UITexture>();

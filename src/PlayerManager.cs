@@ -808,7 +808,7 @@ public class PlayerManager : SingletonMonoBehaviour<PlayerManager>
 	{
 		if (success)
 		{
-			int found = (int)response.GetInt("found");
+			int found = response.GetInt("found");
 			BetterList<PlayerModel> friends = new BetterList<PlayerModel>();
 			BetterList<WebServiceResponseModel> friendsList = response.GetArray<WebServiceResponseModel>("matches");
 

@@ -304,7 +304,7 @@ public class WebServiceResponseModel
 			{
 				if (keys[i].GetType() == typeof(int))
 				{
-					JSONObject element = subResponse.mJson[(int)keys[i]] as JSONObject;
+					JSONObject element = subResponse.mJson[(int)keys[i]];
 					// Convert.ChangeType needs IConvertible, so T must be a primitive or string;
 					// any other type, including WebServiceResponseModel, throws here.
 					T elemObj = GetTypedObject<T>(GetObject(element));
@@ -313,7 +313,7 @@ public class WebServiceResponseModel
 				}
 				else if (keys[i].GetType() == typeof(string))
 				{
-					JSONObject element = subResponse.mJson[keys[i] as string] as JSONObject;
+					JSONObject element = subResponse.mJson[keys[i] as string];
 					T elemObj = GetTypedObject<T>(GetObject(element));
 
 					ret.Add(elemObj);
@@ -366,14 +366,14 @@ public class WebServiceResponseModel
 			{
 				if (keys[i].GetType() == typeof(int))
 				{
-					JSONObject element = subResponse.mJson[(int)keys[i]] as JSONObject;
+					JSONObject element = subResponse.mJson[(int)keys[i]];
 					TVal elemObj = GetTypedObject<TVal>(GetObject(element));
 
 					ret.Add(GetTypedObject<TKey>(keys[i]), elemObj);
 				}
 				else if (keys[i].GetType() == typeof(string))
 				{
-					JSONObject element = subResponse.mJson[keys[i] as string] as JSONObject;
+					JSONObject element = subResponse.mJson[keys[i] as string];
 					TVal elemObj = GetTypedObject<TVal>(GetObject(element));
 
 					// Duplicate converted keys make Dictionary.Add throw.
