@@ -20,7 +20,6 @@ public class ArmourModel : ItemModel
 
 	public override WebServiceResponseModel SerializeTo()
 	{
-		WebServiceResponseModel response = base.SerializeTo();
-		return response;
+		return base.SerializeTo();
 	}
 }

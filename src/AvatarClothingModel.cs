@@ -133,8 +133,7 @@ public class AvatarClothingModel : BaseModelResponse<AvatarClothingModel>
         // Sorts a copy so the stored layer order is left unchanged.
         for (int i = 0; mLayers != null && i < mLayers.size; i++)
         {
-            AvatarClothingLayerModel l = mLayers[i];
-            orderedLayers.Add(l);
+            orderedLayers.Add(mLayers[i]);
         }
         orderedLayers.Sort(AvatarClothingLayerModel.CompareLayer);
 

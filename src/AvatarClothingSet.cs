@@ -101,9 +101,7 @@ public class AvatarClothingSet : IEnumerable<AvatarClothingModel>
         {
             for (int j = 0; clothing.Layers != null && j < clothing.Layers.size; j++)
             {
-                AvatarClothingLayerModel layer = clothing.Layers[j];
-
-                layerList.Add(layer);
+                layerList.Add(clothing.Layers[j]);
             }
 
             // Add in disabled layers

@@ -42,8 +42,7 @@ public abstract class BaseDictResponse<Tkey, Tvalue> : BaseResponse
 			}
 			else if (val.GetType() == typeof(string))
 			{
-				string str = val as string;
-				mainResponse.SetString(strKey, str);
+				mainResponse.SetString(strKey, val as string);
 			}
 		}
 

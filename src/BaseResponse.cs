@@ -23,8 +23,7 @@ public abstract class BaseResponse
 	/// </summary>
 	public virtual WebServiceResponseModel SerializeTo()
 	{
-		WebServiceResponseModel ret = new WebServiceResponseModel();
-		return ret;
+		return new WebServiceResponseModel();
 	}
 
 	/// <summary>

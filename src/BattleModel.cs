@@ -90,9 +90,7 @@ public class BattleModel : BaseResponse
     /// </summary>
     public override WebServiceResponseModel SerializeTo()
     {
-        WebServiceResponseModel result = null;
-
-        return result;
+        return null;
     }
 
     #endregion

@@ -58,9 +58,7 @@ public class BattleResultsModel : BaseResponse {
 	/// Produces no outgoing data and returns null.
 	/// </summary>
 	public override WebServiceResponseModel SerializeTo() {
-		WebServiceResponseModel result = null;
-
-		return result;
+		return null;
 	}
 
 	#endregion

@@ -72,9 +72,7 @@ public class ChatMessageModel : BaseResponse
 
     public override WebServiceResponseModel SerializeTo()
     {
-        WebServiceResponseModel result = null;
-
-        return result;
+        return null;
     }
 
     #endregion

@@ -752,8 +752,7 @@ public class DDAvatar : MonoBehaviour
 		// Its final visibility is set afterwards: it is shown only when the item is not equipped.
 		itemOnBtn.SetActiveRecursively(true);
 		
-		UILabel wearButton = itemOnBtn.GetComponentInChildren<UILabel>();
-		wearButton.text = closetSelected ? "Wear" : "Try On";
+		itemOnBtn.GetComponentInChildren<UILabel>().text = closetSelected ? "Wear" : "Try On";
 		
 		itemOnBtn.SetActiveRecursively(!hasItemEquipped);
 	}

@@ -102,8 +102,7 @@ public class DDHuntResults : MonoBehaviour
 		progressNextMax = GameDataManager.Instance.SkillLevellingDict["life"][endLevel + 1].XPRequired;
 		progressMax = GameDataManager.Instance.SkillLevellingDict["life"][endLevel].XPRequired;
 		// A share of the current level's span, e.g. XP 150 between 100 and 200 gives 0.5.
-		float endPerc = (endProgress - progressMax)/(float)(progressNextMax - progressMax);
-		lifeBarAnimation.EndPercentage = endPerc;
+		lifeBarAnimation.EndPercentage = (endProgress - progressMax)/(float)(progressNextMax - progressMax);
 		lifeBarAnimation.PrevExp = endProgress - huntResult.PlayerExp;
 		
 		startProgress = endProgress - (huntResult.PlayerExp);
@@ -114,8 +113,7 @@ public class DDHuntResults : MonoBehaviour
 		
 		prevProgressNextMax = GameDataManager.Instance.SkillLevellingDict["life"][startLevel + 1].XPRequired;
 		prevProgressMax = GameDataManager.Instance.SkillLevellingDict["life"][startLevel].XPRequired;
-		float startPerc = (startProgress - prevProgressMax)/(float)(prevProgressNextMax - prevProgressMax);
-		lifeBarAnimation.StartPercentage = startPerc;
+		lifeBarAnimation.StartPercentage = (startProgress - prevProgressMax)/(float)(prevProgressNextMax - prevProgressMax);
 		lifeBarAnimation.PrevMaxExp = prevProgressNextMax - prevProgressMax;
 		
 		PlayerManager.Instance.BarAnimationQueue.Add(lifeBarAnimation);

@@ -472,10 +472,9 @@ public class DDRiftGameRoot : MonoBehaviour {
 			SpiritList.Remove( sender );
 
 			DDSpiritAI spiritInfo = sender.GetComponent<DDSpiritAI>();
-			int spiritPower = spiritInfo._spiritAethyr;
 			// Only the power of the spirit that hit is kept, and it becomes the percentage penalty
 			// in GetResults.
-			_spiritPower = spiritPower;
+			_spiritPower = spiritInfo._spiritAethyr;
 			++_spiritsConsumed;
 			SpiritsConsumedIDList.Add( spiritInfo._spiritID );
 

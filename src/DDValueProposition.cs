@@ -16,8 +16,7 @@ public class DDValueProposition : MonoBehaviour
     public static DDValueProposition Show()
     {
         GameObject prefab = Resources.Load("Prefabs/ValueProposition") as GameObject;
-        DDValueProposition valueProposition = NGUITools.AddChild(UICamera.mainCamera.gameObject, prefab).GetComponent<DDValueProposition>();
-        return valueProposition;
+        return NGUITools.AddChild(UICamera.mainCamera.gameObject, prefab).GetComponent<DDValueProposition>();
     }
 
     IEnumerator Start()

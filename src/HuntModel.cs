@@ -115,16 +115,14 @@ public class HuntModel : BaseModelResponse<HuntModel> {
 	
 	public override WebServiceResponseModel SerializeTo()
 	{
-		WebServiceResponseModel r = null;
-		return r;
+		return null;
 	}
 	
 	private HuntBonus SerializeHuntBonus(WebServiceResponseModel bonusResponse, string bonusName)
 	{
 		// The decimal value is narrowed to float, so a value such as 1.1 keeps only float
 		// precision.
-		HuntBonus hunt = new HuntBonus(){ name = bonusName, bonus = (float)bonusResponse.GetDecimal(bonusName)};
-		return hunt;
+		return new HuntBonus(){ name = bonusName, bonus = (float)bonusResponse.GetDecimal(bonusName)};
 	}
 	
 	public int HuntId

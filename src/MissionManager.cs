@@ -122,8 +122,7 @@ sealed public class MissionManager : SingletonMonoBehaviour<MissionManager>
 	public void SerializeScript( BetterList<WebServiceResponseModel> response, DateTime timestamp ) {
 		for ( int i = 0 ; i < response.size ; ++i ) {
 			ScriptOperationModel scriptOperation = new ScriptOperationModel();
-			WebServiceResponseModel webServiceResponse = response[i];
-			scriptOperation.SerializeFrom( webServiceResponse, timestamp );
+			scriptOperation.SerializeFrom( response[i], timestamp );
 			if ( scriptOperation.Operation != ScriptOperationModel.ScriptOperation.None ) {
 				mScriptQueue.Add( scriptOperation );
 			}

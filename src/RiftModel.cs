@@ -64,9 +64,7 @@ public class RiftModel : BaseModelResponse<RiftModel>
 	/// </summary>
 	public override WebServiceResponseModel SerializeTo()
 	{
-		WebServiceResponseModel mainResponse = null;
-		
-		return mainResponse;
+		return null;
 	}
 
 	#endregion

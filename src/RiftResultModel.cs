@@ -42,9 +42,7 @@ public class RiftResultModel : BaseResponse
 	
 	public override WebServiceResponseModel SerializeTo()
 	{
-		WebServiceResponseModel mainResponse = null;
-		
-		return mainResponse;
+		return null;
 	}
 
 	#endregion

@@ -28,9 +28,7 @@ public class RiftRewardModel : BaseModelResponse<RiftRewardModel>
 	
 	public override WebServiceResponseModel SerializeTo()
 	{
-		WebServiceResponseModel mainResponse = null;
-		
-		return mainResponse;
+		return null;
 	}
 
 	#endregion

@@ -26,9 +26,7 @@ public class SpiritModel : BaseModelResponse<SpiritModel>
 	
 	public override WebServiceResponseModel SerializeTo()
 	{
-		WebServiceResponseModel mainResponse = null;
-		
-		return mainResponse;
+		return null;
 	}
 
 	#endregion

@@ -20,7 +20,6 @@ public class TacticalItemModel : ItemModel
 
 	public override WebServiceResponseModel SerializeTo()
 	{
-		WebServiceResponseModel response = base.SerializeTo();
-		return response;
+		return base.SerializeTo();
 	}
 }

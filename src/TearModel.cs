@@ -27,9 +27,7 @@ public class TearModel : BaseModelResponse<TearModel>
 	
 	public override WebServiceResponseModel SerializeTo()
 	{
-		WebServiceResponseModel mainResponse = null;
-		
-		return mainResponse;
+		return null;
 	}
 
 	#endregion

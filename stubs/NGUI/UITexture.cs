@@ -30,8 +30,7 @@ public class UITexture : UIWidget
 	{
 		if (mTexture != null)
 		{
-			Transform t = cachedTransform;
-			t.localScale = new Vector3(Mathf.Round(mTexture.width * mRect.width), Mathf.Round(mTexture.height * mRect.height), 1f);
+			cachedTransform.localScale = new Vector3(Mathf.Round(mTexture.width * mRect.width), Mathf.Round(mTexture.height * mRect.height), 1f);
 		}
 		base.MakePixelPerfect();
 	}
