@@ -102,6 +102,7 @@ public class DDHavenViewPanel : MonoBehaviour
 		}
 		else
 		{
+			NGUITools.SetActive(this.leaveButton, true);
 			this.leaveButton.GetComponentInChildren<UILabel>().text = "Join\nHaven";
 		}
 		float width = 0f;
@@ -190,11 +191,12 @@ public class DDHavenViewPanel : MonoBehaviour
 					});
 				}
 			}
-			// Reads the same relative progress as the upgrade popup. The next level's entry has to
-			// be present, so a fully levelled item would throw here.
-			int nextThreshold = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level + 1].ProgressRequired;
+			// Reads the same relative progress as the upgrade popup. A fully levelled item has no next
+			// level's entry, so its last level's step is shown instead, filled.
+			int step = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id].ContainsKey(havenUpgradeModel.Level + 1) ? havenUpgradeModel.Level : havenUpgradeModel.Level - 1;
+			int nextThreshold = SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][step + 1].ProgressRequired;
 			int progress = (havenUpgradeModel != null) ? havenUpgradeModel.Progress : 0;
-			int currentThreshold = (havenUpgradeModel.Level != 0) ? SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][havenUpgradeModel.Level].ProgressRequired : 0;
+			int currentThreshold = (step != 0) ? SingletonMonoBehaviour<GameDataManager>.Instance.EquipmentLevellingDict[havenUpgradeModel.Equipment.Id][step].ProgressRequired : 0;
 			progress -= currentThreshold;
 			nextThreshold -= currentThreshold;
 			upgradeCell.progressBar.sliderValue = (float)progress / (float)nextThreshold;

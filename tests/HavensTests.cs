@@ -120,6 +120,21 @@ public class HavensTests
 	}
 
 	[Fact]
+	public void AnUpgradeAtItsHighestLevelShowsItsLastStepFilled()
+	{
+		OpenSearch();
+		Harness.Server.SetReply("Haven", "GetInfo", 200, TWELVE_MEMBERS.Replace("\"level\": 2, \"progress\": 310", "\"level\": 3, \"progress\": 600"));
+		Tap("Haven Cell#2");
+		Harness.RunUntil(() => Showing("Panel Haven") && Commands.Find("Member Cell") != null);
+
+		Tap("Panel Haven/upgradesTab");
+		Assert.Equal("Level 3", Text("Upgrade Cell/levelLabel"));
+		Assert.Equal("300/300", Text("Upgrade Cell/progressLabel"));
+		Assert.Equal("Level 0", Text("Upgrade Cell/levelLabel#2"));
+		Assert.Equal("3 / 3", Text("Panel Haven/_upgradesCount"));
+	}
+
+	[Fact]
 	public void JoinSendsJoinHavenForThatHavenAndMakesItThePlayersHaven()
 	{
 		OpenSearch();
