@@ -97,9 +97,11 @@ public class AvatarClothingModel : BaseModelResponse<AvatarClothingModel>
 
         BaseResponse.SerializeTo(ref response, "model_id", mModelId);
         BaseResponse.SerializeTo(ref response, "hidden", mHidden);
-        // Needs category and placement to be set; an entry read without them throws here.
-        response.SetString("category_id", mCategory.Id);
-        response.SetString("placement_id", mPlacement.Id);
+        // An entry read without a category or placement is written without it, as it was read.
+        if (mCategory != null)
+            response.SetString("category_id", mCategory.Id);
+        if (mPlacement != null)
+            response.SetString("placement_id", mPlacement.Id);
         BetterList<string> concealedPlacements = new BetterList<string>();
         for (int i = 0; i < mConcealedPlacements.size; i++)
             concealedPlacements.Add(mConcealedPlacements[i].Id);

@@ -186,8 +186,9 @@ public class WebServiceResponseModel
 	/// </summary>
 	public void SetInt(string key, int value)
 	{
-		// Stored as float, so ints above 2^24 (16,777,216) lose precision.
-		mJson.SetField(key, new JSONObject(Convert.ToSingle(value))); 
+		// Written as the number's text, so ints above 2^24 (16,777,216) keep every digit, which a
+		// float would not.
+		mJson.SetField(key, new JSONObject(value.ToString(System.Globalization.CultureInfo.InvariantCulture))); 
 	}
 
 

@@ -37,7 +37,8 @@ public class WebServiceTests
 		SignIn();
 		GameDataManager data = SingletonMonoBehaviour<GameDataManager>.Instance;
 		Harness.Server.SetReply("Gameplay", "Funnel", 200, "{\"success\": true, \"system_epoch\": \"2026-06-01 00:00:00\", \"content\": {}}");
-		Harness.Server.SetReply("Gameplay", "CheckTableVersion", 200, "{\"success\": true, \"system_epoch\": \"2026-06-01 00:00:00\", \"content\": {\"LocalizationDict\": {\"ui_Easy\": \"Simple\"}}}");
+		Harness.Server.SetReply("Gameplay", "CheckTableVersion", 200, "{\"success\": true, \"system_epoch\": \"2026-06-01 00:00:00\", \"content\": {\"LocalizationDict\": {\"ui_Easy\": \"Simple\"}, " +
+			"\"AvatarClothingDict\": {\"x_crown\": {\"clothing_id\": \"x_crown\", \"model_id\": \"A\", \"price\": 20000001}}}}");
 		int before = Harness.Server.Requests.Count;
 
 		SingletonMonoBehaviour<WebServiceManager>.Instance.CallWebService("Gameplay", "Funnel", false, false);
@@ -53,5 +54,7 @@ public class WebServiceTests
 		}
 		Assert.Equal("2026-01-01 00:00:00", check.Form["client_epoch"]);
 		Assert.Contains("Simple", PlayerPrefs.GetString("GameDataDict_LocalizationDict"));
+		// Cached as it came: an entry without a category or placement, a price past a float's whole numbers.
+		Assert.Contains("\"price\":20000001", PlayerPrefs.GetString("GameDataDict_AvatarClothingDict"));
 	}
 }
