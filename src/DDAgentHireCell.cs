@@ -75,6 +75,10 @@ public class DDAgentHireCell : MonoBehaviour {
     ///     Updates the display with the data model
     /// </summary>
     private void UpdateDisplay() {
+        // A response can arrive before any model has been assigned.
+        if (mAgentModel == null)
+            return;
+
         nameLbl.text = mAgentModel.Player.Name;
 
         // Skills are keyed by resource type, "cash" or "aethyr". A helper with no entry for a type
