@@ -514,6 +514,8 @@ public class DDHuntGame : MonoBehaviour
         if (mCurrentHelper != null)
         {
             yield return StartCoroutine(PerformHelperAttack());
+            // One strike for each hit absorbed: a turn taken again after a timeout does not repeat it.
+            mCurrentHelper = null;
         }
 
         if (CheckEndGame()) yield break;

@@ -208,6 +208,25 @@ public class HuntTests
 	}
 
 	[Fact]
+	public void AHelperStrikesOnceForTheBlowItTookWhenALowLevelPlayersTurnRunsOutAndIsTakenAgain()
+	{
+		Harness.SignIn();
+		// A player of level 3, whom a timeout gives the turn again; a helper who takes one blow and strikes for 1.
+		Harness.Server.SetReply("Player", "StartHunt", 200, "{\"success\": true, \"player\": {\"user_id\": 10001, \"level\": 3}, \"content\": {\"hunt_id\": \"{hunt_id}\", \"monsters\": [\"shade\", \"ghoul\"], \"tanks\": [{\"user_id\": 10002, \"name\": \"Ilsa Marr\", \"level\": 6, \"damage\": 1, \"proc_chance\": 30, \"num_hits\": 1}]}}");
+		StartHunt();
+		DDHuntHelper helper = Harness.Find<DDHuntHelper>("Helpers/DDHuntHelper");
+		TapWeapon();
+
+		// The monster's blow falls on the helper, who strikes back as the next turn begins; the player lets that
+		// turn run out and is shown how to attack, and the weapons come again.
+		Harness.RunUntil(() => helper.procCharges == 0, 120f);
+		Harness.RunUntil(() => Commands.Find("attackHelp") != null, 120f);
+		Transform weapon = Commands.Find("Weapon0").transform;
+		Harness.RunUntil(() => weapon.localScale.x == 1f, 120f);
+		Assert.Equal(0, helper.procCharges);
+	}
+
+	[Fact]
 	public void AHuntLeftAndStartedAgainHasItsMonstersOnce()
 	{
 		Harness.SignIn();
