@@ -51,8 +51,7 @@ public class RiftModel : BaseModelResponse<RiftModel>
 		BetterList<WebServiceResponseModel> rewards = response.GetArray<WebServiceResponseModel>("rewards");
 		for (int i = 0; i < rewards.size; i++)
 		{
-			// Rewards are keyed by "rift_rewards_id", while RiftRewardModel itself reads its id
-			// from another field.
+			// Rewards are keyed by "rift_rewards_id", the id RiftRewardModel reads too.
 			RiftRewardModel reward = RiftRewardModel.Get(rewards[i].GetInt("rift_rewards_id"));
 			reward.SerializeFrom(rewards[i], timestamp);
 			mRewards.Add(reward);

@@ -15,11 +15,9 @@ public class RiftRewardModel : BaseModelResponse<RiftRewardModel>
 	{
 		base.SerializeFrom(response, timestamp);
 
-		// Field names map as written: the id comes from "rift_spirit_id", RewardId from
-		// "speed_pct", LootId from "aethyr".
-		SerializeFrom(response, "rift_spirit_id", ref mRiftRewardId);
-		SerializeFrom(response, "speed_pct", ref mRewardId);
-		SerializeFrom(response, "aethyr", ref mLootId);
+		SerializeFrom(response, "rift_rewards_id", ref mRiftRewardId);
+		SerializeFrom(response, "reward_id", ref mRewardId);
+		SerializeFrom(response, "loot_id", ref mLootId);
 		SerializeFrom(response, "amount", ref mAmount);
 		SerializeFrom(response, "type", ref mType);
 		// Type and currency stay null when the reply omits them.
