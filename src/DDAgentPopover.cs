@@ -145,9 +145,13 @@ public class DDAgentPopover : MonoBehaviour {
         if (mCurrentAgent.AgentType == "cash") {
             agentType.text = "Demon Stalker";
             typeIcon.spriteName = "icon_cash";
-        } else {
+        } else if (mCurrentAgent.AgentType == "aethyr") {
             agentType.text = "Street Mage";
             typeIcon.spriteName = "icon_mana";
+        } else {
+            // An unassigned ("NONE") agent has no type to show.
+            agentType.text = string.Empty;
+            typeIcon.spriteName = string.Empty;
         }
 
         agentLevel.text = "Level: " + mCurrentAgent.ActiveSkillLevel;

@@ -66,6 +66,8 @@ public class AgentsTests
 		Tap("gridCell/assignButton");
 		WaitFor(() => Text("Panel Agent Manage/agentName") == "Pell Dunmore");
 		Assert.Equal("Lantern Cafe", Text("Panel Agent Manage/locationName"));
+		// Not yet a Demon Stalker or a Street Mage: the player picks one.
+		Assert.Equal(string.Empty, Text("Panel Agent Manage/agentType"));
 
 		// The server's list after the hire has the agent working there, two hours from full.
 		DateTime now = DateTime.UtcNow;
