@@ -379,13 +379,14 @@ public class DDHuntGame : MonoBehaviour
     }
 
     /// <summary>
-    /// Refuses a potion when none are owned, at full health or once dead; a potion always restores
-    /// health to the maximum.
+    /// Refuses a potion when none are owned, at full health, once dead or once the hunt is over (its
+    /// potions have been sent); a potion always restores health to the maximum.
     /// </summary>
     private void HealthPackClick(GameObject sender)
     {
         // Make sure we can actually use it
-        if (mHealthPacks == null ||
+        if (mGameOver ||
+            mHealthPacks == null ||
             HealthPackQuantity() <= 0 ||
             mPlayerHealth == SingletonMonoBehaviour<PlayerManager>.Instance.CurrentPlayer.HealthMax ||
             mPlayerHealth == 0)

@@ -158,6 +158,9 @@ public class HuntTests
 		Harness.Server.SetReply("Player", "FinishHunt", 200, "{\"success\": true, \"content\": {\"completed\": false}}");
 		StartHunt();
 		FightToTheEnd();
+		// The hunt's potions have gone to the server: one tapped now is not taken.
+		Commands.Execute("send Potion OnClick", Harness.RunFor);
+		Assert.Equal("x3", Text("Potion/healthPackLabel"));
 
 		Harness.RunUntil(() => Commands.Show().Contains("The hunt failed"));
 		Assert.DoesNotContain("Panel Results", Commands.Show());
